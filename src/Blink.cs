@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public class Blink : MonoBehaviour{
+	public float interval = 0.5f;
+	// Interval to toggle between on/off states
+	public float duration;
+	// How long before we stop toggling the image on/off
+	public float startDelay = 0.2f;
+	// How long to wait before toggling the image the first time
+
+	public bool currentState=true;
+	/// <summary>
+	/// Image visibility applied in Start before any blinking.
+	/// </summary>
+	public bool defaultState=true;
+	private float timeStarted;
+
+	public AudioClip clip;
+
+// Use this for initialization
+	void Start () {
+		GetComponent<UnityEngine.UI.Image>().enabled=defaultState;
+	}
+	
+	public void reset(){
+	}
+
+	public void StartBlink() {
+		if(GetComponent<UnityEngine.UI.Image>() != null) {
+			// Images toggle every interval seconds after startDelay; without an Image nothing
+			// starts and Update may still hide nothing.
+			InvokeRepeating("ToggleState", startDelay, interval);
+			timeStarted = Time.time;
+		}
+	}
+	
+	public void ToggleState() {
+		GetComponent<UnityEngine.UI.Image>().enabled = !GetComponent<UnityEngine.UI.Image>().enabled;
+		if(clip) {
+			AudioSource.PlayClipAtPoint(clip, Vector3.zero);
+		}
+	}
+
+	void Update(){
+		float elapsedTime = Time.time - timeStarted;
+		// Zero duration blinks forever; otherwise it stops after duration seconds and leaves the
+		// image hidden.
+		if(duration != 0 && elapsedTime >= duration) {
+			GetComponent<UnityEngine.UI.Image>().enabled = false;
+			CancelInvoke();
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LoadImage : Image
+{
+	public LoadImage()
+	{
+	}
+
+	public void load(string url)
+	{
+		WWWClient request = new WWWClient (this, url); 
+		request.OnDone = onLoadComplete; 
+		request.Request();
+		request.Timeout = 8f;
+	}
+
+	private void onLoadComplete (WWW www){
+		this.sprite = Sprite.Create (www.texture, new Rect (0f, 0f, (float)www.texture.width, (float)www.texture.height), new Vector2 (0.5f, 0.5f));
+	}
+}
