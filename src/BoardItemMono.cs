@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Oblalin.Client;
-using Oblalin.server.Incoming;
 using Elnovex;
 using UnityEngine.UI;
 

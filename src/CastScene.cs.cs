@@ -4,7 +4,6 @@ using System;
 using FireSocket;
 using FireSocket.Packets;
 using FireSocket.Packets.Incoming;
-using FireSocket.Packets.Outgoing;
 using Elnovex;
 using Oblalin.Client;
 

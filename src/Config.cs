@@ -1,11 +1,13 @@
 public class Config{
-	public static string BGO_HOST = "playhub.example";
+	// Environment variable BGO_HOST, e.g. "http://127.0.0.1:8080", replaces the host and scheme of every address.
+	static string HOST_URL = System.Environment.GetEnvironmentVariable("BGO_HOST");
+	public static string BGO_HOST = HOST_URL == null ? "playhub.example" : new System.Uri(HOST_URL).Host;
 	/// <summary>
 	/// Derived URLs are built once in static field order, so BGO_HOST must stay declared above
 	/// everything that concatenates it.
 	/// </summary>
-	public static string WEB_URL = "https://" + BGO_HOST;
-	public static string NOTIFICATION_SERVER = "http://playhub.example:8080";
+	public static string WEB_URL = HOST_URL ?? "https://" + BGO_HOST;
+	public static string NOTIFICATION_SERVER = HOST_URL ?? "http://" + BGO_HOST + ":8080";
 
 	public static string OS = "android";
 	public static bool ENABLE_IAP = true;
@@ -83,8 +85,8 @@ public class Config{
 	public static int ANNOUNCES_HIDE_SECS = 12;
 
 	public static string FACEBOOK_APP_ID="<FACEBOOK_APP_ID>";
-	public static string FACEBOOK_DESKTOP_LOGIN_URL = "https://"+BGO_HOST+"/Facebook/loginregisterdesktopapp";
-	public static string FACEBOOK_DESKTOP_GET_TOKEN_URL="https://"+BGO_HOST+"/Facebook/desktopappgettoken";
+	public static string FACEBOOK_DESKTOP_LOGIN_URL = WEB_URL+"/Facebook/loginregisterdesktopapp";
+	public static string FACEBOOK_DESKTOP_GET_TOKEN_URL=WEB_URL+"/Facebook/desktopappgettoken";
 	/// <summary>
 	/// Depends on WEB_URL being initialised first, which holds because it is declared earlier in
 	/// the same class.

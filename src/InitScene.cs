@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using Oblalin.Client;
 using Oblalin.server;
 using UnityEngine.UI;
-using Elnovex.Neptune;
 
 
 using Oblalin;

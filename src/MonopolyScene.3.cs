@@ -1,16 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using Oblalin.Client;
-using Oblalin.Events;
 using Oblalin.Model;
 using System;
 using ArabicSupport;
 using UnityEngine;
-using landavo;
 using FireSocket.Packets;
-using Oblalin.cpp;
 using Oblalin.server;
-using Oblalin.view;
 using UnityEngine.UI;
 using TextAlignment = ArabicSupport.TextAlignment;
 

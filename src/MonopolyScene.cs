@@ -3,8 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Oblalin.Client;
-using Oblalin.CardData;
-using Oblalin.Popup;
 using Oblalin.server;
 using Oblalin.Model;
 using Oblalin.Server;
@@ -14,7 +12,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using SimpleJSON;
 using FireSocket.Packets;
-using GameUI;
 
 /// <summary>
 /// Monopoly scene.
@@ -58,6 +55,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		if (Scenes.getParam("tutorialMode") == "true")
 		{
 			tutorialMode = true;
+			tutorial = new Tutorial();
 		}
 		
 		
@@ -170,6 +168,11 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 					SinglePlayerServer.robotLevels = new int[] { 2, 2, 2, 2 };
 			}
 			
+			if (isRobots  &&  rLevels != null)
+			{
+				SinglePlayerServer.robotLevels = rLevels;
+			}
+			
 			// Solo games take the robot count from robotLevels, so this must run after any level
 			// override above; pass-and-play uses the requested count directly.
 			int _numRobots = isRobots ? SinglePlayerServer.robotLevels.Length : ptpAddRobots;
@@ -179,11 +182,6 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			// are passed as false here.
 			if (isRestored)
 			{
-                if (isRobots  &&  rLevels != null)
-                {
-                	SinglePlayerServer.robotLevels = rLevels;
-                }
-				
 				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, gameState.players.Length, _numRobots, gameState.startMoney, false, false, false, false, false);
 				_singlePlayerController.tutorialMode = this.tutorialMode;
 				
@@ -216,11 +214,6 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 				{
 					SinglePlayerServer.soloPlayerName = playerName;
 				}
-                
-                if (isRobots  &&  rLevels != null)
-                {
-                	SinglePlayerServer.robotLevels = rLevels;
-                }
                 
 				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, numPlayers, _numRobots, startMoney, rentInJail, parkingPays, preboughtLands, isFastMode, isSpeedDice);
 				_singlePlayerController.tutorialMode = this.tutorialMode;

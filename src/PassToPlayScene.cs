@@ -265,41 +265,21 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
     }
 
     /// <summary>
-    /// Robots take over the name fields from slot 3 upward. Setting robots back to 0 puts the
-    /// default player labels back into those slots.
+    /// Robots take the last name fields, as the server makes the last seats the robots: with 5
+    /// players and 2 robots, fields 4 and 5 read "Robot 1" and "Robot 2". The other fields from 3
+    /// upward get the default player labels back.
     /// </summary>
     public void NumRobotsSliderChange(float newValue)
     {
         Text label = this.numRobotsSlider.GetComponentsInChildren<Text>()[1];
 	    label.text = string.Empty + (int)this.numRobotsSlider.value;
 	    this.addNumRobots = (int)this.numRobotsSlider.value;
-		
-	    if (this.addNumRobots == 1 && this.selectedNumPlayers == 4)
-	    {
-		    this.player4.GetComponent<InputField>().text = Texts.inst.get("Robot") + " 1";
-	    }
-	    if (this.addNumRobots == 1 && this.selectedNumPlayers == 3)
-	    {
-		    this.player3.GetComponent<InputField>().text = Texts.inst.get("Robot") + " 1";
-	    }
-	    if (this.addNumRobots == 2)
-	    {
-		    this.player3.GetComponent<InputField>().text = Texts.inst.get("Robot") + " 1";
-		    this.player4.GetComponent<InputField>().text = Texts.inst.get("Robot") + " 2";
-	    }
 
-	    if (this.selectedNumPlayers == 3 && this.addNumRobots == 0)
+	    GameObject[] fields = { this.player3, this.player4, this.player5, this.player6 };
+	    for (int i = 3; i <= this.selectedNumPlayers; i++)
 	    {
-		    this.player3.GetComponent<InputField>().text = Texts.inst.get("Player") + " 3";
-	    }
-	    if (this.selectedNumPlayers == 4 && this.addNumRobots == 0)
-	    {
-		    this.player3.GetComponent<InputField>().text = Texts.inst.get("Player") + " 3";
-		    this.player4.GetComponent<InputField>().text = Texts.inst.get("Player") + " 4";
-	    }
-	    if (this.selectedNumPlayers == 4 && this.addNumRobots == 1)
-	    {
-		    this.player3.GetComponent<InputField>().text = Texts.inst.get("Player") + " 3";
+		    int robot = i - (this.selectedNumPlayers - this.addNumRobots);
+		    fields[i - 3].GetComponent<InputField>().text = robot > 0 ? Texts.inst.get("Robot") + " " + robot : Texts.inst.get("Player") + " " + i;
 	    }
     }
 

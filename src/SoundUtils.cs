@@ -125,7 +125,7 @@ public class SoundUtils {
         volume = newVol;
     }
 
-    public void mute (bool mute) {
+    public void mute (bool mute = true) {
         isMute = mute;
     }
 

@@ -1,11 +1,8 @@
 using FireSocket;
 using FireSocket.Packets;
 using FireSocket.Packets.Incoming;
-using FireSocket.Packets.Incoming.PO;
-using FireSocket.Packets.Outcoming;
 using System;
 using System.Collections.Generic;
-using FireSocket.Connectivity;
 using SimpleLongJSON;
 
 namespace FireSocket.Packets

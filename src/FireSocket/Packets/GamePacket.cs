@@ -13,7 +13,7 @@ namespace FireSocket.Packets
         /// The constructor only assigns its arguments and does not check them. A null msg or name
         /// is stored as given.
         /// </summary>
-        public GamePacket(String name, String gamename, Message msg, int toRoomID)
+        public GamePacket(String name, String gamename, Message msg, int toRoomID = 0)
         {
             this.name = name;
             this.gamename = gamename;

@@ -74,7 +74,7 @@ namespace Oblalin.Server {
     public bool olympicSelection = false;
 
     /// <summary>
-    /// Copies are shallow: robotNotOfferAgain is the same list object as in the source. robotLevel,
+    /// robotNotOfferAgain is copied into a new list, so players never share it. robotLevel,
     /// isFirstRoll, jailEntrances, the hit and immunity flags and olympicSelection are not copied,
     /// so a clone starts them at their defaults.
     /// </summary>
@@ -91,7 +91,7 @@ namespace Oblalin.Server {
       clone.jailNumTurnsSkip = this.jailNumTurnsSkip;
       clone.timedOut = this.timedOut;
       clone.bancrpted = this.bancrpted;
-      clone.robotNotOfferAgain = this.robotNotOfferAgain;
+      clone.robotNotOfferAgain = new List<string>(this.robotNotOfferAgain);
       clone.traveled = this.traveled;
       clone.numDoublesRolledStats = numDoublesRolledStats;
       clone.numJailVisitsStats = numJailVisitsStats;

@@ -93,6 +93,79 @@ namespace Oblalin.Server
 		private IDisposable speedDiceMoveTimeout;
 		private IDisposable chooseDiceTimeout;
 
+		public SinglePlayerController(bool isPassToPlayer, bool isBluetooth, Oblalin.Client.CommandHandler sendManager, int numPlayers, int numRobots, int startMoney, bool rentInJail, bool parkingPays, bool preboughtLands, bool fastMode, bool speedDice)
+			: base(isPassToPlayer, isBluetooth, numPlayers, numRobots, new PlrData(startMoney, null, false, 0, false, false, false, 0, 0, false, false, new List<string>(), false))
+		{
+			this.sendManager = sendManager;
+			this.startMoney = startMoney;
+			this.receiveRentInJail = rentInJail;
+			this.profitFreeParking = parkingPays;
+			this.preboughtLands = preboughtLands;
+			this.fastMode = fastMode;
+			this.speedDice = speedDice;
+
+			places = new List<int>();
+			gameOverOrder = new List<int>();
+			startTime = DateTime.Now.ToString("o");
+
+			// Every board type has the same squares: 0 start, 10 jail, 20 parking, 30 go to jail.
+			string[] board = new string[] {
+				"start", "brown1", "chest", "brown2", "tax1", "train1", "brown3", "chance", "blue1", "blue2",
+				"none", "blue3", "company1", "pink1", "pink2", "train2", "pink3", "wheel", "orange1", "orange2",
+				"parking", "orange3", "red1", "roulette", "red2", "train3", "yellow1", "yellow2", "company2", "yellow3",
+				"prison", "green1", "green2", "chest", "green3", "train4", "grey1", "darkblue1", "tax2", "darkblue2"
+			};
+			maps = new Dictionary<string, string[]>();
+			foreach (string gameType in ModelLocator.getInstance().gameTypes) {
+				maps[gameType] = board;
+			}
+
+			int[] trainRents = new int[] {25, 50, 100, 200};
+			properties = new ServerProperty[] {
+				new ServerProperty("land", "brown1", "brown", new int[] {2, 10, 30, 90, 160, 250}, 30, 50, 50, 0, false, false, 0),
+				new ServerProperty("land", "brown2", "brown", new int[] {4, 20, 60, 180, 320, 450}, 30, 50, 50, 0, false, false, 0),
+				new ServerProperty("station", "train1", null, trainRents, 100, 0, 0, 0, false, false, 0),
+				new ServerProperty("land", "brown3", "brown", new int[] {6, 30, 90, 270, 400, 550}, 40, 50, 50, 0, false, false, 0),
+				new ServerProperty("land", "blue1", "blue", new int[] {6, 30, 90, 270, 400, 550}, 50, 50, 50, 0, false, false, 0),
+				new ServerProperty("land", "blue2", "blue", new int[] {6, 30, 90, 270, 400, 550}, 50, 50, 50, 0, false, false, 0),
+				new ServerProperty("land", "blue3", "blue", new int[] {8, 40, 100, 300, 450, 600}, 60, 50, 50, 0, false, false, 0),
+				new ServerProperty("company", "company1", null, null, 75, 0, 0, 0, false, false, 0, true),
+				new ServerProperty("land", "pink1", "pink", new int[] {10, 50, 150, 450, 625, 750}, 70, 100, 100, 0, false, false, 0),
+				new ServerProperty("land", "pink2", "pink", new int[] {10, 50, 150, 450, 625, 750}, 70, 100, 100, 0, false, false, 0),
+				new ServerProperty("station", "train2", null, trainRents, 100, 0, 0, 0, false, false, 0),
+				new ServerProperty("land", "pink3", "pink", new int[] {12, 60, 180, 500, 700, 900}, 80, 100, 100, 0, false, false, 0),
+				new ServerProperty("land", "orange1", "orange", new int[] {14, 70, 200, 550, 750, 950}, 90, 100, 100, 0, false, false, 0),
+				new ServerProperty("land", "orange2", "orange", new int[] {14, 70, 200, 550, 750, 950}, 90, 100, 100, 0, false, false, 0),
+				new ServerProperty("land", "orange3", "orange", new int[] {16, 80, 220, 600, 800, 1000}, 100, 100, 100, 0, false, false, 0),
+				new ServerProperty("land", "red1", "red", new int[] {18, 90, 250, 700, 875, 1050}, 110, 150, 150, 0, false, false, 0),
+				new ServerProperty("land", "red2", "red", new int[] {20, 100, 300, 750, 925, 1100}, 120, 150, 150, 0, false, false, 0),
+				new ServerProperty("station", "train3", null, trainRents, 100, 0, 0, 0, false, false, 0),
+				new ServerProperty("land", "yellow1", "yellow", new int[] {22, 110, 330, 800, 975, 1150}, 130, 150, 150, 0, false, false, 0),
+				new ServerProperty("land", "yellow2", "yellow", new int[] {22, 110, 330, 800, 975, 1150}, 130, 150, 150, 0, false, false, 0),
+				new ServerProperty("company", "company2", null, null, 75, 0, 0, 0, false, false, 0, false),
+				new ServerProperty("land", "yellow3", "yellow", new int[] {24, 120, 360, 850, 1025, 1200}, 140, 150, 150, 0, false, false, 0),
+				new ServerProperty("land", "green1", "green", new int[] {26, 130, 390, 900, 1100, 1275}, 150, 200, 200, 0, false, false, 0),
+				new ServerProperty("land", "green2", "green", new int[] {26, 130, 390, 900, 1100, 1275}, 150, 200, 200, 0, false, false, 0),
+				new ServerProperty("land", "green3", "green", new int[] {28, 150, 450, 1000, 1200, 1400}, 160, 200, 200, 0, false, false, 0),
+				new ServerProperty("station", "train4", null, trainRents, 100, 0, 0, 0, false, false, 0),
+				new ServerProperty("land", "grey1", "grey", new int[] {30, 150, 450, 1000, 1200, 1400}, 150, 200, 200, 0, false, false, 0),
+				new ServerProperty("land", "darkblue1", "darkblue", new int[] {35, 175, 500, 1100, 1300, 1500}, 175, 200, 200, 0, false, false, 0),
+				new ServerProperty("land", "darkblue2", "darkblue", new int[] {50, 200, 600, 1400, 1700, 2000}, 200, 200, 200, 0, false, false, 0)
+			};
+
+			bids = new Dictionary<string, int>();
+			for (int i = 0; i < properties.Length; i++) {
+				bids["land" + Array.IndexOf(board, properties[i].id)] = 0;
+			}
+
+			// One entry per handleWheel case, indexed by the wheel result 0 to 15.
+			WHEEL_OF_FORTUNE_INDEX_MAP = new string[] {"bankruptcy", "+200", "redeem_land", "-100", "jail", "+100", "-2houses", "+500", "mortgage", "give100", "get100", "=1000", "+2houses", "+land", "gotoP", "-200"};
+			// Indexed by the number of loaded chambers minus one.
+			ROULETTE_WIN_AMOUNTS = new int[] {100, 200, 400, 800, 1600};
+			// Prebought lands per player, keyed by the number of players.
+			NUM_RAND_LANDS_FOR_PLAYERS = new Dictionary<int, int>() { {2, 4}, {3, 3}, {4, 3}, {5, 2}, {6, 2} };
+		}
+
 		public override void startGame()
 		{
 			base.startGame();
@@ -501,7 +574,7 @@ namespace Oblalin.Server
                 if (!accept) {
                     log("Rejecting offer..");
                     sendTo(plrA, "offer_response", new OfferResponseCmd(false, clientID));
-                    sendToParticipants("offer_response_others", new OfferOthersCmd(true, fromPlayer, toPlayer));
+                    sendToParticipants("offer_response_others", new OfferOthersCmd(false, fromPlayer, toPlayer));
                     currentPlayerOffer = null;
 
 					if (isPassToPlayer) {
@@ -1396,11 +1469,10 @@ namespace Oblalin.Server
 
 						int poorestID = 0; int poorestValue = 999999;
 
-						// The poorest and richest are chosen among all other players, bankrupt
-						// ones included.
+						// The poorest is chosen among the other players still in the game.
 						for (int i = 0; i < players.Length; i++) {
 							int value = getPlrData (players [i].id).money;
-							if (players [i].id != clientID && value < poorestValue) {
+							if (players [i].id != clientID && !getPlrData (players [i].id).bancrpted && value < poorestValue) {
 								poorestID = players [i].id;
 								poorestValue = value;
 							}
@@ -1486,8 +1558,8 @@ namespace Oblalin.Server
 						var availables = getBankPropertiesForClient ();
 
 						if (availables.Length > 0) {
-							var prop = availables [Utils.randRange (0, availables.Length - 1)];
-							int landID = Utils.parseInt (prop.id.Substring (4));
+							var bankProp = availables [Utils.randRange (0, availables.Length - 1)];
+							int landID = Utils.parseInt (bankProp.id.Substring (4));
 							string landOnID = getPropertyNameByIndex (landID);
 							ServerProperty pr = getLandByID (landOnID);
 
@@ -1513,7 +1585,7 @@ namespace Oblalin.Server
 						bool passedStart = plr.placeIndex >= 20;
 						sendToParticipants("goto_land", fromCmd);
 
-						int oldLandsDiff = getLandsDifference (plr.placeIndex, 10, true);
+						int oldLandsDiff = getLandsDifference (plr.placeIndex, 20, true);
 						int moveToPrisonDelay = getDelayByNumMoves (oldLandsDiff);
 
 						int oldPlaceIndex = plr.placeIndex;
@@ -1941,11 +2013,11 @@ namespace Oblalin.Server
 						    int land3Rent = land3OwnerID == 0 || land3OwnerID == id ? 0 : getLandRent (land3);
 
 						    if (land1 == "tax1")
-							    land1Rent = 100;
+							    land1Rent = 200;
 						    if (land2 == "tax1")
-							    land2Rent = 100;
+							    land2Rent = 200;
 						    if (land3 == "tax1")
-							    land3Rent = 100;
+							    land3Rent = 200;
 
 						    if (land1 == "wheel")
 							    land1Rent = 0;
@@ -1955,11 +2027,11 @@ namespace Oblalin.Server
 							    land3Rent = 0;
 
 						    if (land1 == "tax2")
-							    land1Rent = 200;
+							    land1Rent = 100;
 						    if (land2 == "tax2")
-							    land2Rent = 200;
+							    land2Rent = 100;
 						    if (land3 == "tax2")
-							    land3Rent = 200;
+							    land3Rent = 100;
 
 						    // The robot picks the move with the lowest expected payment. Ties
 						    // favour the sum, then die 2. Tax squares count as 100 or 200.
@@ -2841,8 +2913,8 @@ namespace Oblalin.Server
 			// is replaced by a plain goto_land.
 			bool isChosenDice = chosenDiceIndex > 0;
 
+			plrData.rolled = true;
 			if (!isChosenDice) {
-				plrData.rolled = true;
 
 
 				int jailRollTo = 0;
@@ -3198,13 +3270,12 @@ namespace Oblalin.Server
 						} else if (chestResult == "commchest_bdby10") {
                             
 							ServerPlayer[] plrs = players;
-							// The player collects 30 from every other player, bankrupt ones
-							// included.
-							plrData.money += (plrs.Length-1) * 30;
-
+							// The player collects 30 from every other player still in the game.
 							for (int w = 0; w < plrs.Length; w++) {
-								if (plrs[w].id != client)
+								if (plrs[w].id != client && !getPlrData(plrs[w].id).bancrpted) {
 									getPlrData(plrs[w].id).money -= 30;
+									plrData.money += 30;
+								}
 							}
 
 							sendPlayersMoney(1000);
@@ -3574,12 +3645,12 @@ namespace Oblalin.Server
 					}
 
 					bool isOlympics = false;
-					if (olympicsLandID == fromLandID) {
+					if (olympicsLandID == toBoardIndex) {
 						olympicsLandID = 0;
 						isOlympics = true;
 					}
 
-					sendToParticipants("pay_rent", new PayRentCmd(fromLandID, ownerID, client, rent, isOlympics, 1000 + delayInSecs));
+					sendToParticipants("pay_rent", new PayRentCmd(toBoardIndex, ownerID, client, rent, isOlympics, 1000 + delayInSecs));
 
 					if (rent > 0) {
 						plrData.money -= rent;

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using FireSocket.Packets;
 using Oblalin.Client;
-using Oblalin.misc;
-using Oblalin.logic;
 using Oblalin.server;
 
 namespace Oblalin.Server {
@@ -36,6 +34,24 @@ namespace Oblalin.Server {
       Texts.inst.get("Player", null) + " 5",
       Texts.inst.get("Player", null) + " 6"
     };
+
+    /// <summary>
+    /// Card ids of the community chest and chance decks, in their unshuffled order.
+    /// </summary>
+    public class Text {
+      public static readonly string[] BASE_COMMUNITY_CARDS = {
+        "commchest_gotojail", "commchest_fee25", "commchest_bankerr200", "commchest_inherit100",
+        "commchest_payment100", "commchest_taxreturn20", "commchest_lifeins100", "commchest_doctorfee50",
+        "commchest_hospital100", "commchest_school50", "commchest_gotostart200", "commchest_bdby10",
+        "commchest_stocks50", "commchest_beautiful10", "commchest_strrep40x115"
+      };
+      public static readonly string[] BASE_CHANCE_CARDS = {
+        "chance_jailbreak", "chance_speedticket15", "chance_gotofirstunowned", "chance_gotonextstation",
+        "chance_mortage50", "chance_gotored2", "chance_gotojail", "chance_gotopink3", "chance_gotostart",
+        "chance_gototrain1", "chance_devident50", "chance_gotoback3", "chance_payeach50", "chance_gotogreen3",
+        "chance_propertyrep25x100", "chance_tornado", "chance_immunity", "chance_olympic"
+      };
+    }
 
     protected CommandHandler sendManager;
 
@@ -171,7 +187,7 @@ namespace Oblalin.Server {
     }
 
     public void sendToParticipants(string name,
-      Message data, bool clone) {
+      Message data, bool clone = false) {
 
       // With clone set, each send gets its own copy of the message. A null result is logged but
       // still sent.
@@ -220,7 +236,7 @@ namespace Oblalin.Server {
     }
 
     public void sendToOtherParticipants(string name,
-      int clientID, Message data, bool clone) {
+      int clientID, Message data, bool clone = false) {
 
       Message actual = ((!clone) ? data :
         Utils.CloneServerMessage<Message>(
@@ -266,7 +282,7 @@ namespace Oblalin.Server {
     }
 
     public void sendTo(
-      int clientID, string name, Message data, bool clone) {
+      int clientID, string name, Message data, bool clone = false) {
 
       Message actual = ((!clone) ? data :
         Utils.CloneServerMessage<Message>(

@@ -9,7 +9,7 @@ namespace FireSocket.Packets.Incoming
     /// </summary>
     public class PlayerBidCmd : Message
     {
-        public PlayerBidCmd ( int landId, int bid, int playerId , int currentBidderId, bool isFirstBid)
+        public PlayerBidCmd ( int landId, int bid, int playerId , int currentBidderId, bool isFirstBid = false)
         {
             this.landID = landId;
             this.bid = bid;

@@ -1,0 +1,10 @@
+namespace FireSocket.Packets
+{
+    public class BluetoothGameReady : OutPacketMessage
+    {
+        public BluetoothGameReady ()
+        {
+
+        }
+    }
+}

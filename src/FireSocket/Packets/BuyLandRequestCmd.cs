@@ -1,0 +1,10 @@
+namespace FireSocket.Packets
+{
+    public class BuyLandRequestCmd : OutPacketMessage
+    {
+        public BuyLandRequestCmd ()
+        {
+
+        }
+    }
+}

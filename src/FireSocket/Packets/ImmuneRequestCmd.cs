@@ -1,0 +1,10 @@
+namespace FireSocket.Packets
+{
+    public class ImmuneRequestCmd : OutPacketMessage
+    {
+        public ImmuneRequestCmd ()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace FireSocket.Packets.Incoming
+{
+    public class ChooseDiceResponseCmd : Message
+    {
+        public ChooseDiceResponseCmd ()
+        {
+
+        }
+    }
+}

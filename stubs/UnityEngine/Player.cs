@@ -1,0 +1,133 @@
+// Stands in for the Unity player's host services: Debug (log to standard error), Application, Screen, Input,
+// SystemInfo, the Android Java bridge (absent off Android) and the enums/attributes the game names.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        public static void Log(object message) { Write(message + string.Empty, string.Empty, LogType.Log); }
+        public static void LogWarning(object message) { Write(message + string.Empty, string.Empty, LogType.Warning); }
+        public static void LogError(object message) { Write(message + string.Empty, new System.Diagnostics.StackTrace(1).ToString(), LogType.Error); }
+        public static void LogException(Exception exception)
+        {
+            Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace + string.Empty, LogType.Exception);
+        }
+
+        static void Write(string text, string stackTrace, LogType type)
+        {
+            string prefix = type == LogType.Log ? string.Empty : type + ": ";
+            Console.Error.WriteLine(prefix + text + (type == LogType.Exception ? "\n" + stackTrace : string.Empty));
+            Application.Raise(text, stackTrace, type);
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, WebGLPlayer = 17, WSAPlayerX86 = 18, WSAPlayerX64 = 19
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        public static event LogCallback logMessageReceivedThreaded;
+
+        // The desktop player; settable so that a test can take another platform's path.
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        public static bool runInBackground { get; set; }
+        public static int targetFrameRate { get; set; } = -1;
+        public static string version { get { return "1.0"; } }
+
+        // Nothing is opened and the process goes on: the last URL and a Quit call are only recorded.
+        public static string lastOpenedURL { get; private set; }
+        public static bool quitCalled { get; private set; }
+
+        public static void OpenURL(string url) { lastOpenedURL = url; }
+        public static void Quit()
+        {
+            quitCalled = true;
+            PlayerPrefs.Save();
+        }
+
+        internal static void Raise(string condition, string stackTrace, LogType type)
+        {
+            logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
+            logMessageReceived?.Invoke(condition, stackTrace, type);
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+        public static bool fullScreen { get; set; }
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public enum KeyCode { None = 0, Return = 13, Escape = 27, KeypadEnter = 271 }
+
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
+        static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode> {
+            { "escape", KeyCode.Escape }, { "enter", KeyCode.KeypadEnter }, { "return", KeyCode.Return } };
+
+        // No keyboard is read. A test presses a key for the next frame (cleared at its end).
+        public static void PressKey(KeyCode key) { lock (keysDown) keysDown.Add(key); }
+
+        public static bool GetKeyDown(KeyCode key) { lock (keysDown) return keysDown.Contains(key); }
+        public static bool GetKeyDown(string name)
+        {
+            KeyCode key;
+            return names.TryGetValue(name, out key) && GetKeyDown(key);
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "PC"; } }
+        public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+    }
+
+    // The Java bridge exists only on Android; elsewhere making one fails, as in Unity off the device.
+    public class AndroidJavaObject
+    {
+        public AndroidJavaObject(string className, params object[] args)
+        {
+            throw new PlatformNotSupportedException("AndroidJavaObject is only available on Android (" + className + ")");
+        }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { throw new PlatformNotSupportedException(); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { throw new PlatformNotSupportedException(); }
+        public FieldType GetStatic<FieldType>(string fieldName) { throw new PlatformNotSupportedException(); }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class TooltipAttribute : Attribute
+    {
+        public readonly string tooltip;
+        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+    }
+}

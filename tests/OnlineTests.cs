@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using FireSocket;
+using FireSocket.Packets;
+using FireSocket.Packets.Incoming;
+using Oblalin.Client;
+using Oblalin.Server;
+using Servers;
+using Xunit;
+
+[Collection("Engine")]
+public class OnlineTests : IDisposable
+{
+	private ModelLocator model = ModelLocator.getInstance();
+	private ServerLog log = new ServerLog();
+	private GameServer server;
+	private List<UnitySocketClient> clients = new List<UnitySocketClient>();
+
+	public OnlineTests()
+	{
+		server = new GameServer(0, log);
+		server.Start();
+		Config.GAME_PORT = server.Port;
+		Scenes.currentSceneName = "LoggedLobbyScene";
+		LoggedLobbyScene.pendingState = string.Empty;
+		OblalinMonoBehaviour.pendingScene = string.Empty;
+		OblalinMonoBehaviour.globalCommandsQueue.Clear();
+	}
+
+	public void Dispose()
+	{
+		foreach (UnitySocketClient c in clients) c.Disconnect(false, true);
+		model.connection = null;
+		server.Stop();
+		Scenes.currentSceneName = "InitScene";
+		OblalinMonoBehaviour.pendingScene = string.Empty;
+		OblalinMonoBehaviour.globalCommandsQueue.Clear();
+	}
+
+	/// <summary>Polls every connection, as OblalinMonoBehaviour does each frame, until done.</summary>
+	private bool Until(Func<bool> done)
+	{
+		for (int i = 0; i < 500 && !done(); i++)
+		{
+			foreach (UnitySocketClient c in clients.ToArray()) c.update();
+			Thread.Sleep(10);
+		}
+		return done();
+	}
+
+	/// <summary>The lobby's connection, made as LoggedLobbyScene.realInit makes it.</summary>
+	private void EnterLobby(string nickname, int id, string externalID)
+	{
+		model.selfPlayerInfo.nickname = nickname;
+		model.selfPlayerInfo.id = id;
+		model.selfPlayerInfo.externalID = externalID;
+		model.connection = new UnitySocketClient(Config.BGO_HOST, Config.GAME_PORT);
+		model.connection.RegisterPacketHandler(Commands.GAME_STARTING, model.onGameStarting);
+		model.connection.RegisterPacketHandler(Commands.ACCEPT_FB_GAME_RESPONSE, model.onAcceptNewFBGame);
+		model.connection.RegisterPacketHandler(Commands.FB_GAME_ABORTED_RESPONSE, model.onFBGameAborted);
+		model.connection.onConnectCallback = model.onConnect;
+		model.connection.onFailedCallback = model.onFailed;
+		model.connection.onDisconnectCallback = model.onDisconnected;
+		model.connection.Connect();
+		clients.Add(model.connection);
+		Assert.True(Until(() => LoggedLobbyScene.pendingState == "logged"));
+		Assert.Equal(2, Online(model.connection, externalID));
+	}
+
+	/// <summary>Another player's client; the packets named reach got.</summary>
+	private UnitySocketClient Player(string nickname, int id, string externalID, List<Packet> got, params string[] names)
+	{
+		UnitySocketClient c = new UnitySocketClient(Config.BGO_HOST, Config.GAME_PORT);
+		foreach (string name in names) c.RegisterPacketHandler(name, got.Add);
+		bool joined = false;
+		c.onConnectCallback = isReconnect =>
+		{
+			c.Send("new player", new NewPlayer(nickname, id, string.Empty, 1200, externalID, "male", "100", 0, "android", "EN", false, 0));
+			joined = true;
+		};
+		c.Connect();
+		clients.Add(c);
+		Assert.True(Until(() => joined));
+		Assert.Equal(2, Online(c, externalID));
+		return c;
+	}
+
+	/// <summary>The status "get facebook online" answers for a player (2: free, 1: playing, 0: offline).</summary>
+	private int Online(UnitySocketClient c, string externalID)
+	{
+		FBOnlineFriendsCmd answer = null;
+		c.RegisterPacketHandler(Commands.FB_ONLINE_FRIENDS_RESPONSE, p => answer = (FBOnlineFriendsCmd)p.message);
+		c.Send("get facebook online", new GetOnlineFacebookFriends(new[] { long.Parse(externalID) }));
+		Assert.True(Until(() => answer != null));
+		return answer.friends.Single().online;
+	}
+
+	[Fact]
+	public void EnteringTheLobbySendsNewPlayer()
+	{
+		EnterLobby("Ann", 1, "1001");
+
+		Assert.Contains("\"nickname\":\"Ann\"", log.Find("\"name\":\"new player\""));
+		Assert.Equal(0, Online(model.connection, "5005"));
+	}
+
+	[Fact]
+	public void TwoSeekersGetGameStartingAndTheirRoomSeatsThemOnceBothAreReady()
+	{
+		EnterLobby("Ann", 1, "1001");
+		List<Packet> got = new List<Packet>();
+		UnitySocketClient bob = Player("Bob", 2, "2002", got, Commands.GAME_STARTING, Commands.GAME);
+
+		model.connection.Send("find room", 0);
+		bob.Send("find room", 0);
+
+		Assert.True(Until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
+		Assert.Equal(((GameStartingCmd)got[0].message).roomID, model.roomID);
+		Assert.Equal(model.roomID.ToString(), Scenes.getParam("roomID"));
+		Assert.Equal("regular", model.gameType);
+		Assert.Equal(1, Online(bob, "1001"));
+
+		model.connection.Send("ready", new Ready(model.roomID, new Extras()), 0);
+		bob.Send("ready", new Ready(model.roomID, new Extras()), 0);
+		Assert.True(Until(() => got.Count == 3));
+		GamePacket info = (GamePacket)got[1];
+		Assert.Equal("players_info", info.gamename);
+		Assert.Equal(model.roomID, info.toRoomID);
+		PlayerInfo[] players = ((PlayersInfoCmd)info.message).playersInfo;
+		Assert.Equal(new[] { "Ann", "Bob" }, players.Select(p => p.nickname).OrderBy(n => n));
+		Assert.Equal("start", ((GamePacket)got[2]).gamename);
+		Assert.Equal(players.Select(p => p.id).Reverse(), ((StartCmd)got[2].message).places);
+	}
+
+	[Fact]
+	public void CreatingARoomIsAnsweredWithItsRoom()
+	{
+		EnterLobby("Ann", 1, "1001");
+		List<Packet> got = new List<Packet>();
+		model.connection.RegisterPacketHandler(Commands.NEW_TABLE_RESPONSE, got.Add);
+
+		model.connection.Send("new table", new NewTable("regular", 3, string.Empty, new NewTableCustomData(2000, true, false, false, true, false)), 0);
+
+		Assert.True(Until(() => got.Count == 1));
+		NewTableResponseCmd answer = (NewTableResponseCmd)got[0].message;
+		Assert.Equal(BaseErrorCodes.ERRCODE_NO_ERROR, answer.errorCode);
+		Assert.False(answer.isStarting);
+		Assert.True(answer.roomID > 0);
+	}
+
+	[Fact]
+	public void AFriendsGameInvitationReachesTheInvitedAndItsAcceptanceStartsTheGame()
+	{
+		EnterLobby("Ann", 1, "1001");
+		List<Packet> got = new List<Packet>();
+		UnitySocketClient bob = Player("Bob", 2, "2002", got, Commands.GAME_STARTING);
+
+		bob.Send("new fb table", new NewFBTable(new[] { new FBParticipant(1001) }, "regular", new NewFBTableCustomData(1500, true, false, false, false)));
+
+		Assert.True(Until(() => OblalinMonoBehaviour.globalCommandsQueue.Count == 1));
+		Packet invitation = OblalinMonoBehaviour.globalCommandsQueue[0];
+		Assert.Equal(Commands.ACCEPT_FB_GAME_RESPONSE, invitation.name);
+		FBGameResponseCmd invite = (FBGameResponseCmd)invitation.message;
+		Assert.Equal("Bob", invite.creatorNickname);
+
+		model.connection.Send("fb game response", new FBInviteGameResponse(true, invite.creatorID));
+		Assert.True(Until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
+		Assert.Equal(((GameStartingCmd)got[0].message).roomID, model.roomID);
+	}
+
+	[Fact]
+	public void ADroppedConnectionCallsOnDisconnectedAndReconnectsAfterReconnectTime()
+	{
+		int reconnectTime = Config.RECONNECT_TIME;
+		Config.RECONNECT_TIME = 100;
+		try
+		{
+			EnterLobby("Ann", 1, "1001");
+			int port = server.Port;
+
+			server.Stop();
+			Assert.True(Until(() => LoggedLobbyScene.pendingState == "reconnect"));
+			Assert.False(model.connection.isConnected);
+
+			server = new GameServer(port, log);
+			server.Start();
+			Assert.True(Until(() => LoggedLobbyScene.pendingState == "logged"));
+			Assert.NotNull(log.Find("\"name\":\"reconnect player\""));
+			Assert.Equal(2, Online(model.connection, "1001"));
+		}
+		finally
+		{
+			Config.RECONNECT_TIME = reconnectTime;
+		}
+	}
+}
