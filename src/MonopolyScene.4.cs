@@ -278,6 +278,11 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	private void onSaveClick()
 	{
 		optionsMenu.SetActive(false);
+		// online games are kept by the game server
+		if (_singlePlayerController == null)
+		{
+			return;
+		}
 		saveGame();
 		PopupManager.instance.ShowPopup(Texts.inst.get("The game was saved"));
 	}

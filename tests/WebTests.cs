@@ -15,6 +15,9 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
+// The game's singletons and the engine are shared by all tests, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>What a stand-in server prints, kept line by line.</summary>
 public class ServerLog : TextWriter
 {

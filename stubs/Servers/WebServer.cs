@@ -123,6 +123,9 @@ namespace Servers
 				case "Games/getpromo":
 				case "Games/enableglass":
 					return settings.GetValueOrDefault(path.Substring(6), "");
+				case "Games/top100":
+				case "Games/topperiod":
+					return JsonConvert.SerializeObject(users.OrderByDescending(x => x.elo_points).Take(100).Select(x => new { x.nickname, x.elo_points }));
 				case "Facebook/loginregisterdesktopapp":
 					tokens[f["state"] ?? ""] = f["code"] ?? "";
 					return "ok";

@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using FireSocket.Packets;
+using FireSocket.Packets.Incoming;
+using Oblalin.Client;
+using Oblalin.Model;
+using Oblalin.Server;
+using Oblalin.server;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The game view with its local server joined as MonopolyScene.Start joins them. The view is a
+// MonopolyScene component on an inactive object, so its Start (which needs the scene) never runs;
+// the tutorial game's fixed dice (RollGenerator) make the first turn known: player 9 rolls 5 and 3.
+[Collection("Engine")]
+public class SceneTests : IDisposable
+{
+	// read each time: getInstance is lazy without a lock, and a parallel test may make it first
+	private ModelLocator model { get { return ModelLocator.getInstance(); } }
+	private readonly GameObject holder;
+	private readonly MonopolyScene view;
+
+	public SceneTests()
+	{
+		PlayerPrefs.DeleteAll();
+		holder = new GameObject("MonopolyScene");
+		holder.SetActive(false);
+		view = holder.AddComponent<MonopolyScene>();
+		MonopolyScene._commandsQueue = new ThreadSafeList<GamePacket>();
+
+		CommandHandler.getInstance().view = view;
+		model.view = view;
+		EasyTimer.CurrentViewIndex++;
+		RollGenerator.resetTutorial();
+	}
+
+	public void Dispose()
+	{
+		if (view._singlePlayerController != null)
+		{
+			view._singlePlayerController.leave();
+		}
+		EasyTimer.CurrentViewIndex++;
+		UnityEngine.Object.Destroy(holder);
+	}
+
+	// Start's solo (isRobots) or pass-and-play branch.
+	private SinglePlayerController join(bool isRobots, int numPlayers, int numRobots)
+	{
+		model.mode = isRobots ? ModelLocator.SINGLE_PLAYER : ModelLocator.PASS_TO_PLAYER;
+		view.tutorialMode = true;
+		SinglePlayerController server = new SinglePlayerController(!isRobots, false, CommandHandler.getInstance(), numPlayers, numRobots, 1500, false, false, false, false, false);
+		server.tutorialMode = view.tutorialMode;
+		if (!isRobots)
+		{
+			server.passClientHandler = view.passTo;
+		}
+		model.selfPlayerInfo.id = SinglePlayerServer.PLAYER_ID;
+		view._singlePlayerController = server;
+		return server;
+	}
+
+	// What CommandHandler's players_info leaves in the view and the model (it also fills panels).
+	private void receivePlayersInfo()
+	{
+		PlayersInfoCmd info = (PlayersInfoCmd)MonopolyScene._commandsQueue[0].message;
+		foreach (PlayerInfo p in info.playersInfo)
+		{
+			PlayerVO pvo = new PlayerVO { playerID = p.id, username = p.nickname };
+			model.player = p.id == model.selfPlayerInfo.id ? pvo : model.player;
+			view.players.Add(pvo);
+		}
+		view.playersInfoReceived = true;
+	}
+
+	// Index of the first queued command with this name at or after from; delayed ones come from timers.
+	private int waitFor(string name, int from)
+	{
+		DateTime end = DateTime.Now.AddSeconds(20);
+		while (DateTime.Now < end)
+		{
+			for (int i = from; i < MonopolyScene._commandsQueue.Count; i++)
+			{
+				if (MonopolyScene._commandsQueue[i].gamename == name)
+				{
+					return i;
+				}
+			}
+			Thread.Sleep(20);
+		}
+		throw new Exception(name + " never arrived");
+	}
+
+	// The local player's first turn: roll (5+3 to land 8), buy the land, offered the end of the turn.
+	private void playFirstTurn()
+	{
+		int from = MonopolyScene._commandsQueue.Count;
+		view.sendGame("roll_dices_request", new RollDicesRequestCmd());
+		from = waitFor("buy_auction_please", from);
+		view.sendGame("buy_land", new BuyLandRequestCmd());
+		waitFor("finish_round_please", from);
+	}
+
+	[Fact]
+	public void RequestReachesTheServerAndItsAnswersQueueInOrder()
+	{
+		SinglePlayerServer.robotLevels = new int[] { 0, 0 };
+		SinglePlayerController server = join(true, 3, 2);
+		server.startGame();
+		receivePlayersInfo();
+
+		Assert.Equal("players_info", MonopolyScene._commandsQueue[0].gamename);
+		Assert.Equal("start", MonopolyScene._commandsQueue[1].gamename);
+		int turn = waitFor("current_player_turn", 2);
+		Assert.Equal(SinglePlayerServer.PLAYER_ID, ((CurrentPlayerCmd)MonopolyScene._commandsQueue[turn].message).currentPlayerID);
+
+		int from = MonopolyScene._commandsQueue.Count;
+		view.sendGame("roll_dices_request", new RollDicesRequestCmd());
+
+		int response = waitFor("roll_dices_response", from);
+		int rolled = waitFor("player_rolled", from);
+		int offer = waitFor("buy_auction_please", from);
+		Assert.Equal(0, MonopolyScene._commandsQueue[response].message.errorCode);
+		PlayerRolledCmd roll = (PlayerRolledCmd)MonopolyScene._commandsQueue[rolled].message;
+		Assert.Equal(new[] { SinglePlayerServer.PLAYER_ID, 5, 3 }, new[] { roll.playerID, roll.dice1Value, roll.dice2Value });
+		Assert.Equal(8, ((BuyAuctionCmd)MonopolyScene._commandsQueue[offer].message).landID);
+		Assert.True(response < rolled && rolled < offer);
+	}
+
+	[Fact]
+	public void PassAndPlayHandoverMakesTheNextHumanTheLocalPlayer()
+	{
+		SinglePlayerController server = join(false, 2, 0);
+		server.startGame();
+		receivePlayersInfo();
+		Assert.Equal(SinglePlayerServer.PLAYER_ID, model.player.playerID);
+
+		playFirstTurn();
+		view.sendGame("complete_round", new CompleteRoundRequestCmd(true));
+
+		Assert.Same(view.getPlayerByID(SinglePlayerServer.PLAYER_ID + 1), model.player);
+		// the next request speaks for the new local player, whose turn it is
+		int from = MonopolyScene._commandsQueue.Count;
+		view.sendGame("roll_dices_request", new RollDicesRequestCmd());
+		Assert.Equal(0, MonopolyScene._commandsQueue[waitFor("roll_dices_response", from)].message.errorCode);
+	}
+
+	[Fact]
+	public void LeftSoloGameResumesFromSoloScenesParameters()
+	{
+		SinglePlayerServer.robotLevels = new int[] { 0, 0 };
+		SinglePlayerController server = join(true, 3, 2);
+		server.startGame();
+		receivePlayersInfo();
+		playFirstTurn();
+
+		view.leaveGame();
+		string saved = PlayerPrefs.GetString("savedGame1", string.Empty);
+		Assert.True(saved.Length > 3);
+
+		// SoloScene.onResumeClick, then Start's restore branch
+		Dictionary<string, string> data = new Dictionary<string, string>();
+		data.Add("isSinglePlayer", "true");
+		data.Add("restoreGame", PlayerPrefs.GetString("savedGame1", string.Empty));
+		data.Add("isRobots", "true");
+		Scenes.Load("MonopolyScene", data);
+		OblalinMonoBehaviour.pendingScene = string.Empty;
+		MonopolyScene._commandsQueue = new ThreadSafeList<GamePacket>();
+
+		GameState state = (GameState)WrapSerializer.DeserializeObject(Scenes.getParam("restoreGame"), typeof(GameState));
+		SinglePlayerController restored = new SinglePlayerController(Scenes.getParam("isRobots") != "true", false, CommandHandler.getInstance(), state.players.Length, SinglePlayerServer.robotLevels.Length, state.startMoney, false, false, false, false, false);
+		view._singlePlayerController = restored;
+		restored.restoreGame(state);
+
+		Assert.Equal(saved, restored.save());
+		StartCmd start = (StartCmd)MonopolyScene._commandsQueue[waitFor("start", 0)].message;
+		Assert.Contains(start.pawns, p => p.playerID == SinglePlayerServer.PLAYER_ID && p.pawnIndex == 8);
+		waitFor("finish_round_please", 0);
+	}
+
+	[Fact]
+	public void SceneSwitchHappensOnTheSceneScriptsNextFrame()
+	{
+		string exitLog = "ON CreateRoom SCENE EXIT !!!";
+		bool exited = false;
+		Application.LogCallback onLog = (condition, stackTrace, type) => { if (condition == exitLog) exited = true; };
+		Application.logMessageReceived += onLog;
+		try
+		{
+			// the create-room screen is the current scene; its script sits on /Scripts
+			SceneManager.LoadScene("CreateRoomScene");
+			Scenes.currentSceneName = "CreateRoomScene";
+			new GameObject("Scripts").AddComponent<CreateRoomScene>();
+
+			Scenes.Load("MonopolyScene", "roomID", "7");
+			Assert.Equal("CreateRoomScene", Scenes.currentSceneName);
+			Assert.False(exited);
+
+			Engine.Frame();
+
+			Assert.True(exited);
+			Assert.Equal("MonopolyScene", Scenes.currentSceneName);
+			Assert.Equal("MonopolyScene", SceneManager.GetActiveScene().name);
+			Assert.Equal("7", Scenes.getParam("roomID"));
+			Assert.Equal(string.Empty, OblalinMonoBehaviour.pendingScene);
+		}
+		finally
+		{
+			Application.logMessageReceived -= onLog;
+		}
+	}
+}
