@@ -125,7 +125,7 @@ public class SoundUtils {
         volume = newVol;
     }
 
-    public void mute (bool mute = true) {
+    public void mute (bool mute = false) {
         isMute = mute;
     }
 

@@ -13,7 +13,8 @@ using Xunit;
 // game's CommandHandler, whose view is a disabled MonopolyScene component, so the view's queue
 // keeps every packet the server sends. The tests act as the human through handleCommand. Tutorial
 // games give fixed dice (RollGenerator: player 9 rolls 5+3, 1+6, ...; robot -1 rolls 6+3) and
-// unshuffled decks; the server's animation delays are cut to a few milliseconds.
+// unshuffled decks; the server's animation delays (its private delay fields) are cut to a few
+// milliseconds, while its fixed waits (robots' 500 ms, 2.6 s after a purchase) stay.
 [Collection("Engine")]
 public class ServerTests : IDisposable
 {
