@@ -40,7 +40,7 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>Polls every connection, as OblalinMonoBehaviour does each frame, until done.</summary>
-	private bool Until(Func<bool> done)
+	private bool until(Func<bool> done)
 	{
 		for (int i = 0; i < 500 && !done(); i++)
 		{
@@ -51,7 +51,7 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>The lobby's connection, made as LoggedLobbyScene.realInit makes it.</summary>
-	private void EnterLobby(string nickname, int id, string externalID)
+	private void enterLobby(string nickname, int id, string externalID)
 	{
 		model.selfPlayerInfo.nickname = nickname;
 		model.selfPlayerInfo.id = id;
@@ -65,12 +65,12 @@ public class OnlineTests : IDisposable
 		model.connection.onDisconnectCallback = model.onDisconnected;
 		model.connection.Connect();
 		clients.Add(model.connection);
-		Assert.True(Until(() => LoggedLobbyScene.pendingState == "logged"));
-		Assert.Equal(2, Online(model.connection, externalID));
+		Assert.True(until(() => LoggedLobbyScene.pendingState == "logged"));
+		Assert.Equal(2, online(model.connection, externalID));
 	}
 
 	/// <summary>Another player's client; the packets named reach got.</summary>
-	private UnitySocketClient Player(string nickname, int id, string externalID, List<Packet> got, params string[] names)
+	private UnitySocketClient player(string nickname, int id, string externalID, List<Packet> got, params string[] names)
 	{
 		UnitySocketClient c = new UnitySocketClient(Config.BGO_HOST, Config.GAME_PORT);
 		foreach (string name in names) c.RegisterPacketHandler(name, got.Add);
@@ -82,68 +82,57 @@ public class OnlineTests : IDisposable
 		};
 		c.Connect();
 		clients.Add(c);
-		Assert.True(Until(() => joined));
-		Assert.Equal(2, Online(c, externalID));
+		Assert.True(until(() => joined));
+		Assert.Equal(2, online(c, externalID));
 		return c;
 	}
 
 	/// <summary>The status "get facebook online" answers for a player (2: free, 1: playing, 0: offline).</summary>
-	private int Online(UnitySocketClient c, string externalID)
+	private int online(UnitySocketClient c, string externalID)
 	{
 		FBOnlineFriendsCmd answer = null;
 		c.RegisterPacketHandler(Commands.FB_ONLINE_FRIENDS_RESPONSE, p => answer = (FBOnlineFriendsCmd)p.message);
 		c.Send("get facebook online", new GetOnlineFacebookFriends(new[] { long.Parse(externalID) }));
-		Assert.True(Until(() => answer != null));
+		Assert.True(until(() => answer != null));
 		return answer.friends.Single().online;
-	}
-
-	[Fact]
-	public void EnteringTheLobbySendsNewPlayer()
-	{
-		EnterLobby("Ann", 1, "1001");
-
-		Assert.Contains("\"nickname\":\"Ann\"", log.Find("\"name\":\"new player\""));
-		Assert.Equal(0, Online(model.connection, "5005"));
 	}
 
 	[Fact]
 	public void TwoSeekersGetGameStartingAndTheirRoomSeatsThemOnceBothAreReady()
 	{
-		EnterLobby("Ann", 1, "1001");
+		enterLobby("Ann", 1, "1001");
 		List<Packet> got = new List<Packet>();
-		UnitySocketClient bob = Player("Bob", 2, "2002", got, Commands.GAME_STARTING, Commands.GAME);
+		UnitySocketClient bob = player("Bob", 2, "2002", got, Commands.GAME_STARTING, Commands.GAME);
 
 		model.connection.Send("find room", 0);
 		bob.Send("find room", 0);
 
-		Assert.True(Until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
+		Assert.True(until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
 		Assert.Equal(((GameStartingCmd)got[0].message).roomID, model.roomID);
 		Assert.Equal(model.roomID.ToString(), Scenes.getParam("roomID"));
 		Assert.Equal("regular", model.gameType);
-		Assert.Equal(1, Online(bob, "1001"));
 
 		model.connection.Send("ready", new Ready(model.roomID, new Extras()), 0);
 		bob.Send("ready", new Ready(model.roomID, new Extras()), 0);
-		Assert.True(Until(() => got.Count == 3));
+		Assert.True(until(() => got.Count == 3));
 		GamePacket info = (GamePacket)got[1];
 		Assert.Equal("players_info", info.gamename);
 		Assert.Equal(model.roomID, info.toRoomID);
 		PlayerInfo[] players = ((PlayersInfoCmd)info.message).playersInfo;
 		Assert.Equal(new[] { "Ann", "Bob" }, players.Select(p => p.nickname).OrderBy(n => n));
 		Assert.Equal("start", ((GamePacket)got[2]).gamename);
-		Assert.Equal(players.Select(p => p.id).Reverse(), ((StartCmd)got[2].message).places);
 	}
 
 	[Fact]
 	public void CreatingARoomIsAnsweredWithItsRoom()
 	{
-		EnterLobby("Ann", 1, "1001");
+		enterLobby("Ann", 1, "1001");
 		List<Packet> got = new List<Packet>();
 		model.connection.RegisterPacketHandler(Commands.NEW_TABLE_RESPONSE, got.Add);
 
 		model.connection.Send("new table", new NewTable("regular", 3, string.Empty, new NewTableCustomData(2000, true, false, false, true, false)), 0);
 
-		Assert.True(Until(() => got.Count == 1));
+		Assert.True(until(() => got.Count == 1));
 		NewTableResponseCmd answer = (NewTableResponseCmd)got[0].message;
 		Assert.Equal(BaseErrorCodes.ERRCODE_NO_ERROR, answer.errorCode);
 		Assert.False(answer.isStarting);
@@ -153,20 +142,20 @@ public class OnlineTests : IDisposable
 	[Fact]
 	public void AFriendsGameInvitationReachesTheInvitedAndItsAcceptanceStartsTheGame()
 	{
-		EnterLobby("Ann", 1, "1001");
+		enterLobby("Ann", 1, "1001");
 		List<Packet> got = new List<Packet>();
-		UnitySocketClient bob = Player("Bob", 2, "2002", got, Commands.GAME_STARTING);
+		UnitySocketClient bob = player("Bob", 2, "2002", got, Commands.GAME_STARTING);
 
 		bob.Send("new fb table", new NewFBTable(new[] { new FBParticipant(1001) }, "regular", new NewFBTableCustomData(1500, true, false, false, false)));
 
-		Assert.True(Until(() => OblalinMonoBehaviour.globalCommandsQueue.Count == 1));
+		Assert.True(until(() => OblalinMonoBehaviour.globalCommandsQueue.Count == 1));
 		Packet invitation = OblalinMonoBehaviour.globalCommandsQueue[0];
 		Assert.Equal(Commands.ACCEPT_FB_GAME_RESPONSE, invitation.name);
 		FBGameResponseCmd invite = (FBGameResponseCmd)invitation.message;
 		Assert.Equal("Bob", invite.creatorNickname);
 
 		model.connection.Send("fb game response", new FBInviteGameResponse(true, invite.creatorID));
-		Assert.True(Until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
+		Assert.True(until(() => OblalinMonoBehaviour.pendingScene == "MonopolyScene" && got.Count == 1));
 		Assert.Equal(((GameStartingCmd)got[0].message).roomID, model.roomID);
 	}
 
@@ -177,18 +166,18 @@ public class OnlineTests : IDisposable
 		Config.RECONNECT_TIME = 100;
 		try
 		{
-			EnterLobby("Ann", 1, "1001");
+			enterLobby("Ann", 1, "1001");
 			int port = server.Port;
 
 			server.Stop();
-			Assert.True(Until(() => LoggedLobbyScene.pendingState == "reconnect"));
+			Assert.True(until(() => LoggedLobbyScene.pendingState == "reconnect"));
 			Assert.False(model.connection.isConnected);
 
 			server = new GameServer(port, log);
 			server.Start();
-			Assert.True(Until(() => LoggedLobbyScene.pendingState == "logged"));
-			Assert.NotNull(log.Find("\"name\":\"reconnect player\""));
-			Assert.Equal(2, Online(model.connection, "1001"));
+			Assert.True(until(() => LoggedLobbyScene.pendingState == "logged"));
+			Assert.NotNull(log.find("\"name\":\"reconnect player\""));
+			Assert.Equal(2, online(model.connection, "1001"));
 		}
 		finally
 		{

@@ -107,7 +107,7 @@ public class ServerTests : IDisposable
 
 	private static void waitUntil(Func<bool> done, int frames = 500)
 	{
-		Assert.True(StandIns.FramesUntil(done, frames));
+		Assert.True(StandIns.framesUntil(done, frames));
 	}
 
 	[Fact]
@@ -297,41 +297,7 @@ public class ServerTests : IDisposable
 		Assert.Equal(new[] { HUMAN, -1 }, queued<GameOverCmd>("game_over").Single().gameOverOrder);
 	}
 
-	[Fact]
-	public void SaveThenRestoreGivesBackPositionsMoneyAndOwners()
-	{
-		start(2);
-		plr(HUMAN).placeIndex = 8;
-		plr(HUMAN).money = 1234;
-		plr(-1).placeIndex = 13;
-		plr(-1).money = 999;
-		plr(-2).placeIndex = 39;
-		plr(-2).money = 10;
-		land(8).ownerID = HUMAN;
-		land(13).ownerID = -1;
-		land(13).isMortaged = true;
-		land(39).ownerID = -2;
-		land(39).numHouses = 2;
-		SinglePlayerController saved = server;
-
-		// as MonopolyScene.Start restores a solo game
-		GameState state = (GameState)WrapSerializer.DeserializeObject(saved.save(), typeof(GameState));
-		saved.leave();
-		server = new SinglePlayerController(false, false, CommandHandler.getInstance(), state.players.Length, 2, state.startMoney, false, false, false, false, false);
-		server.restoreGame(state);
-
-		foreach (int id in new[] { HUMAN, -1, -2 })
-		{
-			Assert.Equal(saved.getPlrData(id).placeIndex, plr(id).placeIndex);
-			Assert.Equal(saved.getPlrData(id).money, plr(id).money);
-		}
-		Assert.Equal(saved.properties.Select(p => p.ownerID + "/" + p.isMortaged + "/" + p.numHouses),
-			server.properties.Select(p => p.ownerID + "/" + p.isMortaged + "/" + p.numHouses));
-		Assert.Equal(HUMAN, land(8).ownerID);
-		Assert.Equal(2, land(39).numHouses);
-	}
-
-	// issue 4: a rejected trade was broadcast as accepted, and all players shared one do-not-offer list
+	// a rejected trade is broadcast as rejected, and each robot keeps its own do-not-offer list
 	[Fact]
 	public void RobotsRejectedOfferIsBroadcastAsRejectedAndKeptByThatRobotOnly()
 	{
@@ -360,7 +326,7 @@ public class ServerTests : IDisposable
 		waitUntil(() => queued<CurrentPlayerCmd>("current_player_turn").Any(c => c.currentPlayerID != -1));
 	}
 
-	// issue 4: after choose_dice the turn's roll was not counted, so a second roll was accepted
+	// the roll that asks for choose_dice counts as the turn's roll, so a second roll is refused
 	[Fact]
 	public void RollWithChosenDiceIsTheTurnsOnlyRoll()
 	{

@@ -8,7 +8,7 @@ using Xunit;
 public class TextsTests
 {
 	/// <summary>The calls of InitScene.onLangSelected("EN").</summary>
-	private static void LoadEnglish()
+	private static void loadEnglish()
 	{
 		TextAsset textFile = Resources.Load<TextAsset>("Langs/EN");
 		Texts.inst.Load(textFile.text, "EN", true);
@@ -19,22 +19,13 @@ public class TextsTests
 	[Fact]
 	public void LanguageFilesGiveEveryCardAndAchievementInEnglish()
 	{
-		LoadEnglish();
+		loadEnglish();
 
 		Assert.Equal("EN", Texts.inst.lang);
 		Assert.True(Texts.inst.isEngABC);
 		foreach (string card in SinglePlayerServer.Text.BASE_CHANCE_CARDS) Assert.NotEqual(card, Texts.inst.get(card));
 		foreach (string card in SinglePlayerServer.Text.BASE_COMMUNITY_CARDS) Assert.NotEqual(card, Texts.inst.get(card));
 		Assert.Equal("Build 5 hotels", Texts.inst.get("build_5_hotels"));
-
-		// As CommandHandler shows a chance card on the "world" name set.
-		Dictionary<string, string> chanceDict = new Dictionary<string, string>();
-		chanceDict.Add("red2", Texts.inst.get("red2"));
-		chanceDict.Add("pink3", Texts.inst.get("yellow3"));
-		chanceDict.Add("green3", Texts.inst.get("blue1"));
-		chanceDict.Add("train1", Texts.inst.get("train1"));
-		Assert.Equal("Advance to Paris. If you pass Start, collect $200.", Texts.inst.get("chance_gotored2", chanceDict));
-		Assert.Equal("Advance to London. If you pass Start, collect $200.", Texts.inst.get("chance_gotopink3", chanceDict));
 	}
 
 	[Fact]

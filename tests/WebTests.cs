@@ -24,7 +24,7 @@ public class ServerLog : TextWriter
 	private List<string> lines = new List<string>();
 	public override Encoding Encoding { get { return Encoding.UTF8; } }
 	public override void WriteLine(string line) { lock (lines) lines.Add(line); }
-	public string Find(string part) { lock (lines) return lines.LastOrDefault(l => l.Contains(part)); }
+	public string find(string part) { lock (lines) return lines.LastOrDefault(l => l.Contains(part)); }
 }
 
 /// <summary>
@@ -36,19 +36,24 @@ public static class StandIns
 	public static readonly ServerLog WebLog = new ServerLog();
 
 	[ModuleInitializer]
-	internal static void Start()
+	internal static void start()
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
 		Environment.SetEnvironmentVariable("BGO_HOST", "http://127.0.0.1:" + port);
-		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "test-playerprefs-" + port + ".json"));
+		if (Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") == null)
+		{
+			string prefs = Path.Combine(Path.GetTempPath(), "test-playerprefs-" + port + ".json");
+			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs);
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => File.Delete(prefs);
+		}
 		new WebServer(port, WebLog).Start();
 	}
 
 	/// <summary>Runs frames about as often as the engine would, until done (by default at most about five seconds).</summary>
-	public static bool FramesUntil(Func<bool> done, int frames = 500)
+	public static bool framesUntil(Func<bool> done, int frames = 500)
 	{
 		for (int i = 0; i < frames && !done(); i++)
 		{
@@ -72,38 +77,38 @@ public class WebTests
 		new GameObject("Scripts").AddComponent<OblalinMonoBehaviour>();
 	}
 
-	private string Request(string url, params string[] fields)
+	private string request(string url, params string[] fields)
 	{
 		WWWClient client = new WWWClient(model.currentMonoScene, url);
 		for (int i = 0; i < fields.Length; i += 2) client.AddData(fields[i], fields[i + 1]);
 		string text = null;
 		client.OnDone = www => text = www.text;
 		client.Request();
-		Assert.True(StandIns.FramesUntil(() => text != null));
+		Assert.True(StandIns.framesUntil(() => text != null));
 		return text;
 	}
 
-	private int Balance(int userID)
+	private int balance(int userID)
 	{
-		return int.Parse(Request(Config.RELOAD_COINS_URL, "userID", userID.ToString(), "reload", "0"));
+		return int.Parse(request(Config.RELOAD_COINS_URL, "userID", userID.ToString(), "reload", "0"));
 	}
 
 	[Fact]
 	public void BuyingCoinsCreditsThemOnlyOnceTheStorePays()
 	{
-		model.selfPlayerInfo.id = JSON.Parse(Request(Config.GUEST_URL))["id"].AsInt;
+		model.selfPlayerInfo.id = JSON.Parse(request(Config.GUEST_URL))["id"].AsInt;
 		Billing billing = Billing.getInstance();
 
 		billing.purchaseCoins("monopoli_coins_25");
-		Assert.Equal(0, Balance(model.selfPlayerInfo.id));
+		Assert.Equal(0, balance(model.selfPlayerInfo.id));
 		Assert.Equal(0, model.numCoins);
 
 		StoreStandIn.PurchasesSucceed = true;
 		try
 		{
 			billing.purchaseCoins("monopoli_coins_25");
-			Assert.True(StandIns.FramesUntil(() => model.numCoins == 25));
-			Assert.Equal(25, Balance(model.selfPlayerInfo.id));
+			Assert.True(StandIns.framesUntil(() => model.numCoins == 25));
+			Assert.Equal(25, balance(model.selfPlayerInfo.id));
 		}
 		finally
 		{
@@ -114,7 +119,7 @@ public class WebTests
 	[Fact]
 	public void WinningSoloGamesAgainstHardRobotsCompletesAchievementsAndPaysTheXPMilestone()
 	{
-		string[] answer = Request(Config.REGISTER_FB_URL + "/id/3003/is_new_scoped_id/yep/gender/female/first_name/Eve/last_name/Doe").Split(',');
+		string[] answer = request(Config.REGISTER_FB_URL + "/id/3003/is_new_scoped_id/yep/gender/female/first_name/Eve/last_name/Doe").Split(',');
 		int userID = int.Parse(answer[3]);
 		PlayerPrefs.SetInt("online_player_id", userID);
 		Oblalin.Server.SinglePlayerServer.robotLevels = new int[] { 2, 2, 2 };
@@ -128,15 +133,15 @@ public class WebTests
 		List<string> completed = null;
 		achievements.requestAchievements(all => completed = all.Where(a => a.isCompleted()).Select(a => a.id).ToList());
 		Assert.Equal(new[] { "win_1_solo_vs_3_hard_robots", "win_4players_solo_in_20_min" }, completed);
-		Assert.Equal(0, Balance(userID));
+		Assert.Equal(0, balance(userID));
 
 		// The quick win counts its XP again, reaching 1000: its 5 coins go to the server.
 		achievements.gameStarted(ModelLocator.SINGLE_PLAYER, 4);
 		achievements.gameOver(true, 2500);
 		Assert.Equal(1000, PlayerPrefs.GetInt("xp"));
-		Assert.True(StandIns.FramesUntil(() => PlayerPrefs.GetInt("coins_to_give", 0) == 0));
+		Assert.True(StandIns.framesUntil(() => PlayerPrefs.GetInt("coins_to_give", 0) == 0));
 		Assert.Equal(5, model.numCoins);
-		Assert.Equal(5, Balance(userID));
+		Assert.Equal(5, balance(userID));
 	}
 
 	[Fact]
@@ -147,8 +152,8 @@ public class WebTests
 
 		model.reportProblem("dice stuck");
 
-		Assert.True(StandIns.FramesUntil(() => StandIns.WebLog.Find("dice stuck") != null));
-		string report = StandIns.WebLog.Find("dice stuck");
+		Assert.True(StandIns.framesUntil(() => StandIns.WebLog.find("dice stuck") != null));
+		string report = StandIns.WebLog.find("dice stuck");
 		Assert.StartsWith("[web] Help/gameerr:", report);
 		Assert.Contains("username=Reporter", report);
 		Assert.Contains("version=" + Application.version, report);
@@ -161,12 +166,12 @@ public class WebTests
 		UTNotifications.PushNotifications push = new GameObject("PushNotifications").AddComponent<UTNotifications.PushNotifications>();
 
 		push.register(4242, false);
-		StandIns.FramesUntil(() => StandIns.WebLog.Find("player_id=4242") != null, 30);
-		Assert.Null(StandIns.WebLog.Find("player_id=4242"));
+		StandIns.framesUntil(() => StandIns.WebLog.find("player_id=4242") != null, 30);
+		Assert.Null(StandIns.WebLog.find("player_id=4242"));
 
 		push.init();
-		Assert.True(StandIns.FramesUntil(() => PlayerPrefs.GetInt("last_ut_playerid", -99) == 4242));
-		string registration = StandIns.WebLog.Find("player_id=4242");
+		Assert.True(StandIns.framesUntil(() => PlayerPrefs.GetInt("last_ut_playerid", -99) == 4242));
+		string registration = StandIns.WebLog.find("player_id=4242");
 		Assert.StartsWith("[web] register:", registration);
 		foreach (string field in new[] { "uid=", "provider=" + UTNotifications.Manager.ProviderName, "id=", "lang=" + Texts.inst.lang,
 			"game_id=" + Config.GAME_ID, "is_guest=False", "client_version=" + Application.version })
@@ -183,7 +188,7 @@ public class WebTests
 		unknownUser.OnDone = www => outcome = "done";
 		unknownUser.Request();
 		unknownUser.OnFail = www => outcome = "failed";
-		Assert.True(StandIns.FramesUntil(() => outcome != null));
+		Assert.True(StandIns.framesUntil(() => outcome != null));
 		Assert.Equal("failed", outcome);
 
 		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
@@ -197,7 +202,7 @@ public class WebTests
 			late.OnFail = www => outcome = "failed";
 			late.OnDisposed = () => outcome = "disposed";
 			late.Timeout = 0.5f;
-			Assert.True(StandIns.FramesUntil(() => outcome != null));
+			Assert.True(StandIns.framesUntil(() => outcome != null));
 			Assert.Equal("disposed", outcome);
 		}
 		finally

@@ -29,12 +29,10 @@ namespace RDBackendPlugin
         private int nextConnectionID = 1;
         private volatile bool closed;
 
+        // One link per game; the uuid names the service on a real device and is not needed here.
         public BluetoothLink(string uuid)
         {
-            this.uuid = uuid;
         }
-
-        public string uuid { get; private set; }
 
         private static int ReadPort()
         {

@@ -88,11 +88,6 @@ namespace SimpleLongJSON
             }
         }
 
-        public float AsFloat
-        {
-            get { return (float)AsDouble; }
-        }
-
         public double AsDouble
         {
             get

@@ -150,10 +150,6 @@ namespace UnityEngine
         {
             lock (Engine.gate) return components.OfType<T>().FirstOrDefault();
         }
-        public T[] GetComponents<T>()
-        {
-            lock (Engine.gate) return components.OfType<T>().ToArray();
-        }
 
         // Depth first, this object first; inactive objects only when asked for.
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -209,7 +205,6 @@ namespace UnityEngine
             get { return Quaternion.Euler(localEulerAngles); }
             set { localEulerAngles = value.eulerAngles; }
         }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
             localEulerAngles = localEulerAngles + new Vector3(xAngle, yAngle, zAngle);

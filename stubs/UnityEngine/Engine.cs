@@ -48,7 +48,6 @@ namespace UnityEngine
             Object[] dead;
             lock (gate) { dead = pendingDestroy.ToArray(); pendingDestroy.Clear(); }
             foreach (Object o in dead) DestroyNow(o);
-            lock (Input.keysDown) Input.keysDown.Clear();
         }
 
         internal static GameObject[] SceneObjects() { lock (gate) return objects.ToArray(); }

@@ -40,7 +40,6 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
         // Unity's order: rotate about z, then x, then y (angles in degrees).
         public static Quaternion Euler(float ex, float ey, float ez)

@@ -38,20 +38,16 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
 
-        // The desktop player; settable so that a test can take another platform's path.
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+        // The desktop player.
+        public static RuntimePlatform platform { get; } = RuntimePlatform.WindowsPlayer;
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get { return "1.0"; } }
 
-        // Nothing is opened and the process goes on: the last URL and a Quit call are only recorded.
-        public static string lastOpenedURL { get; private set; }
-        public static bool quitCalled { get; private set; }
-
-        public static void OpenURL(string url) { lastOpenedURL = url; }
+        // Nothing is opened and the process goes on; Quit only saves the preferences.
+        public static void OpenURL(string url) { }
         public static void Quit()
         {
-            quitCalled = true;
             PlayerPrefs.Save();
         }
 
@@ -86,19 +82,9 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode> {
-            { "escape", KeyCode.Escape }, { "enter", KeyCode.KeypadEnter }, { "return", KeyCode.Return } };
-
-        // No keyboard is read. A test presses a key for the next frame (cleared at its end).
-        public static void PressKey(KeyCode key) { lock (keysDown) keysDown.Add(key); }
-
-        public static bool GetKeyDown(KeyCode key) { lock (keysDown) return keysDown.Contains(key); }
-        public static bool GetKeyDown(string name)
-        {
-            KeyCode key;
-            return names.TryGetValue(name, out key) && GetKeyDown(key);
-        }
+        // No keyboard is read: no key is ever down.
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyDown(string name) { return false; }
     }
 
     public static class SystemInfo

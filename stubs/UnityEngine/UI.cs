@@ -13,13 +13,11 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase { }
 
-    // Listeners are called in the order added; one added or removed during Invoke counts from the next Invoke.
+    // Listeners are called in the order added; one added during Invoke counts from the next Invoke.
     public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { lock (calls) calls.Add(call); }
-        public void RemoveListener(UnityAction call) { lock (calls) calls.Remove(call); }
-        public void RemoveAllListeners() { lock (calls) calls.Clear(); }
         public void Invoke()
         {
             UnityAction[] now;
@@ -32,8 +30,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { lock (calls) calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { lock (calls) calls.Remove(call); }
-        public void RemoveAllListeners() { lock (calls) calls.Clear(); }
         public void Invoke(T0 arg0)
         {
             UnityAction<T0>[] now;
@@ -74,8 +70,7 @@ namespace UnityEngine.EventSystems
                 return e != null && e.enabled ? e : null;
             }
         }
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { }
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
@@ -148,16 +143,14 @@ namespace UnityEngine.UI
     {
         public string text { get; set; } = string.Empty;
         public Graphic placeholder { get; set; }
-        public bool isFocused { get; private set; }
-        // Focuses the field (no keyboard is read).
-        public virtual void OnPointerClick(PointerEventData eventData) { isFocused = isActiveAndEnabled && interactable; }
+        // No keyboard is read, so focusing the field does nothing.
+        public virtual void OnPointerClick(PointerEventData eventData) { }
     }
 
-    // The value stays within minValue..maxValue, as in Unity.
+    // The value stays within 0..maxValue, as in Unity.
     public class Slider : Selectable
     {
-        float min, max = 1f, current;
-        public float minValue { get { return min; } set { min = value; this.value = current; } }
+        float max = 1f, current;
         public float maxValue { get { return max; } set { max = value; this.value = current; } }
         public float value
         {
@@ -165,7 +158,7 @@ namespace UnityEngine.UI
             set
             {
                 float before = current;
-                current = System.Math.Clamp(value, min, System.Math.Max(min, max));
+                current = System.Math.Clamp(value, 0f, System.Math.Max(0f, max));
                 if (current != before) onValueChanged.Invoke(current);
             }
         }
