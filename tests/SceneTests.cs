@@ -155,6 +155,7 @@ public class SceneTests : IDisposable
 		server.startGame();
 		receivePlayersInfo();
 		playFirstTurn();
+		server.getPlrData(SinglePlayerServer.PLAYER_ID).hasImmunity = true;
 
 		view.leaveGame();
 		string saved = PlayerPrefs.GetString("savedGame1", string.Empty);
@@ -178,6 +179,7 @@ public class SceneTests : IDisposable
 		StartCmd start = (StartCmd)MonopolyScene._commandsQueue[waitFor("start", 0)].message;
 		Assert.Contains(start.pawns, p => p.playerID == SinglePlayerServer.PLAYER_ID && p.pawnIndex == 8);
 		waitFor("finish_round_please", 0);
+		Assert.True(((RestorePlayerCmd)MonopolyScene._commandsQueue[waitFor("restore_player", 0)].message).hasImmunity);
 	}
 
 	[Fact]

@@ -26,6 +26,9 @@ public class TextsTests
 		foreach (string card in SinglePlayerServer.Text.BASE_CHANCE_CARDS) Assert.NotEqual(card, Texts.inst.get(card));
 		foreach (string card in SinglePlayerServer.Text.BASE_COMMUNITY_CARDS) Assert.NotEqual(card, Texts.inst.get(card));
 		Assert.Equal("Build 5 hotels", Texts.inst.get("build_5_hotels"));
+		// the board's lands, stations and companies, by the ids the panels name them with ("world" names)
+		SinglePlayerController board = new SinglePlayerController(false, false, CommandHandler.getInstance(), 2, 1, 1500, false, false, false, false, false);
+		foreach (ServerProperty land in board.properties) Assert.NotEqual(land.id, Texts.inst.get(land.id));
 	}
 
 	[Fact]

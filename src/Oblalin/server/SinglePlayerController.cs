@@ -2598,7 +2598,7 @@ namespace Oblalin.Server
 				sendTo(currentPlayerID, "current_player_turn", new CurrentPlayerCmd(currentPlayerID, !getPlrData (currentPlayerID).rolled, (getPlrData (currentPlayerID).jailNumTurnsSkip > 0), getPlrData (currentPlayerID).hasJailCard).clone());
 			}
 
-			sendTo (self.id, "restore_player", new RestorePlayerCmd (0, false));
+			sendTo (self.id, "restore_player", new RestorePlayerCmd (0, getPlrData (self.id).hasImmunity));
 		}
 
 		private bool getIsSomebodyInJail()
