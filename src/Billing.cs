@@ -89,14 +89,14 @@ public class Billing : IStoreListener {
         BuySubscription();
     }
 
-    private int getNumCoinsByProduct( string product )
+    public int getNumCoinsByProduct( string product )
     {
-        return (Config.OS == "android") ? PRICES[product].value :  PRICES_IOS[product].value;
+        return (Config.OS == "android" || Config.OS == "windows") ? PRICES[product].value :  PRICES_IOS[product].value;
     }
 
     public string getProductIDByIndex( int index )
     {
-        Dictionary<string, IAPItem> res = (Config.OS == "android") ? PRICES :  PRICES_IOS;
+        Dictionary<string, IAPItem> res = (Config.OS == "android" || Config.OS == "windows") ? PRICES :  PRICES_IOS;
 
         int count = 0;
         foreach( KeyValuePair<string, IAPItem> pair in res )

@@ -212,7 +212,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
 		progressSlider = Utils.FindInactiveGameObject(startGameCanvas, "ProgressSlider").GetComponent<Slider>();
 
 		// The parent panel is activated so its YellowPanel can be found and hidden. The shop then
-		// opens by showing only YellowPanel.
+		// opens by showing YellowPanel and the parent, which its CloseImage hides.
 		Utils.FindInactiveGameObject(uiCanvas, "CoinsPanel").SetActive (true);
 		coinsPanelCanvas = Utils.FindInactiveGameObject(Utils.FindInactiveGameObject(uiCanvas, "CoinsPanel"), "YellowPanel");
 		coinsPanelCanvas.SetActive (false);
@@ -451,6 +451,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
 		}
 
 		coinsPanelCanvas.SetActive(true);
+		coinsPanelCanvas.transform.parent.gameObject.SetActive(true);
 	}
 	
 	private void startSeeking()

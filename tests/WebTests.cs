@@ -13,6 +13,7 @@ using Servers;
 using SimpleLongJSON;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 // The game's singletons and the engine are shared by all tests, so they run one at a time.
@@ -93,20 +94,38 @@ public class WebTests
 		return int.Parse(request(Config.RELOAD_COINS_URL, "userID", userID.ToString(), "reload", "0"));
 	}
 
+	// CoinsPanel/YellowPanel as the scenes hold it, with its script started: a labelled button per product.
+	private GameObject coinsPanel()
+	{
+		GameObject panel = new GameObject("YellowPanel");
+		panel.transform.SetParent(new GameObject("CoinsPanel").transform);
+		new GameObject("CloseImage").AddComponent<Image>().transform.SetParent(panel.transform);
+		for (int i = 0; i < Billing.PRICES.Count; i++)
+		{
+			GameObject button = new GameObject("CoinsButton" + i);
+			button.AddComponent<Button>().transform.SetParent(panel.transform);
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
+		}
+		panel.AddComponent<CoinsPanelMono>();
+		Engine.Frame();
+		return panel;
+	}
+
 	[Fact]
-	public void BuyingCoinsCreditsThemOnlyOnceTheStorePays()
+	public void BuyingCoinsOnTheCoinsPanelCreditsThemOnlyOnceTheStorePays()
 	{
 		model.selfPlayerInfo.id = JSON.Parse(request(Config.GUEST_URL))["id"].AsInt;
-		Billing billing = Billing.getInstance();
+		Button coins25 = coinsPanel().transform.Find("CoinsButton1").GetComponent<Button>();
+		Assert.Equal("25", coins25.GetComponentInChildren<Text>().text);
 
-		billing.purchaseCoins("monopoli_coins_25");
+		coins25.OnPointerClick(null);
 		Assert.Equal(0, balance(model.selfPlayerInfo.id));
 		Assert.Equal(0, model.numCoins);
 
 		StoreStandIn.PurchasesSucceed = true;
 		try
 		{
-			billing.purchaseCoins("monopoli_coins_25");
+			coins25.OnPointerClick(null);
 			Assert.True(StandIns.framesUntil(() => model.numCoins == 25));
 			Assert.Equal(25, balance(model.selfPlayerInfo.id));
 		}
@@ -122,6 +141,7 @@ public class WebTests
 		string[] answer = request(Config.REGISTER_FB_URL + "/id/3003/is_new_scoped_id/yep/gender/female/first_name/Eve/last_name/Doe").Split(',');
 		int userID = int.Parse(answer[3]);
 		PlayerPrefs.SetInt("online_player_id", userID);
+		PlayerPrefs.SetInt("xp", 100);
 		Oblalin.Server.SinglePlayerServer.robotLevels = new int[] { 2, 2, 2 };
 		AchievementsManager achievements = AchievementsManager.getInstance();
 
@@ -129,16 +149,20 @@ public class WebTests
 		achievements.gameOver(true, 2500);
 		Assert.Equal(1, PlayerPrefs.GetInt("win_1_solo_vs_3_hard_robots"));
 		Assert.Equal(1, PlayerPrefs.GetInt("win_4players_solo_in_20_min"));
-		Assert.Equal(600, PlayerPrefs.GetInt("xp"));
+		Assert.Equal(700, PlayerPrefs.GetInt("xp"));
 		List<string> completed = null;
 		achievements.requestAchievements(all => completed = all.Where(a => a.isCompleted()).Select(a => a.id).ToList());
 		Assert.Equal(new[] { "win_1_solo_vs_3_hard_robots", "win_4players_solo_in_20_min" }, completed);
 		Assert.Equal(0, balance(userID));
 
-		// The quick win counts its XP again, reaching 1000: its 5 coins go to the server.
-		achievements.gameStarted(ModelLocator.SINGLE_PLAYER, 4);
-		achievements.gameOver(true, 2500);
-		Assert.Equal(1000, PlayerPrefs.GetInt("xp"));
+		// A second quick win adds no XP; the third win in a row completes win_3_solo_inarow, reaching 1000 XP
+		// once: its 5 coins go to the server.
+		for (int game = 2; game <= 4; game++)
+		{
+			achievements.gameStarted(ModelLocator.SINGLE_PLAYER, 4);
+			achievements.gameOver(true, 2500);
+			Assert.Equal(game == 2 ? 700 : 1000, PlayerPrefs.GetInt("xp"));
+		}
 		Assert.True(StandIns.framesUntil(() => PlayerPrefs.GetInt("coins_to_give", 0) == 0));
 		Assert.Equal(5, model.numCoins);
 		Assert.Equal(5, balance(userID));

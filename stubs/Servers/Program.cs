@@ -1,5 +1,5 @@
 // Starts the stand-ins for the game's web server (WebServer.cs) and socket server (GameServer.cs) on 127.0.0.1.
-// Usage: dotnet run --project stubs/Servers -- [webPort=8080] [gamePort=16100] [getpromo=<text>] [enableglass=<text>]
+// Usage: dotnet run --project stubs/Servers -- [webPort=8080] [gamePort=16100] [getpromo=<text>] [enableglass=<text>] [user=<nickname>:<password>]
 // and run the game with BGO_HOST=http://127.0.0.1:<webPort> (Config.GAME_PORT is 16100).
 using System;
 using System.Threading;

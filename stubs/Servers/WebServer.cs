@@ -1,9 +1,9 @@
 // Stand-in for the game's web server (the Config.*_URL paths and NOTIFICATION_SERVER/register) on
 // http://127.0.0.1:<port>/. Users are kept in memory and made only from what is sent (guest login, Facebook
-// and Steam registration); the coin balance grows by what /Users/mobilecoins is sent. Reports and push
-// registrations are accepted and printed. A promotion (settings["getpromo"]) or the rating flag
-// (settings["enableglass"]) is answered only when set. Path values come as /key/value pairs after the
-// first two segments, POST values as a form.
+// and Steam registration) and from settings["user"] (<nickname>:<password>, a registered account); the coin
+// balance grows by what /Users/mobilecoins is sent. Reports and push registrations are accepted and printed.
+// A promotion (settings["getpromo"]) or the rating flag (settings["enableglass"]) is answered only when set.
+// Path values come as /key/value pairs after the first two segments, POST values as a form.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -39,6 +39,8 @@ namespace Servers
 
 		public void Start()
 		{
+			string[] account = settings.GetValueOrDefault("user", "").Split(':', 2);
+			if (account.Length == 2) Add(new User { nickname = account[0], password = account[1], role = 2 });
 			http.Start();
 			new System.Threading.Thread(Serve) { IsBackground = true }.Start();
 		}

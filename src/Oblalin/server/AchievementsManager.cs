@@ -232,7 +232,7 @@ using Steamworks;
 				} else if (iWinner && duration.TotalMinutes<=20 && numPlayers==4 && mode==ModelLocator.SINGLE_PLAYER) {
 					achTime=getAchievementByID("win_4players_solo_in_20_min");
 				}
-				if (achTime!=null) achTime.complete();
+				if (achTime!=null && !achTime.isStorageCompleted()) achTime.complete();
 
 				if (mode==ModelLocator.MULTIPLAYER && iWinner==true) {
 					// solo ganar online
@@ -245,16 +245,16 @@ using Steamworks;
 
 						Achievement a1=getAchievementByID("win_20_online_games");
 						a1.state+=1;
-						a1.flush();
 						Achievement a2=getAchievementByID("win_50_online_games");
 						a2.state+=1;
-						a2.flush();
 						Achievement a3=getAchievementByID("win_100_online_games");
 						a3.state+=1;
-						a3.flush();
 						if (!a1.isStorageCompleted() && a1.isCompleted()) a1.complete();
 						if (!a2.isStorageCompleted() && a2.isCompleted()) a2.complete();
 						if (!a3.isStorageCompleted() && a3.isCompleted()) a3.complete();
+						a1.flush();
+						a2.flush();
+						a3.flush();
 					}
 
 					Achievement oneMinus=getAchievementByID("win_4people_online_game");
@@ -273,13 +273,13 @@ using Steamworks;
 					} else {
 						Achievement inarowAch=getAchievementByID("win_3_online_inarow");
 						inarowAch.state+=1;
-						inarowAch.flush();
 						if (!inarowAch.isStorageCompleted() && inarowAch.isCompleted()) inarowAch.complete();
+						inarowAch.flush();
 
 						Achievement inarowAch2=getAchievementByID("win_10_online_inarow");
 						inarowAch2.state+=1;
-						inarowAch2.flush();
 						if (!inarowAch2.isStorageCompleted() && inarowAch2.isCompleted()) inarowAch2.complete();
+						inarowAch2.flush();
 					}
 				} else if (mode==ModelLocator.SINGLE_PLAYER) {
 					if (iWinner && isHardRobots) {
@@ -292,13 +292,13 @@ using Steamworks;
 						} else {
 							Achievement win10=getAchievementByID("win_10_solo_vs_3_hard_robots");
 							win10.state+=1;
-							win10.flush();
 							if (!win10.isStorageCompleted() && win10.isCompleted()) win10.complete();
+							win10.flush();
 
 							Achievement win30=getAchievementByID("win_30_solo_games");
 							win30.state+=1;
-							win30.flush();
 							if (!win30.isStorageCompleted() && win30.isCompleted()) win30.complete();
+							win30.flush();
 						}
 
 						PlayerPrefs.SetInt("IncompleteSoloGame",0);
@@ -309,13 +309,13 @@ using Steamworks;
 						} else {
 							Achievement winWInarowAch=getAchievementByID("win_3_solo_inarow");
 							winWInarowAch.state+=1;
-							winWInarowAch.flush();
 							if (!winWInarowAch.isStorageCompleted() && winWInarowAch.isCompleted()) winWInarowAch.complete();
+							winWInarowAch.flush();
 
 							Achievement winWInarowAch2=getAchievementByID("win_10_solo_inarow");
 							winWInarowAch2.state+=1;
-							winWInarowAch2.flush();
 							if (!winWInarowAch2.isStorageCompleted() && winWInarowAch2.isCompleted()) winWInarowAch2.complete();
+							winWInarowAch2.flush();
 						}
 					}
 				}
