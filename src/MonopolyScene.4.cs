@@ -137,11 +137,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	{
 		base.OblalinUpdate();
 		
-		// The watch and Bluetooth links hand their traffic over on the main thread when polled.
-		if (_model.watchConnection != null)
-		{
-			_model.watchConnection.update();
-		}
+		// The Bluetooth link hands its traffic over on the main thread when polled.
 		if (_model.mode == ModelLocator.BLUETOOTH)
 		{
 			_model.bluetoothManager.update();

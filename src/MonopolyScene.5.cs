@@ -402,14 +402,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 				if (buttonIndex == 0)
 				{
 					leaveGame();
-					if (_model.mode == ModelLocator.MULTIPLAYER)
-					{
-						Scenes.Load("LoggedLobbyScene");
-					}
-					else
-					{
-						Scenes.Load("InitScene", "showAds", "true");
-					}
+					loadExitScene();
 				}
 			});
 	}

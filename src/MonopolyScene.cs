@@ -492,7 +492,32 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	private IEnumerator ShowInitSceneDelayed()
 	{
 		yield return new WaitForSeconds (2.0f);
-		Scenes.Load("InitScene", "showAds", "true");
+		loadExitScene();
+	}
+	
+	/// <summary>
+	/// The way out of a game: a watching TV closes its watch connection and goes back to CastScene, an
+	/// online player goes back to the lobby, the others to the start screen.
+	/// </summary>
+	private void loadExitScene()
+	{
+		if (Scenes.getParam("isWatch") == "true")
+		{
+			if (_model.watchConnection != null)
+			{
+				_model.watchConnection.Disconnect(false, true);
+				_model.watchConnection = null;
+			}
+			Scenes.Load("CastScene");
+		}
+		else if (_model.mode == ModelLocator.MULTIPLAYER)
+		{
+			Scenes.Load("LoggedLobbyScene", "showAds", "true");
+		}
+		else
+		{
+			Scenes.Load("InitScene", "showAds", "true");
+		}
 	}
 	
 	private IEnumerator StartTheGame()

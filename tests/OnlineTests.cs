@@ -8,6 +8,9 @@ using FireSocket.Packets.Incoming;
 using Oblalin.Client;
 using Oblalin.Server;
 using Servers;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -33,6 +36,9 @@ public class OnlineTests : IDisposable
 	{
 		foreach (UnitySocketClient c in clients) c.Disconnect(false, true);
 		model.connection = null;
+		model.watchConnection = null;
+		MonopolyScene.pendingWatchResult = 0;
+		SceneManager.LoadScene("InitScene");
 		server.Stop();
 		Scenes.currentSceneName = "InitScene";
 		OblalinMonoBehaviour.pendingScene = string.Empty;
@@ -95,6 +101,92 @@ public class OnlineTests : IDisposable
 		c.Send("get facebook online", new GetOnlineFacebookFriends(new[] { long.Parse(externalID) }));
 		Assert.True(until(() => answer != null));
 		return answer.friends.Single().online;
+	}
+
+	/// <summary>Runs frames, as the engine runs the scene's scripts, until done.</summary>
+	private bool frames(Func<bool> done)
+	{
+		for (int i = 0; i < 500 && !done(); i++)
+		{
+			Engine.Frame();
+			Thread.Sleep(10);
+		}
+		return done();
+	}
+
+	private GameObject child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(parent.transform);
+		return go;
+	}
+
+	/// <summary>Ann's room, made as CreateRoomScene asks for it.</summary>
+	private int newTable()
+	{
+		enterLobby("Ann", 1, "1001");
+		int roomID = 0;
+		model.connection.RegisterPacketHandler(Commands.NEW_TABLE_RESPONSE, p => roomID = ((NewTableResponseCmd)p.message).roomID);
+		model.connection.Send("new table", new NewTable("regular", 3, string.Empty, new NewTableCustomData(2000, true, false, false, true, false)), 0);
+		Assert.True(until(() => roomID > 0));
+		return roomID;
+	}
+
+	/// <summary>A TV enters the room's code on CastScene (its objects, its script on /Scripts), then joins as MonopolyScene.Start's isWatch branch does.</summary>
+	private void watch(int roomID)
+	{
+		GameObject canvas = new GameObject("UI Canvas");
+		child(canvas, "TitleText").AddComponent<Text>();
+		child(canvas, "PopupManager");
+		child(child(canvas, "ConnectCanvas"), "Text").AddComponent<Text>();
+		GameObject watchPanel = child(canvas, "WatchPanel");
+		watchPanel.SetActive(false);
+		GameObject panel = child(watchPanel, "YellowPanel");
+		foreach (string name in new[] { "TitleText", "MessageText", "CodeText" }) child(panel, name).AddComponent<Text>();
+		Button join = child(panel, "WatchButton").AddComponent<Button>();
+		child(join.gameObject, "Text").AddComponent<Text>();
+		new GameObject("BackButton").AddComponent<Button>();
+		new GameObject("CodeInputField").AddComponent<InputField>().text = "1" + roomID;
+		new GameObject("Scripts").AddComponent<CastScene>();
+
+		// its connection's onConnect shows the code panel
+		Assert.True(frames(() => watchPanel.activeSelf));
+		clients.Add(model.watchConnection);
+		join.OnPointerClick(null);
+		Engine.Frame();
+		Assert.Equal("MonopolyScene", Scenes.currentSceneName);
+
+		GameObject view = new GameObject("MonopolyScene");
+		view.SetActive(false);
+		MonopolyScene._commandsQueue = new ThreadSafeList<GamePacket>();
+		model.watchConnection.RegisterPacketHandler(Commands.GAME, view.AddComponent<MonopolyScene>().onGameCommand);
+		model.watchConnection.Send("add_watcher", new Ready(model.roomID, new Extras()), 0);
+	}
+
+	[Fact]
+	public void ATvWatchingASeatedRoomByItsCodeGetsItsPlayersStartAndChat()
+	{
+		int roomID = newTable();
+		List<Packet> got = new List<Packet>();
+		model.connection.RegisterPacketHandler(Commands.GAME, got.Add);
+		model.connection.Send("ready", new Ready(roomID, new Extras()), 0);
+		Assert.True(until(() => got.Count == 2));
+
+		watch(roomID);
+		Assert.True(until(() => MonopolyScene._commandsQueue.Count == 2));
+		Assert.Equal("Ann", ((PlayersInfoCmd)MonopolyScene._commandsQueue[0].message).playersInfo.Single().nickname);
+		Assert.Equal("start", MonopolyScene._commandsQueue[1].gamename);
+
+		model.connection.SendGame("room_message", new ChatRoomRequestCmd("hello"), roomID);
+		Assert.True(until(() => MonopolyScene._commandsQueue.Count == 3));
+		Assert.Equal("hello", ((ChatRoomCmd)MonopolyScene._commandsQueue[2].message).message);
+	}
+
+	[Fact]
+	public void WatchingARoomThatHasNotStartedAnswers18()
+	{
+		watch(newTable());
+		Assert.True(until(() => MonopolyScene.pendingWatchResult == BaseErrorCodes.WATCH_FAIL_ROOM_NOT_PLAYING));
 	}
 
 	[Fact]

@@ -36,6 +36,7 @@ namespace Servers
 			public List<int> players = new List<int>();
 			public HashSet<int> ready = new HashSet<int>(), accepted = new HashSet<int>();
 			public List<Conn> watchers = new List<Conn>();
+			public JObject playersInfo, start;
 			public List<string> log = new List<string>();
 		}
 
@@ -156,9 +157,12 @@ namespace Servers
 					if (r.ready.Count == r.players.Count) SeatPlayers(r);
 					break;
 				case "add_watcher":
-					bool found = rooms.TryGetValue((int)m["roomID"], out r);
-					if (found) r.watchers.Add(c);
-					Send(c, "watch_response", new JObject { { "errorCode", found ? 0 : 17 } });
+					rooms.TryGetValue((int)m["roomID"], out r);
+					Send(c, "watch_response", new JObject { { "errorCode", r == null ? 17 : r.start == null ? 18 : 0 } });
+					if (r == null || r.start == null) break;
+					r.watchers.Add(c);
+					Send(c, "game", new JObject { { "name", "players_info" }, { "message", r.playersInfo } }, r.id);
+					Send(c, "game", new JObject { { "name", "start" }, { "message", r.start } }, r.id);
 					break;
 				case "game":
 					if (!rooms.TryGetValue(toRoomID, out r)) r = rooms.Values.LastOrDefault(x => x.players.Contains(c.id));
@@ -197,15 +201,15 @@ namespace Servers
 			foreach (int id in r.players) Send(ById(id), "fb_game_aborted", aborted);
 		}
 
-		/// <summary>Seats the room's players: players_info, then start with places and colors.</summary>
+		/// <summary>Seats the room's players: players_info, then start with places and colors, both kept for watchers.</summary>
 		private void SeatPlayers(Room r)
 		{
 			JArray infos = new JArray(r.players.Select(ById).Where(x => x != null).Select(x => new JObject {
 				{ "id", x.id }, { "nickname", x.player["nickname"] }, { "avatar", x.player["avatar"] }, { "gender", x.player["gender"] },
 				{ "vip", x.player["vip"] }, { "externalID", x.player["externalID"] }, { "client", x.player["os"] }, { "extras", x.extras },
 				{ "rank", x.player["eloPoints"] }, { "language", x.player["lang"] } }));
-			SendGame(r, "players_info", new JObject { { "playersInfo", infos }, { "gameType", r.gameType } });
-			SendGame(r, "start", new JObject {
+			SendGame(r, "players_info", r.playersInfo = new JObject { { "playersInfo", infos }, { "gameType", r.gameType } });
+			SendGame(r, "start", r.start = new JObject {
 				{ "timeToThink", 0 }, { "places", new JArray(r.players.AsEnumerable().Reverse()) }, { "startMoney", (int?)r.custom["startMoney"] ?? 2000 },
 				{ "pawns", new JArray() }, { "playerColors", new JArray(r.players.Select((id, i) => new JObject { { "playerID", id }, { "colorID", COLORS[i % COLORS.Length] } })) },
 				{ "speedMoveAfter", 0 }, { "isFastGame", (bool?)r.custom["fastGame"] ?? false }, { "speedDice", (bool?)r.custom["speedDice"] ?? false } });

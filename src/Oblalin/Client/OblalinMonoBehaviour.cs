@@ -49,6 +49,7 @@ namespace Oblalin.Client {
 				OblalinMonoBehaviour.pendingScene=string.Empty;
 			}
 			if(this.model.connection != null) this.model.connection.update();
+			if(this.model.watchConnection != null) this.model.watchConnection.update();
 			if(OblalinMonoBehaviour.globalCommandsQueue.Count>0) {
 				FireSocket.Packets.Packet p=OblalinMonoBehaviour.globalCommandsQueue[0];
 				OblalinMonoBehaviour.globalCommandsQueue.RemoveAt(0);
