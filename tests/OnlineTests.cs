@@ -103,17 +103,6 @@ public class OnlineTests : IDisposable
 		return answer.friends.Single().online;
 	}
 
-	/// <summary>Runs frames, as the engine runs the scene's scripts, until done.</summary>
-	private bool frames(Func<bool> done)
-	{
-		for (int i = 0; i < 500 && !done(); i++)
-		{
-			Engine.Frame();
-			Thread.Sleep(10);
-		}
-		return done();
-	}
-
 	private GameObject child(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
@@ -150,7 +139,7 @@ public class OnlineTests : IDisposable
 		new GameObject("Scripts").AddComponent<CastScene>();
 
 		// its connection's onConnect shows the code panel
-		Assert.True(frames(() => watchPanel.activeSelf));
+		Assert.True(StandIns.framesUntil(() => watchPanel.activeSelf));
 		clients.Add(model.watchConnection);
 		join.OnPointerClick(null);
 		Engine.Frame();
