@@ -15,7 +15,8 @@ using SimpleLongJSON;
 /// + 2, ... in join order and relays game commands between them and the local rules server. A joiner
 /// sends its requests to the host. Each message travels as {"name", "playerID", "message"}, where
 /// playerID is the joiner's id and message is serialized like the socket client's. Sends are queued and
-/// everything is sent and delivered by update(), on the main thread.
+/// everything is sent and delivered by update(), on the main thread; a joiner hands on each game command
+/// once its message's timeout (ms) is over, as CommandHandler.handleAsyncCommand does for the host's view.
 /// </summary>
 public class BluetoothManager
 {
@@ -41,6 +42,9 @@ public class BluetoothManager
     private int selfPlayerID;
 
     private ConcurrentQueue<SendQueueItem> sendQueue = new ConcurrentQueue<SendQueueItem>();
+
+    // Joiner: game commands by the time they fall due, those due at the same time in arrival order.
+    private List<KeyValuePair<DateTime, Action>> delayed = new List<KeyValuePair<DateTime, Action>>();
 
     public BluetoothManager()
     {
@@ -169,6 +173,17 @@ public class BluetoothManager
             }
         }
 
+        while (delayed.Count > 0 && delayed[0].Key <= DateTime.Now)
+        {
+            Action deliver = delayed[0].Value;
+            delayed.RemoveAt(0);
+            deliver();
+            if (server == null)
+            {
+                return;
+            }
+        }
+
         SendQueueItem item;
         while (sendQueue.TryDequeue(out item))
         {
@@ -189,6 +204,7 @@ public class BluetoothManager
         }
         hostDevice = null;
         sendQueue = new ConcurrentQueue<SendQueueItem>();
+        delayed.Clear();
     }
 
     private void send(BTDevice device, int playerID, string name, object message)
@@ -271,10 +287,20 @@ public class BluetoothManager
             return;
         }
 
-        if (onGameCommand != null)
+        Message timed = message as Message;
+        DateTime due = DateTime.Now.AddMilliseconds(timed != null && timed.timeout > 0 ? timed.timeout : 0);
+        int index = delayed.Count;
+        while (index > 0 && delayed[index - 1].Key > due)
         {
-            onGameCommand(name, message, SinglePlayerServer.PLAYER_ID);
+            index--;
         }
+        delayed.Insert(index, new KeyValuePair<DateTime, Action>(due, () =>
+        {
+            if (onGameCommand != null)
+            {
+                onGameCommand(name, message, SinglePlayerServer.PLAYER_ID);
+            }
+        }));
     }
 
     private void onLinkLost(int connectionID)

@@ -230,10 +230,15 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	}
 	
 	/// <summary>
-	/// Stops the local server's timers; a solo or pass-and-play game is saved to be resumed.
+	/// Stops the local server's timers; a solo or pass-and-play game is saved to be resumed. Leaving a
+	/// Bluetooth game closes the link, so the other devices get onDisconnect.
 	/// </summary>
 	public void leaveGame()
 	{
+		if (_model.mode == ModelLocator.BLUETOOTH)
+		{
+			_model.bluetoothManager.destroy();
+		}
 		if (_singlePlayerController == null)
 		{
 			return;

@@ -2532,7 +2532,7 @@ namespace Oblalin.Server
 				sendPlayersMoney ();
 				sendPlayersProperties ();
 				sendTo(currentPlayerID, "play_options", getPlayOptions (currentPlayerID));
-				sendCurrentPlayer(0);
+				sendToParticipants("current_player_turn", new CurrentPlayerCmd(currentPlayerID, !getPlrData (currentPlayerID).rolled, (getPlrData (currentPlayerID).jailNumTurnsSkip > 0), getPlrData (currentPlayerID).hasJailCard));
 				int landID = getPlrData (currentPlayerID).placeIndex;
 				var land = getLandByID(getPropertyNameByIndex (landID));
 				log("[INFO]====RESTORING player from land:" + (land == null ? "''" : land.id) + " currentBidderID: " + currentBidderID);

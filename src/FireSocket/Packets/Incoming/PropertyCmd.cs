@@ -126,6 +126,9 @@ namespace FireSocket.Packets.Incoming
             obj.isLamp = N ["isLamp"].AsBool;
 
             JSONArray tmpRents = N ["rents"].AsArray;
+            if (tmpRents == null) {
+                return obj;
+            }
             int countRents = tmpRents.Count;
             int[] arrRents = new int[countRents];
             for (int i = 0; i < countRents; i++) {
