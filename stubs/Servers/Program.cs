@@ -2,6 +2,7 @@
 // Usage: dotnet run --project stubs/Servers -- [webPort=8080] [gamePort=16100] [getpromo=<text>] [enableglass=<text>] [user=<nickname>:<password>]
 // and run the game with BGO_HOST=http://127.0.0.1:<webPort> (Config.GAME_PORT is 16100).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 
 namespace Servers
@@ -10,14 +11,16 @@ namespace Servers
 	{
 		public static void Main(string[] args)
 		{
-			int webPort = args.Length > 0 ? int.Parse(args[0]) : 8080;
-			int gamePort = args.Length > 1 ? int.Parse(args[1]) : 16100;
-			WebServer web = new WebServer(webPort, Console.Out);
-			for (int i = 2; i < args.Length; i++)
+			Dictionary<string, string> settings = new Dictionary<string, string>();
+			foreach (string arg in args)
 			{
-				string[] setting = args[i].Split('=', 2);
-				web.settings[setting[0]] = setting[1];
+				string[] setting = arg.Split('=', 2);
+				settings[setting[0]] = setting[1];
 			}
+			int webPort = int.Parse(settings.GetValueOrDefault("webPort", "8080"));
+			int gamePort = int.Parse(settings.GetValueOrDefault("gamePort", "16100"));
+			WebServer web = new WebServer(webPort, Console.Out);
+			web.settings = settings;
 			web.Start();
 			GameServer game = new GameServer(gamePort, Console.Out);
 			game.Start();
