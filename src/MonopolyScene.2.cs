@@ -646,7 +646,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
         if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor)
         {
             //press RETURN to send
-            if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown("enter")) {
+            if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return)) {
                 if(EventSystem.current == null) {
                     return;
                 }

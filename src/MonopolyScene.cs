@@ -306,10 +306,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 																}
 																if (readyNum == devices.Count)
 																{
-																	// Reads the scene parameter again rather than the
-																	// parsed flag, so a state that failed to parse is
-																	// still passed to RestoreTheGame as null.
-																	if (Scenes.getParam("isBluetoothRestore") == "true")
+																	// A state that failed to parse or is too short left
+																	// isBTRestored false, and the host built a new game.
+																	if (isBTRestored)
 																	{
 																		this.StartCoroutine(RestoreTheGame(gameObj));
 																	}
@@ -969,7 +968,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			Utils.trace("[ERROR] PLAYER PAWN NOT FOUND #2 key::" + pawnIDNonNull);
 		}
 		
-		GameObject playerView = playerPawns[pawnIDNonNull];
+		GameObject playerView = playerPawns.ContainsKey( pawnIDNonNull ) ? playerPawns[pawnIDNonNull] : null;
 		
 		// The bankrupt effect is added only to other players' pawns, not the local player's.
 		if (playerView != null  &&  _model.player != player)

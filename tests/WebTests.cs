@@ -169,6 +169,16 @@ public class WebTests
 	}
 
 	[Fact]
+	public void APassAndPlayWinAfterASoloGameCompletesNoAchievement()
+	{
+		Oblalin.Server.SinglePlayerServer.robotLevels = new int[] { 2, 2, 2 };
+		AchievementsManager.getInstance().gameStarted(ModelLocator.SINGLE_PLAYER, 4);
+		AchievementsManager.getInstance().gameStarted(ModelLocator.PASS_TO_PLAYER, 4);
+		AchievementsManager.getInstance().gameOver(true, 2500);
+		Assert.Equal(0, PlayerPrefs.GetInt("win_1_solo_vs_3_hard_robots", 0));
+	}
+
+	[Fact]
 	public void AProblemReportReachesTheServerWithItsFields()
 	{
 		model.selfPlayerInfo.nickname = "Reporter";

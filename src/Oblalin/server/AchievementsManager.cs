@@ -197,8 +197,8 @@ using Steamworks;
 			}
 
 			public void gameStarted(string mode, int numPlayers) {
-				if (mode==ModelLocator.PASS_TO_PLAYER || mode==ModelLocator.BLUETOOTH) return;
 				this.mode=mode;
+				if (mode==ModelLocator.PASS_TO_PLAYER || mode==ModelLocator.BLUETOOTH) return;
 				this.numPlayers=numPlayers;
 				timeStarted=DateTime.Now;
 				isHardRobots=true;
@@ -209,11 +209,19 @@ using Steamworks;
 				gotojail5Inarow.state=gotojail5Inarow.defaultState;
 				if (PlayerPrefs.GetInt("IncompleteSoloGame",0)==1 && mode==ModelLocator.SINGLE_PLAYER) {
 					// he jugado una partida a medias y he iniciado una nueva: reset inarow
-					setAchievement("win_3_solo_inarow",0);
-					setAchievement("win_10_solo_inarow",0);
+					if (Config.OS=="steam") {
+						setAchievement("solo_wins_inarow",0);
+					} else {
+						setAchievement("win_3_solo_inarow",0);
+						setAchievement("win_10_solo_inarow",0);
+					}
 				} else if (PlayerPrefs.GetInt("IncompleteOnlineGame",0)==1 && mode==ModelLocator.MULTIPLAYER) {
-					setAchievement("win_3_online_inarow",0);
-					setAchievement("win_10_online_inarow",0);
+					if (Config.OS=="steam") {
+						setAchievement("online_wins_inarow",0);
+					} else {
+						setAchievement("win_3_online_inarow",0);
+						setAchievement("win_10_online_inarow",0);
+					}
 				}
 				if (mode==ModelLocator.SINGLE_PLAYER) PlayerPrefs.SetInt("IncompleteSoloGame",1);
 				else if (mode==ModelLocator.MULTIPLAYER) PlayerPrefs.SetInt("IncompleteOnlineGame",1);
