@@ -14,6 +14,7 @@ public class Blink : MonoBehaviour{
 	/// </summary>
 	public bool defaultState=true;
 	private float timeStarted;
+	private bool started;
 
 	public AudioClip clip;
 
@@ -28,9 +29,10 @@ public class Blink : MonoBehaviour{
 	public void StartBlink() {
 		if(GetComponent<UnityEngine.UI.Image>() != null) {
 			// Images toggle every interval seconds after startDelay; without an Image nothing
-			// starts and Update may still hide nothing.
+			// starts and Update hides nothing.
 			InvokeRepeating("ToggleState", startDelay, interval);
 			timeStarted = Time.time;
+			started = true;
 		}
 	}
 	
@@ -45,7 +47,7 @@ public class Blink : MonoBehaviour{
 		float elapsedTime = Time.time - timeStarted;
 		// Zero duration blinks forever; otherwise it stops after duration seconds and leaves the
 		// image hidden.
-		if(duration != 0 && elapsedTime >= duration) {
+		if(started && duration != 0 && elapsedTime >= duration) {
 			GetComponent<UnityEngine.UI.Image>().enabled = false;
 			CancelInvoke();
 		}

@@ -16,9 +16,9 @@ public class BoardItemMono : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	}
 
 	public void OnPointerUp (PointerEventData eventData) {
-		// Treats the release as a click only when horizontal drag delta is at most 5 pixels, so
-		// swiping the list does not pick a board.
-		if(Mathf.Abs(eventData.delta.x)<=5) {
+		// Treats the release as a click only when the finger moved at most 5 pixels horizontally
+		// since the press, so swiping the list does not pick a board.
+		if(Mathf.Abs(eventData.position.x-eventData.pressPosition.x)<=5) {
 			if(this.onBoardItemClick==null) {
 				Utils.trace("[ERROR] cant find onBoardItemClick for "+boardID); return;
 			}

@@ -22,6 +22,7 @@ public class OblalinTimer : IDisposable
 	{
 		_onComplete = onTickComplete;
 		_tickOnce = tickOnce;
+		_oblalinTimer.Elapsed -= new ElapsedEventHandler(ElapsedEventHandler);
 		_oblalinTimer.Elapsed += new ElapsedEventHandler(ElapsedEventHandler);
 		_oblalinTimer.AutoReset = !tickOnce;
 	}
@@ -61,7 +62,7 @@ public class OblalinTimer : IDisposable
 		{
 			if (disposing)
 			{
-				Stop();
+				destroy();
 			}
 
 			disposedValue = true;

@@ -15,6 +15,7 @@ public class Position2D : MonoBehaviour {
 	public Vector2 position2D_3_2;
 	public Vector2 position2D_5_3;
     public Vector2 position3D = new Vector2(0, 0);
+    private bool recorded3D;
 
 	// Use this for initialization
 	void Start () {
@@ -35,9 +36,8 @@ public class Position2D : MonoBehaviour {
     public void set3D()
     {
         RectTransform rect = GetComponent<RectTransform>();
-        // A (0,0) value means no position has been recorded yet. Both coordinates must be non-zero
-        // for the position to be applied.
-        if (position3D.x != 0 && position3D.y != 0)
+        // A (0,0) value that set2D did not record means no position has been recorded yet.
+        if (recorded3D || position3D.x != 0 || position3D.y != 0)
         {
             rect.anchoredPosition = position3D;
         }
@@ -49,8 +49,9 @@ public class Position2D : MonoBehaviour {
 
         // The first set2D call records the current position as the 3D position before overwriting
         // it.
-        if(position3D.x == 0 && position3D.y == 0)
+        if(!recorded3D && position3D.x == 0 && position3D.y == 0)
             position3D = new Vector2(rect.anchoredPosition.x, rect.anchoredPosition.y);
+        recorded3D = true;
 
         // Width divided by height: 1024x768 gives 1.333, so 4:3. 960x640 gives 1.5, so 3:2.
         // 800x480 gives 1.667, so 5:3. Every other ratio, including 1.778, uses position2D.

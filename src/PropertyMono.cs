@@ -42,9 +42,9 @@ public class PropertyMono : MonoBehaviour ,  IPointerDownHandler , IPointerUpHan
 		{
 			return;
 		}
-		// It only counts as a tap if vertical movement is at most 4. Larger moves count as drags.
+		// It only counts as a tap if vertical movement since the press is at most 4. Larger moves count as drags.
 		// Taps work only while the trade panel is enabled and not showing an offer.
-		if(System.Math.Abs(eventData.delta.y) <= 4 && TradePanel.panelEnabled && !TradePanel.panelIsOffer){
+		if(System.Math.Abs(eventData.position.y - eventData.pressPosition.y) <= 4 && TradePanel.panelEnabled && !TradePanel.panelIsOffer){
 			if(mark != null) {
 				mark.SetActive(!mark.activeSelf);
 			}

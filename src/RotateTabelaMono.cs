@@ -12,12 +12,12 @@ class RotateTabelaMono : MonoBehaviour
 
 	public void hide() 
 	{
-		iTween.RotateTo(gameObject, iTween.Hash("rotation",  new Vector3(transform.rotation.x, 166, transform.rotation.z), "time", 1.0f));
+		iTween.RotateTo(gameObject, iTween.Hash("rotation",  new Vector3(transform.rotation.eulerAngles.x, 166, transform.rotation.eulerAngles.z), "time", 1.0f));
 	}
 
 	public void show()
 	{
-		iTween.RotateTo(gameObject, iTween.Hash("rotation",  new Vector3(transform.rotation.x, 24, transform.rotation.z), "time", 1.0f));
+		iTween.RotateTo(gameObject, iTween.Hash("rotation",  new Vector3(transform.rotation.eulerAngles.x, 24, transform.rotation.eulerAngles.z), "time", 1.0f));
 	}
 
 	public void ShowComplete()

@@ -149,10 +149,9 @@ public class SoundUtils {
 
     public void activate () {
         isDeactivated = false;
-        // This restarts the main track from the beginning, then applies the current mute state.
+        // This restarts the main track from the beginning, then applies the stored music preference.
         playMusic (MUSIC);
-        audioSourceMusic.volume = (isMute ? 0f : MUSIC_VOL);
-        hasMusic = !isMute;
+        muteMusic (PlayerPrefs.GetInt ("disabledMusic") == 1);
     }
 
     public void stopMusic () {

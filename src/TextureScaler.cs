@@ -20,6 +20,10 @@ public class TextureScaler
 		result.Resize(width, height);
 		// ReadPixels copies from the active render target, so _gpu_scale must run first.
 		result.ReadPixels(texR,0,0,true);
+		// Frees the RTT that _gpu_scale left as the render target.
+		RenderTexture rtt = RenderTexture.active;
+		RenderTexture.active = null;
+		Object.Destroy(rtt);
 		return result;
 	}
 	
@@ -31,6 +35,9 @@ public class TextureScaler
 		// Update new texture
 		tex.Resize(width, height);
 		tex.ReadPixels(texR,0,0,true);
+		RenderTexture rtt = RenderTexture.active;
+		RenderTexture.active = null;
+		Object.Destroy(rtt);
 		// Uploads the read pixels and regenerates mipmaps.
 		tex.Apply(true);
 	}

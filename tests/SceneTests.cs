@@ -7,8 +7,11 @@ using Oblalin.Client;
 using Oblalin.Model;
 using Oblalin.Server;
 using Oblalin.server;
+using Elnovex;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The game view with its local server joined as MonopolyScene.Start joins them. The view is a
@@ -212,5 +215,122 @@ public class SceneTests : IDisposable
 		{
 			Application.logMessageReceived -= onLog;
 		}
+	}
+
+	// A finger that swiped along a list and stood still before lifting: the last frame moved nothing.
+	private static PointerEventData slowSwipe(float x, float y)
+	{
+		return new PointerEventData(null) { pressPosition = new Vector2(0, 0), position = new Vector2(x, y) };
+	}
+
+	[Fact]
+	public void SlowSwipeOnTheBoardListPicksNoBoard()
+	{
+		bool picked = false;
+		BoardItemMono item = new GameObject("board2").AddComponent<BoardItemMono>();
+		item.transform.SetParent(holder.transform);
+		item.onBoardItemClick = id => picked = true;
+
+		item.OnPointerUp(slowSwipe(120, 0));
+		Assert.False(picked);
+	}
+
+	[Fact]
+	public void SlowDragOnATradeCardMarksNothing()
+	{
+		GameObject card = new GameObject("PropertyItem");
+		GameObject mark = new GameObject("SelectedImage");
+		mark.transform.SetParent(card.transform);
+		mark.SetActive(false);
+		PropertyMono property = card.AddComponent<PropertyMono>();
+		Engine.Frame();
+		TradePanel.panelEnabled = true;
+		try
+		{
+			property.OnPointerUp(slowSwipe(0, 120));
+			Assert.False(mark.activeSelf);
+		}
+		finally
+		{
+			TradePanel.panelEnabled = false;
+			UnityEngine.Object.Destroy(card);
+		}
+	}
+
+	[Fact]
+	public void ParkingSignKeepsItsTiltWhenItSwings()
+	{
+		view.tabela = new GameObject("Tabela");
+		view.tabela.AddComponent<TextMesh>();
+		view.tabela.AddComponent(typeof(MonopolyScene).Assembly.GetType("RotateTabelaMono"));
+		view.tabela.transform.localEulerAngles = new Vector3(10, 166, 0);
+
+		view.setParkingMoney(100);
+		UnityEngine.Object.Destroy(view.tabela);
+		Assert.Equal(10, view.tabela.transform.localEulerAngles.x, 3);
+		Assert.Equal(24, view.tabela.transform.localEulerAngles.y, 3);
+	}
+
+	[Fact]
+	public void ContextPopupShownAgainKeepsOnlyTheNewButtons()
+	{
+		GameObject root = new GameObject("PopupManager");
+		root.SetActive(false);
+		PopupManager popups = root.AddComponent<PopupManager>();
+		popups.contextPopupPanel = new GameObject("ContextPopup");
+		popups.contextPopupPanel.transform.SetParent(root.transform);
+		RectTransform anchor = new GameObject("Anchor").AddComponent<RectTransform>();
+		anchor.SetParent(popups.contextPopupPanel.transform);
+		popups.contextButtonParent = anchor;
+		popups.contextButtonPrefab = new GameObject("ContextButton");
+		popups.contextButtonPrefab.transform.SetParent(holder.transform);
+		popups.contextButtonPrefab.AddComponent<Button>();
+		new GameObject("ButtonSprite").AddComponent<Image>().transform.SetParent(popups.contextButtonPrefab.transform);
+		root.SetActive(true);
+
+		popups.ShowContextPopup(anchor, new Sprite[2], i => { });
+		popups.ShowContextPopup(anchor, new Sprite[1], i => { });
+		Engine.Frame();
+		UnityEngine.Object.Destroy(root);
+		Assert.Equal(1, anchor.childCount);
+	}
+
+	[Fact]
+	public void TimerGivenItsListenerAgainCallsItOncePerTick()
+	{
+		int ticks = 0;
+		OblalinTimer timer = new OblalinTimer(20);
+		timer.addListener(() => { }, true);
+		timer.addListener(() => Interlocked.Increment(ref ticks), true);
+		timer.Start();
+		Thread.Sleep(300);
+		timer.destroy();
+		Assert.Equal(1, ticks);
+	}
+
+	[Fact]
+	public void CenteredButtonReturnsToIts3DPlace()
+	{
+		GameObject button = new GameObject("RollButton");
+		button.transform.SetParent(holder.transform);
+		RectTransform rect = button.AddComponent<RectTransform>();
+		Position2D pos = button.AddComponent<Position2D>();
+		pos.position2D = new Vector2(300, -200);
+		rect.anchoredPosition = new Vector2(0, -150);
+
+		pos.set2D();
+		pos.set3D();
+		Assert.Equal(new Vector2(0, -150), rect.anchoredPosition);
+	}
+
+	[Fact]
+	public void ReactivatedSoundKeepsMusicMuted()
+	{
+		SoundUtils.instance.muteMusic(true);
+		SoundUtils.instance.deactivate();
+		SoundUtils.instance.activate();
+		Assert.False(SoundUtils.instance.hasMusic);
+		Assert.Equal(0f, SoundUtils.instance.audioSourceEmitterMusic.GetComponent<AudioSource>().volume);
+		SoundUtils.instance.muteMusic(false);
 	}
 }

@@ -162,6 +162,12 @@ namespace Elnovex
         public void ShowContextPopup(RectTransform rt, Sprite[] buttonSprites, UnityAction<int> callbackMethod)
         {
 
+            // Destroy all old buttons
+            foreach (RectTransform t in contextButtonParent)
+            {
+                Destroy(t.gameObject);
+            }
+
             // Create buttons to match array length
             for (int i = 0; i < buttonSprites.Length; i++) AddContextButton(i, buttonSprites[i]);
 
