@@ -424,7 +424,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		}
 		else if (mortageEnabled || unmortageEnabled)
 		{
-			// The server pays out for every mortgage request, so a land is taken out of the selection once clicked.
+			// A land is taken out of the selection once clicked; the server refuses a second request for it.
 			boxes[landID].GetComponent<BoxMono>().disabled = true;
 			boxes[landID].GetComponent<Renderer>().material.color = new Color32(80, 80, 80, 255);
 			sendGame("mortage_unmortage", new MortageRequestCmd(landID, mortageEnabled));

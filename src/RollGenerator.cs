@@ -21,7 +21,7 @@ public class RollGenerator {
 
 		DicePair dicePair = new DicePair ();
 
-		System.Random randomGen = new System.Random ();
+		System.Random randomGen = new System.Random (System.Guid.NewGuid ().GetHashCode ());
 
 		dicePair.dice1 			= randomGen.Next(1, 7);
 		

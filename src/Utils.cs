@@ -83,15 +83,12 @@ public static class Utils {
         }
     }
 
-    // One generator for every call: generators made in quick succession share their seed. Timer
-    // threads call too, hence the lock.
-    private static System.Random rnd = new System.Random();
-
     /// <summary>
     /// Both bounds are inclusive: randRange(1, 6) returns 1 to 6.
     /// </summary>
     public static int randRange (int min, int max) {
-        lock (rnd) return rnd.Next (min, max + 1);
+        System.Random rnd = new System.Random(System.Guid.NewGuid().GetHashCode());
+        return rnd.Next (min, max + 1);
     }
 
     /// <summary>
@@ -99,7 +96,7 @@ public static class Utils {
     /// enumeration reshuffles and can yield a different selection.
     /// </summary>
     public static IEnumerable<T> getNRandomObjectsFromArray<T>(IEnumerable<T> list, int len){
-        System.Random rnd = new System.Random(randRange (0, int.MaxValue - 1));
+        System.Random rnd = new System.Random(System.Guid.NewGuid().GetHashCode());
         return list.OrderBy(x => rnd.Next()).Take(len);
     }
 

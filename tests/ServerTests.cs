@@ -241,6 +241,26 @@ public class ServerTests : IDisposable
 		Assert.Equal(0, lastError("mortage_response"));
 		Assert.True(land(1).isMortaged);
 		Assert.Equal(1500 - houseCost / 2 + land(1).mortage, plr(HUMAN).money);
+
+		// a mortgaged land is not mortgaged again, nor an unmortgaged one redeemed
+		send(HUMAN, "mortage_unmortage", new MortageRequestCmd(1, true));
+		Assert.Equal(11, lastError("mortage_response"));
+		send(HUMAN, "mortage_unmortage", new MortageRequestCmd(3, false));
+		Assert.Equal(12, lastError("mortage_response"));
+		Assert.Equal(1500 - houseCost / 2 + land(1).mortage, plr(HUMAN).money);
+	}
+
+	// the olympics card offers stations too, and a station picked gets them
+	[Fact]
+	public void OlympicsGoOnAStationPicked()
+	{
+		start(1);
+		land(5).ownerID = HUMAN;
+		plr(HUMAN).olympicSelection = true;
+
+		send(HUMAN, "olympics_request", new OlympicsRequestCmd(5));
+		Assert.Equal(5, queued<OlympicsCmd>("olympics").Single().landID);
+		Assert.Equal(5, server.olympicsLandID);
 	}
 
 	[Fact]

@@ -18,9 +18,11 @@ namespace Oblalin.Model
 		}
 
 		public override CardVO clone(){
-			CardVO res = new LandVO( this.id, this.name, this.mortage, this.colorID, this.rents, this.houseCost, this.hotelCost,  this.isMortaged );
+			LandVO res = new LandVO( this.id, this.name, this.mortage, this.colorID, this.rents, this.houseCost, this.hotelCost,  this.isMortaged );
 			res.ownerID = this.ownerID;
 			res.tradeSelected = this.tradeSelected;
+			res.numHouses = this.numHouses;
+			res.hasHotel = this.hasHotel;
 			return res;
 		}
     }

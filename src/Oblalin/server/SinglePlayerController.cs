@@ -210,8 +210,8 @@ namespace Oblalin.Server
 
 			// The tutorial keeps the card decks in order.
 			if (!tutorialMode) {
-				Utils.Shuffle (new System.Random (), communityCards);
-				Utils.Shuffle (new System.Random (), chanceCards);
+				Utils.Shuffle (new System.Random (System.Guid.NewGuid ().GetHashCode ()), communityCards);
+				Utils.Shuffle (new System.Random (System.Guid.NewGuid ().GetHashCode ()), chanceCards);
 			}
 
 			sendToParticipants ("start", new StartCmd (0, new PawnCmd[0], startCmds, places.ToArray (), startMoney, 0, fastMode, speedDice).clone());
@@ -856,6 +856,10 @@ namespace Oblalin.Server
                     response.errorCode = ERRCODE_MORTAGE_IMPOSSIBLE;
                     sendTo(clientID, "mortage_response", response);
 
+                } else if (request.mortaging == land.isMortaged) {
+                    response.errorCode = land.isMortaged ? ERRCODE_ALREADY_MORTGAGED : ERRCODE_ALREADY_REDEEMED;
+                    sendTo(clientID, "mortage_response", response);
+
                 } else {
                     response.mortaging = request.mortaging; 
 
@@ -1112,7 +1116,7 @@ namespace Oblalin.Server
 				if (this.currentPlayerID != clientID) {
 					response.errorCode = ERRCODE_NOT_YOUR_TURN;
 					sendTo(clientID, "olympics_response", response);
-				} else if (pr.type != "land") {
+				} else if (pr.type != "land" && pr.type != "station") {
 					response.errorCode = ERRCODE_OLYMPICS_IMPOSSIBLE;
 					sendTo(clientID, "olympics_response", response);
 				} else if (plr.olympicSelection == false) {
@@ -2770,7 +2774,7 @@ namespace Oblalin.Server
                 if (props[i].type == "land" && dict.ContainsKey(props[i].colorID)) {
                     // A set is "almost" complete one land short of the complete count. Grey always
                     // qualifies.
-                    if (dict[props[i].colorID] == 2 || props[i].colorID == "grey" || (dict[props[i].colorID] == 1 && (props[i].colorID == "darkblue" || props[i].colorID == "red"))) {
+                    if ((dict[props[i].colorID] == 2 && props[i].colorID != "darkblue" && props[i].colorID != "red") || props[i].colorID == "grey" || (dict[props[i].colorID] == 1 && (props[i].colorID == "darkblue" || props[i].colorID == "red"))) {
 						candidates.Add(!returnColor ? props[i].id : props[i].colorID);
                     }
                 }
