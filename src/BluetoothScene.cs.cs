@@ -174,6 +174,7 @@ public class BluetoothScene : OblalinMonoBehaviour
 		nameText.text = Texts.inst.get("Player").ToUpper(); 
 		jailRentText.text = Texts.inst.get("Collect rent in jail").ToUpper();   
 		preboughtText.text = Texts.inst.get("Prebought lands").ToUpper();  
+		fastGameText.text = Texts.inst.get("Fast").ToUpper();
 		speedDiceText.text = Texts.inst.get("Speed dice").ToUpper();   
 								
 		startBtn.GetComponentInChildren<Text>().text = Texts.inst.get(startBtn.GetComponentInChildren<Text>().text);  

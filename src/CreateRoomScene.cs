@@ -220,7 +220,9 @@ public class CreateRoomScene : OblalinMonoBehaviour {
 
     void onNewTable(Packet packet) {
         NewTableResponseCmd cmd = (NewTableResponseCmd) packet.message;
-        // An invalid-parameters reply is only logged. Any other error code falls through silently.
+        // Any error gives the create button back for another try; an invalid-parameters reply is
+        // also logged.
+        createBtn.interactable = cmd.errorCode != BaseErrorCodes.ERRCODE_NO_ERROR;
         if(cmd.errorCode == BaseErrorCodes.ERRCODE_INVALID_COMMAND_PARAMETERS) {
             Utils.trace("Room created with invalid parameters");
             return;
@@ -251,7 +253,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
 
         // If 5 or 6 players are selected the fast game must be disabled
         if(value >= 5) {
-            fastGameToggle.value = 1;
+            fastGameToggle.value = 0;
             fastGameToggle.enabled = fastGameToggle.interactable = false;
         } else {
             fastGameToggle.enabled = fastGameToggle.interactable = true;

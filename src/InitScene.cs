@@ -42,7 +42,7 @@ public class InitScene : OblalinMonoBehaviour {
         GameObject pushManager = GameObject.Find("PushNotifications");
         // The PushNotifications object must exist in the scene; Start looks it up by name again on
         // first open and reads its component.
-        DontDestroyOnLoad(pushManager);
+        if ( firstGameOpen) DontDestroyOnLoad(pushManager);
 
         playIntroMusic();
         base.Awake();
@@ -60,12 +60,12 @@ public class InitScene : OblalinMonoBehaviour {
     }
 
 	/// <summary>
-	/// The intro music object is kept across scene loads, and the static flag makes it start
-	/// playing only on the first load of this scene.
+	/// The intro music object of the first load of this scene is kept across scene loads and
+	/// starts playing then; the static flag leaves the copies of later loads to their scene.
 	/// </summary>
 	void playIntroMusic() {
         GameObject introMusic = GameObject.Find("IntroMusic");
-        DontDestroyOnLoad(introMusic);
+        if ( !introMusicPlayed) DontDestroyOnLoad(introMusic);
 
         if ( !introMusicPlayed) {
         	introMusic.GetComponent<AudioSource>().Play();
@@ -621,9 +621,10 @@ public class InitScene : OblalinMonoBehaviour {
     /// Toggles fullscreen at a fixed 1280x720 and stores the resulting mode for the game scene.
     /// </summary>
     void onFSClick() {
+        // Screen.fullScreen changes only after this frame, so the new mode is the other one.
+        MonopolyScene.isDesktopFullsScreen = !Screen.fullScreen;
         if ( Screen.fullScreen) Screen.SetResolution( 1280, 720, false);
         else Screen.SetResolution(1280, 720, true);
-        MonopolyScene.isDesktopFullsScreen = Screen.fullScreen;
     }
     void onCastClick() {
         Scenes.Load ( "CastScene");
@@ -636,6 +637,7 @@ public class InitScene : OblalinMonoBehaviour {
             if ( languageCanvas.activeSelf) {
                 buttonsCanvas.SetActive(true);
                 languageCanvas.SetActive(false);
+                achievementsBtn.gameObject.SetActive(true);
             }
             else {
                 Application.Quit();

@@ -140,7 +140,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 
 			logginIn = true;
 
-			var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + "/gameID/" + Config.GAME_ID);
+			var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + "/gameID/" + Config.GAME_ID);
 			client.OnDone = this.onLoginResult;
 			client.Request();
 			client.OnFail = this.onLoginFailed;
@@ -212,6 +212,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 	
 	private void onGuestLoginFailed(WWW www = null) {
 		logginIn = false;
+		guestButton.enabled = true;
 		PopupManager.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"));
 	}
 
@@ -222,6 +223,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 	
 	private void onGuestLoginTimeout() {
 		logginIn = false;
+		guestButton.enabled = true;
 		PopupManager.instance.ShowPopup(Texts.inst.get("Guest login failed. Please try again"));
 	}
 	
@@ -242,10 +244,12 @@ public class OnlineScene : OblalinMonoBehaviour {
 		if(www.text == "[]") {
 			PopupManager.instance.ShowPopup(Texts.inst.get("You cant use guest account anymore. Please register"));
 			logginIn = false;
+			guestButton.enabled = true;
 
 		} else {
 			Debug.Log("LoginDone");
 			logginIn = false;
+			guestButton.enabled = true;
 			
 			try {
 				JSONNode info = JSON.Parse(www.text);
@@ -299,7 +303,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 			model.selfPlayerInfo.password = passwordInput.text;
 
 			logginIn = true;
-			var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/password/" + model.selfPlayerInfo.password + "/gameID/" + Config.GAME_ID);
+			var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/password/" + Uri.EscapeDataString(model.selfPlayerInfo.password) + "/gameID/" + Config.GAME_ID);
 			client.OnDone = this.onLoginResult;
 			client.Request();
 			client.OnFail = this.onLoginFailed;
@@ -323,7 +327,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 		                                      delegate (string responseStr, int buttonindex) {
 		                                      	if(buttonindex == 0) {
 		                                      		if(RegexUtilities.IsValidEmail(responseStr)) {	
-														var client = new WWWClient(this, Config.FORGOT_URL + "/email/" + responseStr);
+														var client = new WWWClient(this, Config.FORGOT_URL + "/email/" + Uri.EscapeDataString(responseStr));
 														client.OnDone = this.onLostPassResult;
 														client.Request();
 														client.OnFail = this.onLostPassFailed;
@@ -496,11 +500,11 @@ public class OnlineScene : OblalinMonoBehaviour {
         string email = !dict.ContainsKey("email") ? string.Empty : (string) dict["email"];
         string gender = !dict.ContainsKey("gender") ? string.Empty : (string) dict["gender"];
         string fbID = (string) dict["id"];
-        string urlEmail = !dict.ContainsKey("email") ? string.Empty : "/email/" + email;
+        string urlEmail = !dict.ContainsKey("email") ? string.Empty : "/email/" + Uri.EscapeDataString(email);
 
         firstName = firstName.Replace(" ", string.Empty);
         lastName = lastName.Replace(" ", string.Empty);
-        urlLoginFB = Config.REGISTER_FB_URL + "/id/" + fbID + "/is_new_scoped_id/yep" + urlEmail + "/gender/" + gender + "/first_name/" + firstName + "/last_name/" + lastName;
+        urlLoginFB = Config.REGISTER_FB_URL + "/id/" + fbID + "/is_new_scoped_id/yep" + urlEmail + "/gender/" + Uri.EscapeDataString(gender) + "/first_name/" + Uri.EscapeDataString(firstName) + "/last_name/" + Uri.EscapeDataString(lastName);
         
         PlayerPrefs.SetInt("rememberMe", 0);
 
@@ -527,6 +531,7 @@ public class OnlineScene : OblalinMonoBehaviour {
             var text = null == www || null == www.downloadHandler ? string.Empty : www.downloadHandler.text;
             onFBLoginResult(text);
         }
+        www.Dispose();
     }
     
     private void onFBFail(WWW data) {
@@ -642,7 +647,7 @@ public class OnlineScene : OblalinMonoBehaviour {
         model.selfPlayerInfo.id = id;
         model.loggedWithFacebook = true;
 
-		var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + model.selfPlayerInfo.nickname + "/external_id/" + extID + "/gameID/" + Config.GAME_ID);
+		var client = new WWWClient(this, Config.LOGIN_URL + "/username/" + Uri.EscapeDataString(model.selfPlayerInfo.nickname) + "/external_id/" + extID + "/gameID/" + Config.GAME_ID);
 		client.OnDone = this.onLoginResult;
 		client.Request();
 		client.OnFail = this.onLoginFailed;

@@ -266,8 +266,8 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
 
     /// <summary>
     /// Robots take the last name fields, as the server makes the last seats the robots: with 5
-    /// players and 2 robots, fields 4 and 5 read "Robot 1" and "Robot 2". The other fields from 3
-    /// upward get the default player labels back.
+    /// players and 2 robots, fields 4 and 5 read "Robot 1" and "Robot 2". Other fields from 3 upward
+    /// that read a robot label get the default player labels back; a name typed or restored stays.
     /// </summary>
     public void NumRobotsSliderChange(float newValue)
     {
@@ -279,7 +279,8 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
 	    for (int i = 3; i <= this.selectedNumPlayers; i++)
 	    {
 		    int robot = i - (this.selectedNumPlayers - this.addNumRobots);
-		    fields[i - 3].GetComponent<InputField>().text = robot > 0 ? Texts.inst.get("Robot") + " " + robot : Texts.inst.get("Player") + " " + i;
+		    if (robot > 0 || fields[i - 3].GetComponent<InputField>().text.StartsWith(Texts.inst.get("Robot") + " "))
+			    fields[i - 3].GetComponent<InputField>().text = robot > 0 ? Texts.inst.get("Robot") + " " + robot : Texts.inst.get("Player") + " " + i;
 	    }
     }
 

@@ -43,6 +43,7 @@ public class SteamGameScene : OblalinMonoBehaviour
     private int selectedTab;
     private List<SteamInvitableFriend> allFriendsData = new List<SteamInvitableFriend>();
     private List<GameFriend> myOblalinFBFriends = new List<GameFriend>();
+    private List<Texture2D> avatarTextures = new List<Texture2D>();
     /// <summary>
     /// Packets arrive through connection handlers; they are queued here and handled one per frame
     /// in OblalinUpdate so UI work stays on the main loop.
@@ -179,12 +180,14 @@ public class SteamGameScene : OblalinMonoBehaviour
                         var tempCoordX = (j) * Mathf.Cos(angle_rad) - (i) * Mathf.Sin(angle_rad);
                         var tempCoordY = (i) * Mathf.Cos(angle_rad) + (j) * Mathf.Sin(angle_rad);
 
-                        result.SetPixel((int)tempCoordX, (int)tempCoordY, avatar.GetPixel(targetI, targetJ));
+                        result.SetPixel(Mathf.RoundToInt(tempCoordX), Mathf.RoundToInt(tempCoordY), avatar.GetPixel(targetI, targetJ));
 
                     }
                 }
 
                 result.Apply();
+                Destroy(avatar);
+                avatarTextures.Add(result);
                 // The sprite rect and pivot are fixed at 184, so a texture smaller than 184 on a
                 // side would not fit this rect.
                 return Sprite.Create(result, new Rect(0, 0, 184, 184), new Vector2(184, 184));
@@ -527,6 +530,11 @@ public class SteamGameScene : OblalinMonoBehaviour
         {
             GameObject.Destroy(child.gameObject);
         }
+        foreach (Texture2D texture in avatarTextures)
+        {
+            Destroy(texture);
+        }
+        avatarTextures.Clear();
         List<SteamInvitableFriend> filteredFriends = new List<SteamInvitableFriend>();
         foreach (SteamInvitableFriend a in this.allFriendsData)
         {

@@ -151,16 +151,12 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 		string base64Avatar = Convert.ToBase64String(binaryName);
 
 		string registerURL = Config.REGISTER_STEAM_URL + "/id/" + id
-		                                                              + "/username/" + username
-		                                                              + "/name/" + name
+		                                                              + "/username/" + Uri.EscapeDataString(username)
+		                                                              + "/name/" + Uri.EscapeDataString(name)
 		                                                              + "/avatar/" + base64Avatar;
 
 		while (registerURL.IndexOf(" ") >= 0) {
 			registerURL = registerURL.Replace(" ", string.Empty);
-		}
-
-		while (registerURL.IndexOf("%") >= 0) {
-			registerURL = registerURL.Replace("%", string.Empty);
 		}
 
 		while (registerURL.IndexOf("|") >= 0) {
@@ -239,6 +235,9 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 			}
 
 			Scenes.Load("LoggedLobbyScene");
+		} else {
+			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Register failed. Reason: " + response);
+			logginIn = false;
 		}
 	}
 

@@ -221,6 +221,45 @@ public class OnlineTests : IDisposable
 	}
 
 	[Fact]
+	public void FiveSavedPlayersOnTheCreateRoomScreenTurnTheFastGameOffAndLockIt()
+	{
+		// CreateRoomScene's objects, its script on /Scripts; the menus' prefabs carry their scripts
+		SceneManager.LoadScene("CreateRoomScene");
+		PlayerPrefs.SetInt("mpNumPlayers", 5);
+		Resources.Load<GameObject>("Prefabs/PawnsMenu").AddComponent<PawnsMenuMono>();
+		Resources.Load<GameObject>("Prefabs/BoardMenu").AddComponent<BoardsMenuMono>();
+		GameObject canvas = new GameObject("UI Canvas");
+		foreach (string name in new[] { "PopupManager", "CoinsPanel", "PawnsImagePanel", "BoardsImagePanel" }) child(canvas, name);
+		GameObject dices = child(canvas, "DicesImagePanel");
+		dices.SetActive(false);
+		child(dices, "DicesMenu").AddComponent<DicesMenuMono>();
+		foreach (string name in new[] { "BackButton", "CreateButton", "PawnButton", "BoardButton", "DiceButton", "2Players", "3Players", "4Players", "5Players", "6Players" })
+		{
+			GameObject button = new GameObject(name);
+			button.AddComponent<Button>();
+			button.AddComponent<Image>();
+			child(button, "Text").AddComponent<Text>();
+		}
+		foreach (string name in new[] { "MoneySlider", "PasswordImprovedToggle", "FastGameImprovedToggle", "RentImprovedToggle", "PreboughtImprovedToggle", "SpeedDiceImprovedToggle" })
+		{
+			GameObject slider = new GameObject(name);
+			slider.AddComponent<Slider>();
+			child(slider, "Text").AddComponent<Text>();
+			child(slider, "Text").AddComponent<Text>();
+		}
+		new GameObject("PasswordInputField").AddComponent<InputField>();
+		foreach (string name in new[] { "PlayersText", "SettingsText", "TitleText", "PasswordText", "FastGameText", "JailRentText", "PreboughtText", "SpeedGameText" })
+			new GameObject(name).AddComponent<Text>();
+		new GameObject("Scripts").AddComponent<CreateRoomScene>();
+		Engine.Frame();
+		PlayerPrefs.DeleteAll();
+
+		Slider fastGame = GameObject.Find("FastGameImprovedToggle").GetComponent<Slider>();
+		Assert.Equal(0, fastGame.value);
+		Assert.False(fastGame.interactable);
+	}
+
+	[Fact]
 	public void AFriendsGameInvitationReachesTheInvitedAndItsAcceptanceStartsTheGame()
 	{
 		enterLobby("Ann", 1, "1001");

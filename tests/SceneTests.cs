@@ -186,6 +186,47 @@ public class SceneTests : IDisposable
 	}
 
 	[Fact]
+	public void PassAndPlayScreenShowsTheSavedNamesOfSeatsThreeAndFourWithoutRobots()
+	{
+		// PassToPlayScene's objects, its script on /Scripts; the menus' prefabs carry their scripts
+		SceneManager.LoadScene("PassToPlayScene");
+		PlayerPrefs.SetInt("ptpNumPlayers", 4);
+		PlayerPrefs.SetString("ptpPlrName3", "Cid");
+		PlayerPrefs.SetString("ptpPlrName4", "Dee");
+		Resources.Load<GameObject>("Prefabs/PawnsMenu").AddComponent<PawnsMenuMono>();
+		Resources.Load<GameObject>("Prefabs/BoardMenu").AddComponent<BoardsMenuMono>();
+		GameObject canvas = new GameObject("Solo Canvas");
+		foreach (string name in new[] { "PopupManager", "PawnsImagePanel", "BoardsImagePanel" }) new GameObject(name).transform.SetParent(canvas.transform);
+		GameObject inputs = new GameObject("InputsHolder");
+		inputs.transform.SetParent(canvas.transform);
+		for (int i = 1; i <= 6; i++) new GameObject("Name" + i + "InputField").AddComponent<InputField>().transform.SetParent(inputs.transform);
+		foreach (string name in new[] { "BackButton", "PawnButton", "BoardButton", "StartButton", "ResumeButton", "RemoveADSButton", "2Players", "3Players", "4Players", "5Players", "6Players" })
+		{
+			GameObject button = new GameObject(name);
+			button.AddComponent<Button>();
+			button.AddComponent<Image>();
+			button.AddComponent<EventTrigger>();
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(button.transform);
+		}
+		foreach (string name in new[] { "MoneySlider", "RobotsNumSlider", "RentImprovedToggle", "PreboughtImprovedToggle", "SpeedDiceImprovedToggle" })
+		{
+			GameObject slider = new GameObject(name);
+			slider.AddComponent<Slider>();
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(slider.transform);
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(slider.transform);
+			new GameObject("Fill Area").transform.SetParent(slider.transform);
+		}
+		foreach (string name in new[] { "PlayersText", "SettingsText", "TitleText", "JailRentText", "PreboughtText", "SpeedDiceText" })
+			new GameObject(name).AddComponent<Text>();
+		new GameObject("Scripts").AddComponent<PassToPlayScene>();
+		Engine.Frame();
+
+		Assert.Equal("Cid", GameObject.Find("Name3InputField").GetComponent<InputField>().text);
+		Assert.Equal("Dee", GameObject.Find("Name4InputField").GetComponent<InputField>().text);
+		SceneManager.LoadScene("InitScene");
+	}
+
+	[Fact]
 	public void SceneSwitchHappensOnTheSceneScriptsNextFrame()
 	{
 		string exitLog = "ON CreateRoom SCENE EXIT !!!";

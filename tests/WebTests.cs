@@ -50,7 +50,7 @@ public static class StandIns
 			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefs);
 			AppDomain.CurrentDomain.ProcessExit += (s, e) => File.Delete(prefs);
 		}
-		new WebServer(port, WebLog).Start();
+		new WebServer(port, WebLog) { settings = { ["user"] = "Ann Lee:pa/ss?#1" } }.Start();
 	}
 
 	/// <summary>Runs frames about as often as the engine would, until done (by default at most about five seconds).</summary>
@@ -210,6 +210,57 @@ public class WebTests
 		foreach (string field in new[] { "uid=", "provider=" + UTNotifications.Manager.ProviderName, "id=", "lang=" + Texts.inst.lang,
 			"game_id=" + Config.GAME_ID, "is_guest=False", "client_version=" + Application.version })
 			Assert.Contains(field, registration);
+	}
+
+	// OnlineScene's objects, its script on /Scripts started; the login fields hold these.
+	private void onlineScene(string username, string password)
+	{
+		UnityEngine.SceneManagement.SceneManager.LoadScene("OnlineScene");
+		GameObject canvas = new GameObject("UI Canvas");
+		new GameObject("WaitingCanvas").transform.SetParent(canvas.transform);
+		new GameObject("PopupManager").transform.SetParent(canvas.transform);
+		foreach (string name in new[] { "GuestButton", "LoginRegisterButton", "FacebookLoginButton", "BackButton", "ExitButton", "LoginButton", "RegisterButton" })
+			new GameObject("Text").AddComponent<Text>().transform.SetParent(new GameObject(name).AddComponent<Button>().transform);
+		foreach (string name in new[] { "UsernameErrorText", "PasswordErrorText", "UsernameText", "PasswordText", "LostPasswordText", "VersionText" })
+			new GameObject(name).AddComponent<Text>();
+		new GameObject("LogoImage").AddComponent<Image>();
+		new GameObject("UnderlineImage").AddComponent<Image>();
+		new GameObject("UsernameInput").AddComponent<InputField>().text = username;
+		new GameObject("PasswordInput").AddComponent<InputField>().text = password;
+		new GameObject("ButtonsCanvas").AddComponent<Canvas>();
+		new GameObject("LoginCanvas");
+		new GameObject("Scripts").AddComponent<OnlineScene>();
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void LoggingInOnOnlineSceneWithSlashQuestionMarkAndHashInThePasswordReachesTheLobby()
+	{
+		onlineScene("Ann Lee", "pa/ss?#1");
+		GameObject.Find("LoginButton").GetComponent<Button>().OnPointerClick(null);
+		Assert.True(StandIns.framesUntil(() => Scenes.currentSceneName == "LoggedLobbyScene"));
+		Assert.Equal("Ann Lee", model.selfPlayerInfo.nickname);
+		Scenes.currentSceneName = "InitScene";
+	}
+
+	[Fact]
+	public void AFailedGuestLoginGivesTheGuestButtonBack()
+	{
+		string guestURL = Config.GUEST_URL;
+		Config.GUEST_URL = Config.WEB_URL + "/Auth/unknown";
+		try
+		{
+			onlineScene(string.Empty, string.Empty);
+			Button guest = GameObject.Find("GuestButton").GetComponent<Button>();
+			guest.OnPointerClick(null);
+			Assert.False(guest.enabled);
+			Assert.True(StandIns.framesUntil(() => guest.enabled));
+		}
+		finally
+		{
+			Config.GUEST_URL = guestURL;
+			UnityEngine.SceneManagement.SceneManager.LoadScene("InitScene");
+		}
 	}
 
 	[Fact]
