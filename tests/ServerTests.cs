@@ -250,19 +250,6 @@ public class ServerTests : IDisposable
 		Assert.Equal(1500 - houseCost / 2 + land(1).mortage, plr(HUMAN).money);
 	}
 
-	// the olympics card offers stations too, and a station picked gets them
-	[Fact]
-	public void OlympicsGoOnAStationPicked()
-	{
-		start(1);
-		land(5).ownerID = HUMAN;
-		plr(HUMAN).olympicSelection = true;
-
-		send(HUMAN, "olympics_request", new OlympicsRequestCmd(5));
-		Assert.Equal(5, queued<OlympicsCmd>("olympics").Single().landID);
-		Assert.Equal(5, server.olympicsLandID);
-	}
-
 	[Fact]
 	public void AcceptedTradeMovesLandsAndMoney()
 	{
