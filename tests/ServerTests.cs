@@ -204,7 +204,7 @@ public class ServerTests : IDisposable
 		PlayerChanceCardCmd card = queued<PlayerChanceCardCmd>("player_chance_card").Single();
 		Assert.Equal(HUMAN, card.playerID);
 		Assert.Equal("chance_jailbreak", card.cardID);
-		Assert.True(plr(HUMAN).hasJailCard);
+		waitUntil(() => plr(HUMAN).hasJailCard);
 	}
 
 	[Fact]
