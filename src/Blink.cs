@@ -1,12 +1,12 @@
 using UnityEngine;
 
 public class Blink : MonoBehaviour{
-	public float interval = 0.5f;
 	// Interval to toggle between on/off states
-	public float duration;
+	public float interval = 0.5f;
 	// How long before we stop toggling the image on/off
-	public float startDelay = 0.2f;
+	public float duration;
 	// How long to wait before toggling the image the first time
+	public float startDelay = 0.2f;
 
 	public bool currentState=true;
 	/// <summary>
