@@ -16,7 +16,7 @@ public class Config{
 	public static string PRESELECTED_LANG = string.Empty;
 	public static string GAME_ID = "monopoli";
 	public static int FOR_SALE_PANEL_TIMEOUT = 10;
-	public static int ROLLL_TIMEOUT=10;
+	public static int ROLL_TIMEOUT=10;
 	public static int AUCTION_TIMEOUT_SECONDS = 10;
 	/// <summary>
 	/// These are evaluated at class load; changing WEB_URL at runtime does not update them.
@@ -60,8 +60,8 @@ public class Config{
 	/// <summary>
 	/// Whole seconds, unlike the _MS fields below.
 	/// </summary>
-	public static int ELAPSE_SECONDS_TRESHHOLD = 10;
-	public static int TURN_SOUND_TRESHHOLD = 180;
+	public static int ELAPSE_SECONDS_THRESHOLD = 10;
+	public static int TURN_SOUND_THRESHOLD = 180;
 	public static int CHAT_MESSAGE_MAX = 200;
 	/// <summary>
 	/// Milliseconds: 3500 hides a chat balloon after 3.5 seconds.
@@ -80,7 +80,7 @@ public class Config{
 	public static int SEEK_ROOM_TIMEOUT_MS = 30000;
 	public static string YOUTUBE_GAMEPLAY = "https://youtu.be/_Sir7iz_Yss";
 	public static int CHAT_LIMIT_MESSAGES = 50;
-	public static int CHAT_MSG_MAX_LENGHT = 200;
+	public static int CHAT_MSG_MAX_LENGTH = 200;
 
 	public static int ANNOUNCES_HIDE_SECS = 12;
 

@@ -85,7 +85,7 @@ public class ModelLocator {
 
     public bool adReady;
 
-    public bool enableAdsSeverFlag = true;
+    public bool enableAdsServerFlag = true;
 
     public bool enableLoginServerFlag = true;
 
@@ -372,14 +372,14 @@ public class ModelLocator {
         }
     }
 
-    public void logFlorryEvent( string name, object props = null) {
+    public void logFlurryEvent( string name, object props = null) {
         try {
         } catch (Exception exc) {
 
         }
     }
 
-    public void logFlorryError(string name, string message = null){
+    public void logFlurryError(string name, string message = null){
         try {
         } catch (Exception exc) {
 

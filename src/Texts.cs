@@ -10,7 +10,7 @@ public class Texts {
     public string lang = "EN";
     public bool isEngABC = true;
     private Dictionary<string, string> map = new Dictionary<string, string> ();
-    private string[] englishAlphabenLangs = { "EN", "FR", "ID", "IT" };
+    private string[] englishAlphabetLangs = { "EN", "FR", "ID", "IT" };
 
     private static Texts _instance;
     public static Texts inst {
@@ -69,7 +69,7 @@ public class Texts {
         }
         
         lang = langCode;
-        isEngABC = (Array.IndexOf(englishAlphabenLangs, langCode) > -1);
+        isEngABC = (Array.IndexOf(englishAlphabetLangs, langCode) > -1);
     }
 
     /// <summary>
