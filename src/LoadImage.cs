@@ -16,6 +16,6 @@ public class LoadImage : Image
 	}
 
 	private void onLoadComplete (WWW www){
-		this.sprite = Sprite.Create (www.texture, new Rect (0f, 0f, (float)www.texture.width, (float)www.texture.height), new Vector2 (0.5f, 0.5f));
+		this.sprite = Sprite.Create (www.texture, new Rect (0f, 0f, www.texture.width, www.texture.height), new Vector2 (0.5f, 0.5f));
 	}
 }

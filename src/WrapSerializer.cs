@@ -25,7 +25,7 @@ public class WrapSerializer
     public static object DeserializeCommand (string cmdName, bool isGameCmd, Type type, JSONNode node)
     {
         // The node's ToString yields its JSON text.
-        String serialized = ((object)node).ToString();
+        String serialized = node.ToString();
         // Empty text yields a blank Message instead of being deserialized.
         if (serialized == string.Empty || serialized == null) {
             return new Message ();

@@ -259,7 +259,7 @@ namespace Elnovex
 
 
             // Instantiate a button from the button prefab and place it in the popup panel
-            GameObject newButton = (GameObject)Instantiate(popupButtonPrefab);
+            GameObject newButton = Instantiate(popupButtonPrefab);
             // Passing false keeps the prefab's local layout instead of keeping its world position.
             newButton.transform.SetParent(popupButtonParent, false);
             newButton.GetComponentInChildren<Text>().text = buttonText;
@@ -273,7 +273,7 @@ namespace Elnovex
         {
 
             // Instantiate a button from the button prefab and place it in the popup panel
-            GameObject newButton = (GameObject)Instantiate(contextButtonPrefab);
+            GameObject newButton = Instantiate(contextButtonPrefab);
             newButton.transform.SetParent(contextButtonParent, false);
             // The prefab must have a child named "ButtonSprite" that holds an Image.
             newButton.transform.Find("ButtonSprite").GetComponent<Image>().sprite = buttonSprite;
