@@ -19,7 +19,6 @@ public class Position2D : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        RectTransform rect = GetComponent<RectTransform>();
         if(transform.parent.gameObject.name == "RentPanel")
         {
         }

@@ -21,7 +21,6 @@ public class PositionRatioFull : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        RectTransform rect = GetComponent<RectTransform>();
         // The element starts in the 3D layout.
         setPos(true);
 	}

@@ -15,8 +15,7 @@ public class ScrollableItemClick : MonoBehaviour, IPointerDownHandler, IPointerU
         // A release only counts as a tap if the vertical delta is at most 2 units. Anything larger
         // is treated as scrolling and leaves the selection unchanged.
         if (Math.Abs(eventData.delta.y) <= 2.0f) {
-            GameObject item = gameObject;       
-            GameObject checkmarkImage = item.transform.Find ("CheckmarkImage").gameObject;
+            GameObject checkmarkImage = transform.Find ("CheckmarkImage").gameObject;
             // A game friend can only be toggled when its online value is 2. Otherwise the tap is
             // ignored.
             if (gameFriend != null && gameFriend.online != 2) {

@@ -13,8 +13,7 @@ public class SteamScrollableItemClick : MonoBehaviour, IPointerDownHandler, IPoi
     public void OnPointerUp(PointerEventData eventData)
     {
         if (Math.Abs(eventData.delta.y) <= 2.0f) {
-            GameObject item = gameObject;       
-            GameObject checkmarkImage = item.transform.Find ("CheckmarkImage").gameObject;
+            GameObject checkmarkImage = transform.Find ("CheckmarkImage").gameObject;
             if (gameFriend != null && gameFriend.online != 2) {
                 return;
             }

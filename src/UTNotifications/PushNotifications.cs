@@ -249,9 +249,7 @@ namespace UTNotifications
                     deviceId = mac.Replace(":", string.Empty);
                 }
 
-                var hash = PushNotifications.GetMd5Hash(deviceId);
-
-                return hash;
+                return PushNotifications.GetMd5Hash(deviceId);
             }
             catch (Exception ex)
             {
