@@ -244,7 +244,7 @@ namespace FireSocket.Packets
         /// and assignment take no lock, so two threads arriving at once may each build a table.
         /// Both copies are identical, so whichever is stored last wins without changing any result.
         /// </summary>
-        private static Dictionary<string, int> ro;
+        private static Dictionary<string, int> caseByCommand;
         /// <summary>
         /// Parses an incoming message body by command name. A null name, or a name not in the
         /// table, logs an error and returns an empty Message instead of throwing. This means
@@ -258,7 +258,7 @@ namespace FireSocket.Packets
             {
                 // The cast to object forces a reference comparison, so the check cannot go through
                 // any overloaded equality operator.
-                if ((object)ro == null)
+                if ((object)caseByCommand == null)
                 {
                     // The capacity of 72 matches the 72 entries, numbered 0 to 71, so the table
                     // never needs to resize. Each number is only a switch label and has to agree
@@ -339,11 +339,11 @@ namespace FireSocket.Packets
                         { "watch_response", 70 },
                         { "overriden", 71 }
                     };
-                    ro = dictionary;
+                    caseByCommand = dictionary;
                 }
                 // The lookup is ordinal and case-sensitive. For example, "Start" does not match
                 // "start" and ends up in the unhandled path.
-                if (ro.TryGetValue(cmdName, out key))
+                if (caseByCommand.TryGetValue(cmdName, out key))
                 {
                     switch (key)
                     {
