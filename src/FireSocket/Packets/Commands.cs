@@ -256,15 +256,13 @@ namespace FireSocket.Packets
             int key;
             if (cmdName != null)
             {
-                // The cast to object forces a reference comparison, so the check cannot go through
-                // any overloaded equality operator.
-                if ((object)caseByCommand == null)
+                if (caseByCommand == null)
                 {
                     // The capacity of 72 matches the 72 entries, numbered 0 to 71, so the table
                     // never needs to resize. Each number is only a switch label and has to agree
                     // with its case below. If an entry is added without a matching case, that
                     // command falls through to the unhandled path.
-                    Dictionary<string, int> dictionary = new Dictionary<string, int>(72)
+                    caseByCommand = new Dictionary<string, int>(72)
                     {
                         { "players_info", 0 },
                         { "start", 1 },
@@ -339,7 +337,6 @@ namespace FireSocket.Packets
                         { "watch_response", 70 },
                         { "overriden", 71 }
                     };
-                    caseByCommand = dictionary;
                 }
                 // The lookup is ordinal and case-sensitive. For example, "Start" does not match
                 // "start" and ends up in the unhandled path.
