@@ -63,7 +63,7 @@ namespace FireSocket.Packets
 			}
 			obj.playersInfo = arrPlayersInfo;
 
-			return (Message)obj;
+			return obj;
 		}
 	}
 }

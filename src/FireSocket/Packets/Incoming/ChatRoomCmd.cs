@@ -25,7 +25,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.sender = N ["sender"].AsInt;
             obj.message = N ["message"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace FireSocket.Packets.Incoming
             CompleteRoundResponseCmd obj = new CompleteRoundResponseCmd ();
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -43,7 +43,7 @@ namespace FireSocket.Packets.Incoming
             obj.enableRoll = N ["enableRoll"].AsBool;
             obj.inJail = N ["inJail"].AsBool;
             obj.hasJailCard = N ["hasJailCard"].AsBool;
-            return (Message)obj;
+            return obj;
         }
     }
 }

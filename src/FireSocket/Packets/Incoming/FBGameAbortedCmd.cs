@@ -19,7 +19,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.abandonerID = N ["abandonerID"].Value;
             obj.abandonerNickname = N ["abandonerNickname"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

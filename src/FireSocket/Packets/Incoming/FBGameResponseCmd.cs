@@ -19,7 +19,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.creatorID = N ["creatorID"].Value;
             obj.creatorNickname = N ["creatorNickname"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.friends = arrFriends;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

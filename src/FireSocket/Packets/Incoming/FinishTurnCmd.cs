@@ -24,7 +24,7 @@ namespace FireSocket.Packets.Incoming
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
             obj.canEnd = N ["canEnd"].AsBool;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -76,7 +76,7 @@ namespace FireSocket.Packets.Incoming
             obj.rentspaid = readInts (N ["rentspaid"]);
             obj.rentsreceived = readInts (N ["rentsreceived"]);
             obj.playTimeSecs = N ["playTimeSecs"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

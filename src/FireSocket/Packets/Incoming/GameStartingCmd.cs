@@ -17,7 +17,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.gameType = N ["gameType"].Value;
             obj.roomID = N ["roomID"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

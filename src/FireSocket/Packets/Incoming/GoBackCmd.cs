@@ -33,7 +33,7 @@ namespace FireSocket.Packets.Incoming
             obj.playerID = N ["playerID"].AsInt;
             obj.landID = N ["landID"].AsInt;
             obj.steps = N ["steps"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace FireSocket.Packets.Incoming
             obj.playerID = N ["playerID"].AsInt;
             obj.landID = N ["landID"].AsInt;
             obj.isJail = N ["isJail"].AsBool;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace FireSocket.Packets.Incoming
             obj.soundID = N ["soundID"].Value;
             obj.sender = N ["sender"].AsInt;
             obj.cost = N ["cost"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace FireSocket.Packets.Incoming
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
             obj.mortaging = N ["mortaging"].AsBool;
-            return (Message)obj;
+            return obj;
         }
     }
 }

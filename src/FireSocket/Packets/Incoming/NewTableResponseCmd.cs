@@ -19,7 +19,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.isStarting = N ["isStarting"].AsBool;
             obj.roomID = N ["roomID"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

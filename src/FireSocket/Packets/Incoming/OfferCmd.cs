@@ -115,7 +115,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.give = arrGive;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -49,7 +49,7 @@ namespace FireSocket.Packets.Incoming
             obj.offeredID = N["offeredID"].AsInt; 
 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

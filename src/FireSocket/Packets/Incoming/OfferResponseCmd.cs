@@ -40,7 +40,7 @@ namespace FireSocket.Packets.Incoming
             obj.playerID = N["playerID"].AsInt; 
 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

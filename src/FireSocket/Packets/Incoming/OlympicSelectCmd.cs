@@ -35,7 +35,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.lands = arr;
 
-            return (Message)obj;
+            return obj;
         }
 
 

@@ -65,7 +65,7 @@ namespace FireSocket.Packets.Incoming
             obj.rent = N["rent"].AsInt; 
             obj.isOlympic = N["isOlympic"].AsBool;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

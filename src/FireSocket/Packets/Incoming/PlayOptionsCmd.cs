@@ -135,7 +135,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.travelAvailableLands = travelAvailableLands;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -60,7 +60,7 @@ namespace FireSocket.Packets.Incoming
             obj.isFirstBid = N["isFirstBid"].AsBool;
 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -32,7 +32,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N["errorCode"].AsInt;
             obj.playerID = N["playerID"].AsInt; 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

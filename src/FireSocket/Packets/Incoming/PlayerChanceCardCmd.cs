@@ -37,7 +37,7 @@ namespace FireSocket.Packets.Incoming
             obj.cardID = N ["cardID"].Value;
             obj.playerID = N ["playerID"].AsInt; 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -49,7 +49,7 @@ namespace FireSocket.Packets.Incoming
 
 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace FireSocket.Packets.Incoming
             obj.price = N["price"].AsInt;
 
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -76,7 +76,7 @@ namespace FireSocket.Packets.Incoming
             obj.moveAlso = N["moveAlso"].AsBool;
             obj.hasSomebodyInJail = N["hasSomebodyInJail"].AsBool;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace FireSocket.Packets.Incoming
             obj.isAlive = N["isAlive"].AsBool;	
             // numBullets is kept as the raw string from the JSON, not parsed to a number.
             obj.numBullets = N["numBullets"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

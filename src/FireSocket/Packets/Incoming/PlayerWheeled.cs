@@ -30,7 +30,7 @@ namespace FireSocket.Packets.Incoming
 			obj.errorCode = N["errorCode"].AsInt;
             obj.index = N["index"].AsInt;  
             obj.percentage = N["percentage"].AsInt;            
-            return (Message)obj;
+            return obj;
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace FireSocket.Packets.Incoming
 			obj.hasImmunity = N["hasImmunity"].AsBool;
 
 
-			return (Message)obj;
+			return obj;
 		}
 	}
 }

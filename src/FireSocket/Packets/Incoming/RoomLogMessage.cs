@@ -16,7 +16,7 @@ namespace FireSocket.Packets.Incoming
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
             obj.log = N ["log"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace FireSocket.Packets.Incoming
             ShootPleaseCmd obj = new ShootPleaseCmd ();
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -198,7 +198,7 @@ namespace FireSocket.Packets.Incoming
 				obj.pawns = arrPawns;
 			}
 
-			return (Message)obj;
+			return obj;
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace FireSocket.Packets.Incoming
             obj.timeout = N["timeout"].AsInt;
             obj.errorCode = N["errorCode"].AsInt;
             obj.landID = N["landID"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -37,7 +37,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.lands = arr;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -110,7 +110,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.offeredGive = arrOfferedGive;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

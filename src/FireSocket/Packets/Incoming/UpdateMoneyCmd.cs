@@ -36,7 +36,7 @@ namespace FireSocket.Packets.Incoming
             }
             obj.players = arrPlayers;
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

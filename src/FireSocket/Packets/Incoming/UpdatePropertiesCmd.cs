@@ -53,7 +53,7 @@ namespace FireSocket.Packets.Incoming
             obj.players = arrPlayers;
             obj.bankProperties = PropertyCmd.deserializeProperties (N ["bankProperties"].AsArray);
 
-            return (Message)obj;
+            return obj;
         }
     }
 }

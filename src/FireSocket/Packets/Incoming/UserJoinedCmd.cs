@@ -16,7 +16,7 @@ namespace FireSocket.Packets.Incoming
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
             obj.playerID = N ["playerID"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace FireSocket.Packets.Incoming
             obj.errorCode = N ["errorCode"].AsInt;
             obj.playerID = N ["playerID"].AsInt;
             obj.reason = N ["reason"].Value;
-            return (Message)obj;
+            return obj;
         }
     }
 }

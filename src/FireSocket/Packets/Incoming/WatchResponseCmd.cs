@@ -13,7 +13,7 @@ namespace FireSocket.Packets.Incoming
             WatchResponseCmd obj = new WatchResponseCmd ();
             obj.timeout = N ["timeout"].AsInt;
             obj.errorCode = N ["errorCode"].AsInt;
-            return (Message)obj;
+            return obj;
         }
     }
 }
