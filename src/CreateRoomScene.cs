@@ -214,7 +214,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     public void OnSceneExit() {
         Debug.Log("ON CreateRoom SCENE EXIT !!!");
         if (_model.connection != null) {
-            _model.connection.DEregisterPacketHandler(Commands.NEW_TABLE_RESPONSE);
+            _model.connection.DeregisterPacketHandler(Commands.NEW_TABLE_RESPONSE);
         }
     }
 

@@ -45,7 +45,7 @@ namespace FireSocket
 			handlers[name] = handler;
 		}
 
-		public void DEregisterPacketHandler(string name)
+		public void DeregisterPacketHandler(string name)
 		{
 			handlers.Remove(name);
 		}
