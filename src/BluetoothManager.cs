@@ -275,7 +275,7 @@ public class BluetoothManager
 
     private void onJoinerCommand(int playerID, string name, object message)
     {
-        if (name == Commands.BLUETOOTH_GAME_STARING)
+        if (name == Commands.BLUETOOTH_GAME_STARTING)
         {
             // The host starts the game; this device plays as the id the host gave it.
             selfPlayerID = playerID;

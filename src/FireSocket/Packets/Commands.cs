@@ -43,7 +43,7 @@ namespace FireSocket.Packets
         public static string PLAYER_PROCESSED = "player_processed";
         public static string CHAT_ROOM_MESSAGE = "chat room msg";
         public static string BLUETOOTH_GAME_JOIN = "join_bt_game";
-        public static string BLUETOOTH_GAME_STARING = "bt_game_starting";
+        public static string BLUETOOTH_GAME_STARTING = "bt_game_starting";
         public static string BLUETOOTH_GAME_READY = "bt_game_ready";
         public static string PLAYERS_INFO_RESPONSE = "players_info";
         public static string USER_JOINED_RESPONSE = "user_joined";
@@ -214,7 +214,7 @@ namespace FireSocket.Packets
         public static IDictionary<string, Type> OpRequestCodeToPacketType = new Dictionary<string, Type>{
               {BLUETOOTH_GAME_READY, typeof(BluetoothGameReady)},
               {BLUETOOTH_GAME_JOIN, typeof(JoinBluetoothGame)},
-              {BLUETOOTH_GAME_STARING, typeof(BluetoothGameStarting)},
+              {BLUETOOTH_GAME_STARTING, typeof(BluetoothGameStarting)},
      
               {"complete_round", typeof (CompleteRoundRequestCmd)}, 
               {"room_message", typeof(ChatRoomRequestCmd)},
