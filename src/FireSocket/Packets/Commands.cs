@@ -43,7 +43,7 @@ namespace FireSocket.Packets
         public static string PLAYER_PROCESSED = "player_processed";
         public static string CHAT_ROOM_MESSAGE = "chat room msg";
         public static string BLUETOOTH_GAME_JOIN = "join_bt_game";
-        public static string BLUETOOTH_GAME_STARING = "bt_game_starting";
+        public static string BLUETOOTH_GAME_STARTING = "bt_game_starting";
         public static string BLUETOOTH_GAME_READY = "bt_game_ready";
         public static string PLAYERS_INFO_RESPONSE = "players_info";
         public static string USER_JOINED_RESPONSE = "user_joined";
@@ -214,7 +214,7 @@ namespace FireSocket.Packets
         public static IDictionary<string, Type> OpRequestCodeToPacketType = new Dictionary<string, Type>{
               {BLUETOOTH_GAME_READY, typeof(BluetoothGameReady)},
               {BLUETOOTH_GAME_JOIN, typeof(JoinBluetoothGame)},
-              {BLUETOOTH_GAME_STARING, typeof(BluetoothGameStarting)},
+              {BLUETOOTH_GAME_STARTING, typeof(BluetoothGameStarting)},
      
               {"complete_round", typeof (CompleteRoundRequestCmd)}, 
               {"room_message", typeof(ChatRoomRequestCmd)},
@@ -244,7 +244,7 @@ namespace FireSocket.Packets
         /// and assignment take no lock, so two threads arriving at once may each build a table.
         /// Both copies are identical, so whichever is stored last wins without changing any result.
         /// </summary>
-        private static Dictionary<string, int> ro;
+        private static Dictionary<string, int> caseByCommand;
         /// <summary>
         /// Parses an incoming message body by command name. A null name, or a name not in the
         /// table, logs an error and returns an empty Message instead of throwing. This means
@@ -256,15 +256,13 @@ namespace FireSocket.Packets
             int key;
             if (cmdName != null)
             {
-                // The cast to object forces a reference comparison, so the check cannot go through
-                // any overloaded equality operator.
-                if ((object)ro == null)
+                if (caseByCommand == null)
                 {
                     // The capacity of 72 matches the 72 entries, numbered 0 to 71, so the table
                     // never needs to resize. Each number is only a switch label and has to agree
                     // with its case below. If an entry is added without a matching case, that
                     // command falls through to the unhandled path.
-                    Dictionary<string, int> dictionary = new Dictionary<string, int>(72)
+                    caseByCommand = new Dictionary<string, int>(72)
                     {
                         { "players_info", 0 },
                         { "start", 1 },
@@ -339,11 +337,10 @@ namespace FireSocket.Packets
                         { "watch_response", 70 },
                         { "overriden", 71 }
                     };
-                    ro = dictionary;
                 }
                 // The lookup is ordinal and case-sensitive. For example, "Start" does not match
                 // "start" and ends up in the unhandled path.
-                if (ro.TryGetValue(cmdName, out key))
+                if (caseByCommand.TryGetValue(cmdName, out key))
                 {
                     switch (key)
                     {
