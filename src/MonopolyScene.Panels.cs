@@ -10,7 +10,6 @@ using Oblalin.server;
 using FireSocket.Packets;
 using Elnovex;
 
-/* scene objects and panels */
 public partial class MonopolyScene : OblalinMonoBehaviour
 {
 	public GameObject auctionPanel;

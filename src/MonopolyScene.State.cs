@@ -7,7 +7,6 @@ using Oblalin.Server;
 using Elnovex;
 using FireSocket.Packets;
 
-/* game state and the way to the servers */
 public partial class MonopolyScene : OblalinMonoBehaviour
 {
 	private CommandHandler _commandHandler = CommandHandler.getInstance();

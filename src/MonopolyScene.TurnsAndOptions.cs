@@ -9,7 +9,6 @@ using Oblalin.Model;
 using FireSocket.Packets;
 using Elnovex;
 
-/* main game logic */
 public partial class MonopolyScene : OblalinMonoBehaviour
 {
     /// <summary>
