@@ -323,7 +323,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		passToPlayerPanel.SetActive(false);
 		
 		gameOverPanel = Utils.FindInactiveGameObject(uiCanvas, "GameOverPanel");
-		gameOverPanel.transform.Find("Panel/LobbyButton").GetComponent<Button>().onClick.AddListener(() => { StartCoroutine(ShowInitSceneDelayed()); });
+		gameOverPanel.transform.Find("Panel/LobbyButton").GetComponent<Button>().onClick.AddListener(() => { StartCoroutine(LoadExitSceneDelayed()); });
 		gameOverPanel.SetActive(false);
 		
 		seatOutPanel = Utils.FindInactiveGameObject(uiCanvas, "SeatOutPanel");

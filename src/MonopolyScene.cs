@@ -175,14 +175,14 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			
 			// Solo games take the robot count from robotLevels, so this must run after any level
 			// override above; pass-and-play uses the requested count directly.
-			int _numRobots = isRobots ? SinglePlayerServer.robotLevels.Length : ptpAddRobots;
+			int numRobots = isRobots ? SinglePlayerServer.robotLevels.Length : ptpAddRobots;
 			
 			
 			// A restore takes player count and start money from the save, and the house-rule flags
 			// are passed as false here.
 			if (isRestored)
 			{
-				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, gameState.players.Length, _numRobots, gameState.startMoney, false, false, false, false, false);
+				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, gameState.players.Length, numRobots, gameState.startMoney, false, false, false, false, false);
 				_singlePlayerController.tutorialMode = this.tutorialMode;
 				
 				if (!isRobots)
@@ -215,7 +215,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 					SinglePlayerServer.soloPlayerName = playerName;
 				}
                 
-				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, numPlayers, _numRobots, startMoney, rentInJail, parkingPays, preboughtLands, isFastMode, isSpeedDice);
+				_singlePlayerController = new SinglePlayerController (!isRobots, false, _commandHandler, numPlayers, numRobots, startMoney, rentInJail, parkingPays, preboughtLands, isFastMode, isSpeedDice);
 				_singlePlayerController.tutorialMode = this.tutorialMode;
 				
 				if (!isRobots)
@@ -254,13 +254,13 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			int startMoney             = Utils.parseInt(Scenes.getParam("startMoney"));
 			int btAddRobots            = Utils.parseInt(Scenes.getParam("btAddRobots"));
 			
-			GameState gameObj = null;
+			GameState gameState = null;
 			if (isBTRestored)
 			{
 				try
 				{
 					string serializedState = Scenes.getParam("restoreGame");
-					gameObj = (GameState) WrapSerializer.DeserializeObject(serializedState, typeof(GameState));
+					gameState = (GameState) WrapSerializer.DeserializeObject(serializedState, typeof(GameState));
 				}
 				catch (Exception e)
 				{
@@ -310,7 +310,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 																	// isBTRestored false, and the host built a new game.
 																	if (isBTRestored)
 																	{
-																		this.StartCoroutine(RestoreTheGame(gameObj));
+																		this.StartCoroutine(RestoreTheGame(gameState));
 																	}
 																	else
 																	{
@@ -366,7 +366,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 				{
 					// A restored host game passes zero players and money; they come from the saved
 					// state at restore time.
-					_singlePlayerController = new SinglePlayerController(false, true, _commandHandler, 0, gameObj.numRobots, 0, false, false, false, false, false);
+					_singlePlayerController = new SinglePlayerController(false, true, _commandHandler, 0, gameState.numRobots, 0, false, false, false, false, false);
 					_singlePlayerController.setBluetoothPlayers(devices);
 					if (_model.selectedPawn.Length > 0  &&  _singlePlayerController.self != null  &&  _singlePlayerController.self.extras != null)
 					{
@@ -488,7 +488,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		_model.reportProblem(problem);
 	}
 	
-	private IEnumerator ShowInitSceneDelayed()
+	private IEnumerator LoadExitSceneDelayed()
 	{
 		yield return new WaitForSeconds (2.0f);
 		loadExitScene();
@@ -884,9 +884,9 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		}
 		
 		// The pawn lookup prefers pawnID and falls back to colorID when it is null or empty.
-		GameObject playerView = ( player.pawnID != string.Empty  &&  player.pawnID != null )? playerPawns[player.pawnID] : playerPawns[player.colorID];
+		GameObject pawn = ( player.pawnID != string.Empty  &&  player.pawnID != null )? playerPawns[player.pawnID] : playerPawns[player.colorID];
 		
-		cashParticle.transform.position = playerView.transform.position;
+		cashParticle.transform.position = pawn.transform.position;
 		cashParticle.GetComponent<ParticleSystem>().Stop();
 		cashParticle.GetComponent<ParticleSystem>().Play();
 		SoundUtils.instance.playSound(SoundUtils.COIN_DROP, 0f, -1);
@@ -954,8 +954,8 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 		player.bancrpted = true;
 		
 		// Six-player games use a separate bankrupt panel sprite sized for that layout.
-		String playerViewIDSuffix = (_model.view.players.Count != 6) ? string.Empty : "_6players";
-		var playerPanelBankrupt = Resources.Load<Sprite>("Images/player/panel_bankrupt" + playerViewIDSuffix);
+		String spriteSuffix = (_model.view.players.Count != 6) ? string.Empty : "_6players";
+		var playerPanelBankrupt = Resources.Load<Sprite>("Images/player/panel_bankrupt" + spriteSuffix);
 		
 		playerViews[player.viewID].GetComponent<Image>().sprite = playerPanelBankrupt;
 		
@@ -968,12 +968,12 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 			Utils.trace("[ERROR] PLAYER PAWN NOT FOUND #2 key::" + pawnIDNonNull);
 		}
 		
-		GameObject playerView = playerPawns.ContainsKey( pawnIDNonNull ) ? playerPawns[pawnIDNonNull] : null;
+		GameObject pawn = playerPawns.ContainsKey( pawnIDNonNull ) ? playerPawns[pawnIDNonNull] : null;
 		
 		// The bankrupt effect is added only to other players' pawns, not the local player's.
-		if (playerView != null  &&  _model.player != player)
+		if (pawn != null  &&  _model.player != player)
 		{
-			BankruptMono bankrupt = playerView.AddComponent<BankruptMono>();
+			BankruptMono bankrupt = pawn.AddComponent<BankruptMono>();
 			bankrupt.Bankrupt();
 		}
 	}
