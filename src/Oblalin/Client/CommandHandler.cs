@@ -747,10 +747,10 @@ namespace Oblalin.Client
 					break;
 				}
 				
-				// The pawn is flipped when it moves to cell 10 from a later cell.
-				bool doFlip 	= goto_land.landID == 10 && movePlayerGL.placeIndex > 10;
+				// The pawn steps backward when it moves to cell 10 from a later cell.
+				bool isBackward 	= goto_land.landID == 10 && movePlayerGL.placeIndex > 10;
 				
-				view.StartCoroutine(view.PawnMovement(movePlayerGL, movePlayerGL.placeIndex, goto_land.landID, doFlip, goto_land.isJail));
+				view.StartCoroutine(view.PawnMovement(movePlayerGL, movePlayerGL.placeIndex, goto_land.landID, isBackward, goto_land.isJail));
 				
 				// card1 must be read before placeIndex is updated below, because it is the land
 				// the pawn leaves. Moving from one station to another plays the subway sound.
@@ -772,9 +772,9 @@ namespace Oblalin.Client
 					break;
 				}
 				
-				bool doFlipP 	= goto_prison.landID == 10 && movePlayerJail.placeIndex > 10;
+				bool isBackwardToJail 	= goto_prison.landID == 10 && movePlayerJail.placeIndex > 10;
 				
-				view.StartCoroutine(view.PawnMovement(movePlayerJail, movePlayerJail.placeIndex, goto_prison.landID, doFlipP, true));
+				view.StartCoroutine(view.PawnMovement(movePlayerJail, movePlayerJail.placeIndex, goto_prison.landID, isBackwardToJail, true));
 				movePlayerJail.placeIndex = goto_prison.landID;
 			break;
 			
@@ -786,7 +786,7 @@ namespace Oblalin.Client
 	                Utils.trace("[ERROR] goto_land player " + go_back.playerID + " not exist");
 	                break;
 	            }
-	            // Moving back always flips the pawn and never counts as jail.
+	            // go_back always moves the pawn backward and never counts as jail.
 	            view.StartCoroutine(view.PawnMovement(movePlayerGB, movePlayerGB.placeIndex, go_back.landID, true, false));
 	            movePlayerGB.placeIndex = go_back.landID;
 			break;
@@ -915,16 +915,16 @@ namespace Oblalin.Client
 			case "offer_response":
 				OfferResponseCmd offerResponse = (OfferResponseCmd)message;
 				
-				PlayerVO choiser = view.getPlayerByID(offerResponse.playerID);
+				PlayerVO chooser = view.getPlayerByID(offerResponse.playerID);
 				
 				if(offerResponse.accept == true) {
 					view.removePanels();
 				}else{
-					if(choiser == null) {
+					if(chooser == null) {
 						Utils.trace("[ERROR]offer response plr not found: " + offerResponse.playerID);
 						break;
 					}
-					ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(choiser.username + ' ' + Texts.inst.get("denied your offer"));
+					ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(chooser.username + ' ' + Texts.inst.get("denied your offer"));
 					if(view.tradePanel != null) {
 						view.tradePanel.GetComponent<TradePanel>().enableControls();
 					}
@@ -1056,8 +1056,8 @@ namespace Oblalin.Client
 			
 	        case "player_bankrupcy":
 	            PlayerBankrupcyCmd playerBankrupcyCmd = (PlayerBankrupcyCmd)message;
-	            PlayerVO bancruptPlr = view.getPlayerByID(playerBankrupcyCmd.playerID);
-	            view.bankruptPlayer(bancruptPlr);
+	            PlayerVO bankruptPlr = view.getPlayerByID(playerBankrupcyCmd.playerID);
+	            view.bankruptPlayer(bankruptPlr);
 	            break;
 	        case "chat room msg":
 	            ChatRoomCmd chatMsg = (ChatRoomCmd)message;
