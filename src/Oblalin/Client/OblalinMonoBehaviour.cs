@@ -32,15 +32,15 @@ namespace Oblalin.Client {
 		protected virtual void OblalinUpdate() {
 			if(OblalinMonoBehaviour.pendingScene!=string.Empty) {
 				Utils.trace("[SCENE] "+OblalinMonoBehaviour.pendingScene);
-				// Assumes a root object named "Scripts" with a MonoBehaviour; if it is absent, ss
+				// Assumes a root object named "Scripts" with a MonoBehaviour; if it is absent, scripts
 				// is null and the switch throws.
-				GameObject ss=GameObject.Find("/Scripts");
-				MonoBehaviour m=ss.GetComponent<MonoBehaviour>();
+				GameObject scripts=GameObject.Find("/Scripts");
+				MonoBehaviour m=scripts.GetComponent<MonoBehaviour>();
 				System.Type type =m.GetType();
 				// Called by reflection so any scene script may expose a public parameterless
 				// OnSceneExit without a shared base type.
-				MethodInfo mx = type.GetMethod("OnSceneExit", BindingFlags.Instance | BindingFlags.Public);
-				if(mx!=null) mx.Invoke(m, new object[] {});
+				MethodInfo onSceneExit = type.GetMethod("OnSceneExit", BindingFlags.Instance | BindingFlags.Public);
+				if(onSceneExit!=null) onSceneExit.Invoke(m, new object[] {});
 				// Keeps the game scene running while the app is unfocused.
 				if(OblalinMonoBehaviour.pendingScene=="MonopolyScene") Application.runInBackground=true;
 				Scenes.currentSceneName=OblalinMonoBehaviour.pendingScene;
@@ -77,8 +77,8 @@ namespace Oblalin.Client {
 				this.model.facebookWaiting=false;
 				// An abandoner ID of "0" or empty means nobody left, so the popup reports a
 				// timeout instead of a name.
-				string nn=((gameResp.abandonerID!="0" && gameResp.abandonerID!=string.Empty)?gameResp.abandonerNickname:Texts.inst.get("timeout"));
-				ElnovexSingleton<PopupManager>.instance.ShowPopup(Texts.inst.get("The game is aborted by") +" "+ nn);
+				string abandonerName=((gameResp.abandonerID!="0" && gameResp.abandonerID!=string.Empty)?gameResp.abandonerNickname:Texts.inst.get("timeout"));
+				ElnovexSingleton<PopupManager>.instance.ShowPopup(Texts.inst.get("The game is aborted by") +" "+ abandonerName);
 			}
 		}
 
