@@ -906,8 +906,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 	{
 		if (cells != null  &&  cells[landID] != null)
 		{
-			Vector3 particlePos = cells[landID].transform.position;
-			Vector3 olympicsPos = new Vector3(particlePos.x, particlePos.y, particlePos.z);
+			Vector3 olympicsPos = cells[landID].transform.position;
 			// Lands 20 to 30 lie on the jail-side track, where the marker is lowered by 1.6 units.
 			if (landID >= 20 && landID <= 30)	// jail track
 			{

@@ -256,10 +256,9 @@ namespace Oblalin.Client
 						_model.SPEED_MOVE_AFTER_X = Utils.parseInt(startCmd.speedMoveAfter);
 					
 					view.places = startCmd.places;
-					PlayerColorCmd[] colors = startCmd.playerColors;
 					// Assigns starting money and color per player. An unknown ID stops the loop,
 					// so any players after it keep their previous money and color.
-					foreach(PlayerColorCmd colorNum in colors)
+					foreach(PlayerColorCmd colorNum in startCmd.playerColors)
 					{
 						PlayerVO player = view.getPlayerByID(colorNum.playerID);
 						if(player == null){
@@ -347,8 +346,7 @@ namespace Oblalin.Client
 					// keyed by pawnID or, when that is empty, by colorID, matching how pawns were
 					// turned on above.
 					if(startCmd.pawns != null){
-						PawnCmd[] paws = startCmd.pawns;
-						foreach(PawnCmd p in paws)
+						foreach(PawnCmd p in startCmd.pawns)
 						{
 							PlayerVO player = view.getPlayerByID(p.playerID);
 							int pawnPosition = p.pawnIndex;
@@ -556,8 +554,7 @@ namespace Oblalin.Client
 						ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Unable to buy - not enough money");
 					}
 					//ACH TEST
-					AchievementsManager am = AchievementsManager.getInstance();
-	                am.checkColorMonopoly(view.propertyCards);
+	                AchievementsManager.getInstance().checkColorMonopoly(view.propertyCards);
 					
 					if(view.tutorialMode)
 	                {
@@ -567,8 +564,7 @@ namespace Oblalin.Client
 	
 	            case "buy_auction_please":
 	                BuyAuctionCmd buy_or_auction = (BuyAuctionCmd)message;
-	                int landID = buy_or_auction.landID;
-	                view.showForSalePanel(landID);
+	                view.showForSalePanel(buy_or_auction.landID);
 	                break;
 	
 	            case "pay_rent":
@@ -589,9 +585,8 @@ namespace Oblalin.Client
 	            break;
 			case "update_money":
 				UpdateMoneyCmd update_money = (UpdateMoneyCmd)message;
-				PlayerMoneyCmd[] playerMoneys = update_money.players;
 				
-				foreach(PlayerMoneyCmd moneyPlayer in playerMoneys)
+				foreach(PlayerMoneyCmd moneyPlayer in update_money.players)
 				{
 					PlayerVO player = view.getPlayerByID(moneyPlayer.playerID);
 					
@@ -1001,8 +996,7 @@ namespace Oblalin.Client
 				}
 				
 				if(message.errorCode == 0) {
-					bool mortage = mortage_response.mortaging;
-					if (mortage) {
+					if (mortage_response.mortaging) {
 						SoundUtils.instance.playSound(SoundUtils.MORTGAGE, 0f, -1);
 					} else {
 						SoundUtils.instance.playSound(SoundUtils.UNMORTGAGE, 0f, -1);
@@ -1169,9 +1163,8 @@ namespace Oblalin.Client
 				
 			case "immunity":
 				ImmunityCmd immunity = (ImmunityCmd)message;
-				int ownerID = immunity.playerID;
 				
-		        PlayerVO immunityOwner = view.getPlayerByID(ownerID);
+		        PlayerVO immunityOwner = view.getPlayerByID(immunity.playerID);
 	          
 				// Adds the shield as a second material on the first renderer. The next
 				// current_player_turn removes it again.
@@ -1292,9 +1285,8 @@ namespace Oblalin.Client
 			
 			case "user_left":
 				UserLeftCmd userLeftCmd = (UserLeftCmd)message;
-				int userLeftID = userLeftCmd.playerID;
 				string userLeftReason = userLeftCmd.reason;
-				PlayerVO userLeftPlr = view.getPlayerByID(userLeftID);
+				PlayerVO userLeftPlr = view.getPlayerByID(userLeftCmd.playerID);
 				
 				// The local player does not see a status line about themselves leaving. The chat
 				// line is added in every case, with "X" for an unknown player.
@@ -1313,8 +1305,7 @@ namespace Oblalin.Client
 			
 			case "user_joined":
 				UserJoinedCmd userJoinedCmd = (UserJoinedCmd)message;
-				int userJoinedID = userJoinedCmd.playerID;
-				PlayerVO userJoinedPlr = view.getPlayerByID(userJoinedID);
+				PlayerVO userJoinedPlr = view.getPlayerByID(userJoinedCmd.playerID);
 				
 				if(userJoinedPlr != null && !view.gameOver) {
 					string status = userJoinedPlr.username + " " + Texts.inst.get("entered");

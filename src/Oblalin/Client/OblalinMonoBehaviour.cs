@@ -36,10 +36,9 @@ namespace Oblalin.Client {
 				// is null and the switch throws.
 				GameObject scripts=GameObject.Find("/Scripts");
 				MonoBehaviour m=scripts.GetComponent<MonoBehaviour>();
-				System.Type type =m.GetType();
 				// Called by reflection so any scene script may expose a public parameterless
 				// OnSceneExit without a shared base type.
-				MethodInfo onSceneExit = type.GetMethod("OnSceneExit", BindingFlags.Instance | BindingFlags.Public);
+				MethodInfo onSceneExit = m.GetType().GetMethod("OnSceneExit", BindingFlags.Instance | BindingFlags.Public);
 				if(onSceneExit!=null) onSceneExit.Invoke(m, new object[] {});
 				// Keeps the game scene running while the app is unfocused.
 				if(OblalinMonoBehaviour.pendingScene=="MonopolyScene") Application.runInBackground=true;
