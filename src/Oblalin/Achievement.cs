@@ -36,7 +36,7 @@ namespace Oblalin{
             public bool isStorageCompleted() {
 
                 if(Config.OS == "steam") {
-                    bool isAchieved = default(bool);
+                    bool isAchieved;
                     if (!SteamManager.Initialized || !AchievementsManager.getInstance().steamStatsLoaded)
                         return false;
                     
