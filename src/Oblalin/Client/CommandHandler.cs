@@ -256,10 +256,9 @@ namespace Oblalin.Client
 						_model.SPEED_MOVE_AFTER_X = Utils.parseInt(startCmd.speedMoveAfter);
 					
 					view.places = startCmd.places;
-					PlayerColorCmd[] colors = startCmd.playerColors;
 					// Assigns starting money and color per player. An unknown ID stops the loop,
 					// so any players after it keep their previous money and color.
-					foreach(PlayerColorCmd colorNum in colors)
+					foreach(PlayerColorCmd colorNum in startCmd.playerColors)
 					{
 						PlayerVO player = view.getPlayerByID(colorNum.playerID);
 						if(player == null){
@@ -347,8 +346,7 @@ namespace Oblalin.Client
 					// keyed by pawnID or, when that is empty, by colorID, matching how pawns were
 					// turned on above.
 					if(startCmd.pawns != null){
-						PawnCmd[] paws = startCmd.pawns;
-						foreach(PawnCmd p in paws)
+						foreach(PawnCmd p in startCmd.pawns)
 						{
 							PlayerVO player = view.getPlayerByID(p.playerID);
 							int pawnPosition = p.pawnIndex;
@@ -556,8 +554,7 @@ namespace Oblalin.Client
 						ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Unable to buy - not enough money");
 					}
 					//ACH TEST
-					AchievementsManager am = AchievementsManager.getInstance();
-	                am.checkColorMonopoly(view.propertyCards);
+	                AchievementsManager.getInstance().checkColorMonopoly(view.propertyCards);
 					
 					if(view.tutorialMode)
 	                {
@@ -567,8 +564,7 @@ namespace Oblalin.Client
 	
 	            case "buy_auction_please":
 	                BuyAuctionCmd buy_or_auction = (BuyAuctionCmd)message;
-	                int landID = buy_or_auction.landID;
-	                view.showForSalePanel(landID);
+	                view.showForSalePanel(buy_or_auction.landID);
 	                break;
 	
 	            case "pay_rent":
@@ -589,9 +585,8 @@ namespace Oblalin.Client
 	            break;
 			case "update_money":
 				UpdateMoneyCmd update_money = (UpdateMoneyCmd)message;
-				PlayerMoneyCmd[] playerMoneys = update_money.players;
 				
-				foreach(PlayerMoneyCmd moneyPlayer in playerMoneys)
+				foreach(PlayerMoneyCmd moneyPlayer in update_money.players)
 				{
 					PlayerVO player = view.getPlayerByID(moneyPlayer.playerID);
 					
@@ -747,10 +742,10 @@ namespace Oblalin.Client
 					break;
 				}
 				
-				// The pawn is flipped when it moves to cell 10 from a later cell.
-				bool doFlip 	= goto_land.landID == 10 && movePlayerGL.placeIndex > 10;
+				// The pawn steps backward when it moves to cell 10 from a later cell.
+				bool isBackward 	= goto_land.landID == 10 && movePlayerGL.placeIndex > 10;
 				
-				view.StartCoroutine(view.PawnMovement(movePlayerGL, movePlayerGL.placeIndex, goto_land.landID, doFlip, goto_land.isJail));
+				view.StartCoroutine(view.PawnMovement(movePlayerGL, movePlayerGL.placeIndex, goto_land.landID, isBackward, goto_land.isJail));
 				
 				// card1 must be read before placeIndex is updated below, because it is the land
 				// the pawn leaves. Moving from one station to another plays the subway sound.
@@ -772,9 +767,9 @@ namespace Oblalin.Client
 					break;
 				}
 				
-				bool doFlipP 	= goto_prison.landID == 10 && movePlayerJail.placeIndex > 10;
+				bool isBackwardToJail 	= goto_prison.landID == 10 && movePlayerJail.placeIndex > 10;
 				
-				view.StartCoroutine(view.PawnMovement(movePlayerJail, movePlayerJail.placeIndex, goto_prison.landID, doFlipP, true));
+				view.StartCoroutine(view.PawnMovement(movePlayerJail, movePlayerJail.placeIndex, goto_prison.landID, isBackwardToJail, true));
 				movePlayerJail.placeIndex = goto_prison.landID;
 			break;
 			
@@ -786,7 +781,7 @@ namespace Oblalin.Client
 	                Utils.trace("[ERROR] goto_land player " + go_back.playerID + " not exist");
 	                break;
 	            }
-	            // Moving back always flips the pawn and never counts as jail.
+	            // go_back always moves the pawn backward and never counts as jail.
 	            view.StartCoroutine(view.PawnMovement(movePlayerGB, movePlayerGB.placeIndex, go_back.landID, true, false));
 	            movePlayerGB.placeIndex = go_back.landID;
 			break;
@@ -915,16 +910,16 @@ namespace Oblalin.Client
 			case "offer_response":
 				OfferResponseCmd offerResponse = (OfferResponseCmd)message;
 				
-				PlayerVO choiser = view.getPlayerByID(offerResponse.playerID);
+				PlayerVO chooser = view.getPlayerByID(offerResponse.playerID);
 				
 				if(offerResponse.accept == true) {
 					view.removePanels();
 				}else{
-					if(choiser == null) {
+					if(chooser == null) {
 						Utils.trace("[ERROR]offer response plr not found: " + offerResponse.playerID);
 						break;
 					}
-					ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(choiser.username + ' ' + Texts.inst.get("denied your offer"));
+					ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(chooser.username + ' ' + Texts.inst.get("denied your offer"));
 					if(view.tradePanel != null) {
 						view.tradePanel.GetComponent<TradePanel>().enableControls();
 					}
@@ -1001,8 +996,7 @@ namespace Oblalin.Client
 				}
 				
 				if(message.errorCode == 0) {
-					bool mortage = mortage_response.mortaging;
-					if (mortage) {
+					if (mortage_response.mortaging) {
 						SoundUtils.instance.playSound(SoundUtils.MORTGAGE, 0f, -1);
 					} else {
 						SoundUtils.instance.playSound(SoundUtils.UNMORTGAGE, 0f, -1);
@@ -1056,8 +1050,8 @@ namespace Oblalin.Client
 			
 	        case "player_bankrupcy":
 	            PlayerBankrupcyCmd playerBankrupcyCmd = (PlayerBankrupcyCmd)message;
-	            PlayerVO bancruptPlr = view.getPlayerByID(playerBankrupcyCmd.playerID);
-	            view.bankruptPlayer(bancruptPlr);
+	            PlayerVO bankruptPlr = view.getPlayerByID(playerBankrupcyCmd.playerID);
+	            view.bankruptPlayer(bankruptPlr);
 	            break;
 	        case "chat room msg":
 	            ChatRoomCmd chatMsg = (ChatRoomCmd)message;
@@ -1169,9 +1163,8 @@ namespace Oblalin.Client
 				
 			case "immunity":
 				ImmunityCmd immunity = (ImmunityCmd)message;
-				int ownerID = immunity.playerID;
 				
-		        PlayerVO immunityOwner = view.getPlayerByID(ownerID);
+		        PlayerVO immunityOwner = view.getPlayerByID(immunity.playerID);
 	          
 				// Adds the shield as a second material on the first renderer. The next
 				// current_player_turn removes it again.
@@ -1292,9 +1285,8 @@ namespace Oblalin.Client
 			
 			case "user_left":
 				UserLeftCmd userLeftCmd = (UserLeftCmd)message;
-				int userLeftID = userLeftCmd.playerID;
 				string userLeftReason = userLeftCmd.reason;
-				PlayerVO userLeftPlr = view.getPlayerByID(userLeftID);
+				PlayerVO userLeftPlr = view.getPlayerByID(userLeftCmd.playerID);
 				
 				// The local player does not see a status line about themselves leaving. The chat
 				// line is added in every case, with "X" for an unknown player.
@@ -1313,8 +1305,7 @@ namespace Oblalin.Client
 			
 			case "user_joined":
 				UserJoinedCmd userJoinedCmd = (UserJoinedCmd)message;
-				int userJoinedID = userJoinedCmd.playerID;
-				PlayerVO userJoinedPlr = view.getPlayerByID(userJoinedID);
+				PlayerVO userJoinedPlr = view.getPlayerByID(userJoinedCmd.playerID);
 				
 				if(userJoinedPlr != null && !view.gameOver) {
 					string status = userJoinedPlr.username + " " + Texts.inst.get("entered");
