@@ -218,7 +218,7 @@ public class BluetoothScene : OblalinMonoBehaviour
 				Destroy(child.gameObject);
 			}
 
-			pawnsMenu = (GameObject)(GameObject)Instantiate (Resources.Load ("Prefabs/PawnsMenu"));
+			pawnsMenu = (GameObject)Instantiate (Resources.Load ("Prefabs/PawnsMenu"));
 			pawnsMenu.GetComponent<PawnsMenuMono>().isAnonymousUser = Config.ENABLE_IAP;
 			pawnsMenu.transform.SetParent(parent.transform, false);
 			pawnsMenu.SetActive(false);
@@ -232,7 +232,7 @@ public class BluetoothScene : OblalinMonoBehaviour
 				Destroy(child.gameObject);
 			}
 
-			boardsMenu = (GameObject)(GameObject)Instantiate (Resources.Load ("Prefabs/BoardMenu"));
+			boardsMenu = (GameObject)Instantiate (Resources.Load ("Prefabs/BoardMenu"));
 			boardsMenu.GetComponent<BoardsMenuMono>().isAnonymousUser = Config.ENABLE_IAP;
 			boardsMenu.transform.SetParent(parent.transform, false);
 			boardsMenu.SetActive(false);
@@ -318,7 +318,7 @@ public class BluetoothScene : OblalinMonoBehaviour
         int c = 0;
         foreach (KeyValuePair<int, BTDevice> pair in devices) 
         {
-            player = (GameObject)(GameObject)Instantiate(Resources.Load("Prefabs/BluetoothDeviceItem"));
+            player = (GameObject)Instantiate(Resources.Load("Prefabs/BluetoothDeviceItem"));
 
             player.name = "player_" + pair.Key;
             player.transform.Find("NicknameText").GetComponent<Text>().text = pair.Value.name;

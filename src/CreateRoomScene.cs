@@ -294,7 +294,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     }
 
     void onBackClick() {
-        Scenes.Load("LoggedLobbyScene", (Dictionary<string, string>) null);
+        Scenes.Load("LoggedLobbyScene");
     }
 
     void onCreateClick() {

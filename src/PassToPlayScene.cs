@@ -56,7 +56,7 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
         // Player count is applied before the names and robots are restored. select() shows or
         // hides fields 3 to 6 and resets the robot slider to 0, with a new maximum.
         this.select(PlayerPrefs.GetInt("ptpNumPlayers", 2));
-        this.moneySlider.value = (float)PlayerPrefs.GetInt("ptpMoney", 2000);
+        this.moneySlider.value = PlayerPrefs.GetInt("ptpMoney", 2000);
         this.MoneySliderChange(this.moneySlider.value);
 
         // Names for fields hidden by the player count are not restored here, so those fields keep
@@ -84,14 +84,14 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
 		// This must come after select(), because select() zeroes the slider and sets maxValue to
 		// players minus 2. A stored robot count above that maximum is clamped by the slider.
 		this.addNumRobots = PlayerPrefs.GetInt("ptpNumRobots", 0);
-		this.numRobotsSlider.value = (float)this.addNumRobots;
+		this.numRobotsSlider.value = this.addNumRobots;
 		this.NumRobotsSliderChange(this.numRobotsSlider.value);
 
         // The yes/no toggles are sliders where 1 means yes and 0 means no. The stored values are 0
         // or 1.
-        this.rentToggle.value = (float)PlayerPrefs.GetInt("ptpRentInJail", 0);
-        this.preboughtToggle.value = (float)PlayerPrefs.GetInt("ptpPreboughtLands", 0);
-        this.speedDiceToggle.value = (float)PlayerPrefs.GetInt("ptpSpeedDice", 0);
+        this.rentToggle.value = PlayerPrefs.GetInt("ptpRentInJail", 0);
+        this.preboughtToggle.value = PlayerPrefs.GetInt("ptpPreboughtLands", 0);
+        this.speedDiceToggle.value = PlayerPrefs.GetInt("ptpSpeedDice", 0);
     }
 
     /// <summary>

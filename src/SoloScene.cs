@@ -191,7 +191,7 @@ public class SoloScene : OblalinMonoBehaviour
         boardsMenu.SetActive(false);
 
         dicesMenu = Utils.FindInactiveGameObject(soloCanvas, "DicesImagePanel");
-        GameObject subdiceMenu = dicesMenu.transform.Find("DicesMenu").gameObject as GameObject;
+        GameObject subdiceMenu = dicesMenu.transform.Find("DicesMenu").gameObject;
         subdiceMenu.GetComponent<DicesMenuMono>().isAnonymousUser = Config.ENABLE_IAP;
         // The dice menu already exists in the scene rather than coming from a prefab, so it is
         // only hidden, not rebuilt.

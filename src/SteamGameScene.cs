@@ -445,7 +445,7 @@ public class SteamGameScene : OblalinMonoBehaviour
             // A toggle counts as on only when its slider value is exactly 1.
             _model.connection.Send("new fb table", new NewFBTable(participants.ToArray(),
               this._model.gameType,
-              new NewFBTableCustomData((int)this.selectedMoney, this.rentToggle.value == 1, this.fastGameToggle.value == 1, this.preboughtToggle.value == 1, this.speedDiceToggle.value == 1)));
+              new NewFBTableCustomData(this.selectedMoney, this.rentToggle.value == 1, this.fastGameToggle.value == 1, this.preboughtToggle.value == 1, this.speedDiceToggle.value == 1)));
         }
     }
 
