@@ -6,6 +6,7 @@ using FireSocket.Packets.Incoming;
 using System;
 using FireSocket.Packets;
 using System.Collections.Generic;
+using Elnovex;
 using Oblalin.Client;
 
 public class CreateRoomScene : OblalinMonoBehaviour {
@@ -178,7 +179,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
         // IndexOf == 0 means the nickname starts with "Guest". On "apple" guests get through here,
         // while onCoinsClick blocks guests only on "android".
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS != "apple") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 
@@ -188,7 +189,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     void onBoardClick() {
 
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS != "apple") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 
@@ -204,7 +205,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     void onCoinsClick() {
 
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS == "android") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 
+using Elnovex;
 using Oblalin.Client;
 
 public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
@@ -38,7 +39,7 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 
 
 		if (!SteamManager.Initialized) {
-			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(
+			PopupManager.instance.ShowPopup(
 				"Unable to initialize Steam. Please login to Steam and try again");
 			Utils.trace("Unable to initialize Steam. Please login to Steam and try again");
 			logginIn = false;
@@ -182,13 +183,13 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 
 	private void onRegisterFailed(WWW www) {
 		Utils.trace("[ERROR] onRegisterFailed " + www.text);
-		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Register failed. Reason: " + www.error);
+		PopupManager.instance.ShowPopup("Register failed. Reason: " + www.error);
 		logginIn = false;
 	}
 
 	private void onRegisterTimeout() {
 		Utils.trace("[ERROR] onRegisterTimeout ");
-		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Register Timed out. Do you have internet? Please try again");
+		PopupManager.instance.ShowPopup("Register Timed out. Do you have internet? Please try again");
 		logginIn = false;
 	}
 
@@ -204,14 +205,14 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 			string[] responseArr = response.Split(',');
 
 			if (responseArr == null) {
-				ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Register Response Error");
+				PopupManager.instance.ShowPopup("Register Response Error");
 				logginIn = false;
 				return;
 			}
 
 			if (responseArr.Length < 6) {
 				Utils.trace("[ERROR] RESPONSE ARR: " + response);
-				ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Login failed. Response error: " + response));
+				PopupManager.instance.ShowPopup(Texts.inst.get("Login failed. Response error: " + response));
 				logginIn = false;
 				return;
 			}
@@ -236,7 +237,7 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 
 			Scenes.Load("LoggedLobbyScene");
 		} else {
-			ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup("Register failed. Reason: " + response);
+			PopupManager.instance.ShowPopup("Register failed. Reason: " + response);
 			logginIn = false;
 		}
 	}
@@ -266,7 +267,7 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 	}
 
 	private void showProblematicNickname(string errID) {
-		ElnovexSingleton<Elnovex.PopupManager>.instance.ShowInputPopup(
+		PopupManager.instance.ShowInputPopup(
 			Texts.inst.get("Select username") + "\n\n<color=highlight>" + errID + "</color>",
 			string.Empty,
 			string.Empty,
