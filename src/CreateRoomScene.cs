@@ -271,9 +271,9 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     /// round(2050, 100) is 20.5 → 20 → 2000, but round(2150, 100) is 21.5 → 22 → 2200.
     /// </summary>
     float round(int num,int places) {
-        float x = num / (float)places;
-        float X = Mathf.Round(x);
-        return X * places;
+        float res = num / (float)places;
+        float rounded = Mathf.Round(res);
+        return rounded * places;
     }
 
     public void MoneySliderChange(float newValue) {

@@ -306,9 +306,9 @@ public class FacebookGameScene : OblalinMonoBehaviour {
     /// result is 1200.
     /// </summary>
     float round(int num, int places) {
-        float y = (float)num / places;
-        float z = Mathf.Round(y);
-        return z * places;
+        float res = (float)num / places;
+        float rounded = Mathf.Round(res);
+        return rounded * places;
     }
 
     public void MoneySliderChange(

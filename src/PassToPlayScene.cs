@@ -239,9 +239,9 @@ public class PassToPlayScene : Oblalin.Client.OblalinMonoBehaviour
     /// </summary>
     private float round(int num, int places)
     {
-        float temp = (float)num / places;
-        float temp2 = Mathf.Round(temp);
-        return temp2 * places;
+        float res = (float)num / places;
+        float rounded = Mathf.Round(res);
+        return rounded * places;
     }
 
     private void onPawnClick()
