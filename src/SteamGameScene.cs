@@ -493,19 +493,19 @@ public class SteamGameScene : OblalinMonoBehaviour
         {
             // Every rebuild starts with the checkmark hidden, whatever the friend's selected flag
             // is.
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/FacebookPlayerItem"));
-            Text component = gameObject.transform.Find("NameText").GetComponent<Text>();
-            component.text = string.Empty + current.name;
-            Image component2 = gameObject.transform.Find("OnlineImage").GetComponent<Image>();
-            string str = (current.online != 2) ? ((current.online != 1) ? "offline" : "busy") : "online";
-            component2.sprite = Resources.Load<Sprite>("Images/" + str);
-            GameObject gameObject2 = gameObject.transform.Find("CheckmarkImage").gameObject;
-            gameObject2.SetActive(false);
-            ScrollableItemClick component3 = gameObject.transform.GetComponent<ScrollableItemClick>();
-            component3.gameFriend = current;
-            LoadImage component4 = gameObject.transform.Find("AvatarImage").GetComponent<LoadImage>();
-            component4.load(current.avatarURL);
-            gameObject.transform.SetParent(this.scrollHolderImagePlayers.transform);
+            GameObject item = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/FacebookPlayerItem"));
+            Text nameText = item.transform.Find("NameText").GetComponent<Text>();
+            nameText.text = string.Empty + current.name;
+            Image onlineImage = item.transform.Find("OnlineImage").GetComponent<Image>();
+            string imgName = (current.online != 2) ? ((current.online != 1) ? "offline" : "busy") : "online";
+            onlineImage.sprite = Resources.Load<Sprite>("Images/" + imgName);
+            GameObject checkmarkImage = item.transform.Find("CheckmarkImage").gameObject;
+            checkmarkImage.SetActive(false);
+            ScrollableItemClick component = item.transform.GetComponent<ScrollableItemClick>();
+            component.gameFriend = current;
+            LoadImage avatarImage = item.transform.Find("AvatarImage").GetComponent<LoadImage>();
+            avatarImage.load(current.avatarURL);
+            item.transform.SetParent(this.scrollHolderImagePlayers.transform);
         }
     }
     private void onLoadFailed(WWW www)
@@ -518,8 +518,8 @@ public class SteamGameScene : OblalinMonoBehaviour
     }
     private void onItemClick(Canvas target)
     {
-        GameObject gameObject = target.transform.Find("CheckmarkImage").GetComponent<Image>().transform.gameObject;
-        gameObject.SetActive(true);
+        GameObject checkmarkImage = target.transform.Find("CheckmarkImage").GetComponent<Image>().transform.gameObject;
+        checkmarkImage.SetActive(true);
     }
 
     public void invalidateInvites()
@@ -549,28 +549,28 @@ public class SteamGameScene : OblalinMonoBehaviour
 
         foreach (SteamInvitableFriend friend in filteredFriends)
         {
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/SteamPlayerItem"));
+            GameObject item = (GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/SteamPlayerItem"));
 
-            Text component = gameObject.transform.Find("NameText").GetComponent<Text>();
+            Text nameText = item.transform.Find("NameText").GetComponent<Text>();
 
 
-            component.text = string.Empty + friend.name;
-            GameObject gameObject2 = gameObject.transform.Find("OnlineImage").gameObject;
-            gameObject2.SetActive(false);
-            GameObject gameObject3 = gameObject.transform.Find("CheckmarkImage").gameObject;
+            nameText.text = string.Empty + friend.name;
+            GameObject onlineImage = item.transform.Find("OnlineImage").gameObject;
+            onlineImage.SetActive(false);
+            GameObject checkmarkImage = item.transform.Find("CheckmarkImage").gameObject;
             // The checkmark follows the friend's selected flag, so selections survive a search or
             // rebuild.
-            gameObject3.SetActive(friend.selected);
-            SteamScrollableItemClick component3 = gameObject.transform.GetComponent<SteamScrollableItemClick>();
-            component3.invitableFriend = friend;
+            checkmarkImage.SetActive(friend.selected);
+            SteamScrollableItemClick component = item.transform.GetComponent<SteamScrollableItemClick>();
+            component.invitableFriend = friend;
 
-            LoadImage component4 = gameObject.transform.Find("AvatarImage").GetComponent<LoadImage>();
+            LoadImage avatarImage = item.transform.Find("AvatarImage").GetComponent<LoadImage>();
             var imageLoad = getPlayerAvatar(friend.avatarHandler);
             if (imageLoad != null) 
             {
-                component4.sprite = imageLoad;
+                avatarImage.sprite = imageLoad;
             }
-            gameObject.transform.SetParent(this.scrollHolderImageInvite.transform);
+            item.transform.SetParent(this.scrollHolderImageInvite.transform);
         }
     }
 
