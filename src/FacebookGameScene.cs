@@ -72,8 +72,8 @@ public class FacebookGameScene : OblalinMonoBehaviour {
         // The invite canvas is activated here so that GameObject.Find, which skips inactive
         // objects, can still reach its children during setup.
         inviteTab.SetActive(true);
-        GameObject field = GameObject.Find("UI Canvas");
-        GameObject popupManagerCanvas = Utils.FindInactiveGameObject(field, "PopupManager");
+        GameObject uiCanvas = GameObject.Find("UI Canvas");
+        GameObject popupManagerCanvas = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
 
         popupManagerCanvas.SetActive(true);
 

@@ -284,21 +284,21 @@ public class OnlineScene : OblalinMonoBehaviour {
 	//REAL LOGIN
 	private void onLoginClick() {
 
-		bool passedVerification = false;
+		bool failedVerification = false;
 		usernameError.text = string.Empty;
 		passwordError.text = string.Empty;
 
 		if(usernameInput.text.Length < 4) {
 			usernameError.text = Texts.inst.get("Enter at least 4 symbols");
-			passedVerification = true;
+			failedVerification = true;
 		} 
 		
 		if(passwordInput.text.Length < 4) {
 			passwordError.text = Texts.inst.get("Enter at least 4 symbols");
-			passedVerification = true;
+			failedVerification = true;
 		} 
 
-		if(!passedVerification) {
+		if(!failedVerification) {
 			model.selfPlayerInfo.nickname = usernameInput.text;
 			model.selfPlayerInfo.password = passwordInput.text;
 

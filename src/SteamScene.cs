@@ -95,8 +95,8 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 		Text versionText = GameObject.Find("VersionText").GetComponent<Text>();
 		versionText.text = Texts.inst.get("Version") + " " + Application.version;
 
-		GameObject sharedCanvas = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
-		sharedCanvas.SetActive(true);
+		GameObject popupManager = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
+		popupManager.SetActive(true);
 	}
 	
 	private void onUserDataResult(WWW www) {
@@ -148,8 +148,8 @@ public class SteamScene : Oblalin.Client.OblalinMonoBehaviour {
 			username = name;
 		}
 
-		byte[] binaryName = Encoding.UTF8.GetBytes(avatar);
-		string base64Avatar = Convert.ToBase64String(binaryName);
+		byte[] binaryAvatar = Encoding.UTF8.GetBytes(avatar);
+		string base64Avatar = Convert.ToBase64String(binaryAvatar);
 
 		string registerURL = Config.REGISTER_STEAM_URL + "/id/" + id
 		                                                              + "/username/" + Uri.EscapeDataString(username)
