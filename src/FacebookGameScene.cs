@@ -148,7 +148,7 @@ public class FacebookGameScene : OblalinMonoBehaviour {
 
 
         Utils.addEventListener(playersTab2Text, onPlayersTab2Click, EventTriggerType.PointerDown);
-        Utils.addEventListener(inviteTab2Text, oninviteTab2Click, EventTriggerType.PointerDown);
+        Utils.addEventListener(inviteTab2Text, onInviteTab2Click, EventTriggerType.PointerDown);
     }
 
     void getInvitableFriends() {
@@ -264,7 +264,7 @@ public class FacebookGameScene : OblalinMonoBehaviour {
         selectTab(1);
     }
 
-    void oninviteTab2Click(Text t) {
+    void onInviteTab2Click(Text t) {
         selectTab(0);
     }
 

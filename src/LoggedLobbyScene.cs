@@ -338,7 +338,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
 		}
 	}
 
-	void onRanksClick ( Image garget )
+	void onRanksClick ( Image target )
 	{
 		top100Panel.SetActive (true);
 		top100Panel.GetComponentInChildren<Top100Mono> ().show ();

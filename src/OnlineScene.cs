@@ -122,8 +122,8 @@ public class OnlineScene : OblalinMonoBehaviour {
 		Text versionText = GameObject.Find("VersionText").GetComponent<Text>();
 		versionText.text = Texts.inst.get("Version") + " " + Application.version;
 
-		GameObject popupMaanger = uiCanvas.FindInactiveGameObject("PopupManager");
-		popupMaanger.SetActive(true);
+		GameObject popupManager = uiCanvas.FindInactiveGameObject("PopupManager");
+		popupManager.SetActive(true);
 
 		waitingCover.SetActive(true);
 	}

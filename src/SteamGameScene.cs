@@ -266,7 +266,7 @@ public class SteamGameScene : OblalinMonoBehaviour
         playersTab1Text.text = Texts.inst.get(playersTab1Text.text);
         playersTab2Text.text = Texts.inst.get(playersTab2Text.text);
         Utils.addEventListener(this.playersTab2Text, this.onPlayersTab2Click, EventTriggerType.PointerClick);
-        Utils.addEventListener(this.inviteTab2Text, this.oninviteTab2Click, EventTriggerType.PointerClick);
+        Utils.addEventListener(this.inviteTab2Text, this.onInviteTab2Click, EventTriggerType.PointerClick);
     }
 
     private void refreshFBOblalinFriends()
@@ -364,7 +364,7 @@ public class SteamGameScene : OblalinMonoBehaviour
         this.selectTab(1);
     }
 
-    private void oninviteTab2Click(Text t)
+    private void onInviteTab2Click(Text t)
     {
         this.selectTab(0);
     }
