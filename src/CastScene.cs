@@ -66,7 +66,7 @@ public class CastScene : OblalinMonoBehaviour
 
 		var titleText = GameObject.Find("UI Canvas/TitleText").GetComponent<Text>();
 		
-		titleText.text = Texts.inst.get((titleText.text)).ToUpper();
+		titleText.text = Texts.inst.get(titleText.text).ToUpper();
 		
 		// additional text
 		var mainPanel = Utils.FindInactiveGameObject(watchPanel, "YellowPanel");

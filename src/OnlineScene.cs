@@ -96,7 +96,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 
 		// texty
 		guestButton.GetComponentInChildren<Text>().text = Texts.inst.get(guestButton.GetComponentInChildren<Text>().text);
-		facebookLoginButton.GetComponentInChildren<Text>().text = Texts.inst.get(facebookLoginButton.GetComponentInChildren<Text>().text);;
+		facebookLoginButton.GetComponentInChildren<Text>().text = Texts.inst.get(facebookLoginButton.GetComponentInChildren<Text>().text);
 		loginRegisterButton.GetComponentInChildren<Text>().text = Texts.inst.get("Login") + " / " + Texts.inst.get("Register");
 
 		loginButton.GetComponentInChildren<Text>().text = Texts.inst.get(loginButton.GetComponentInChildren<Text>().text);
