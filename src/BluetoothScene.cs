@@ -248,7 +248,7 @@ public class BluetoothScene : OblalinMonoBehaviour
     /// </summary>
     private float round(int num, int places)
     {
-        float val = ((float)num) / ((float)places);
+        float val = (float)num / places;
         float round_val = Mathf.Round(val);
         return round_val* places; 
     }
