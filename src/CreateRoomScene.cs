@@ -6,6 +6,7 @@ using FireSocket.Packets.Incoming;
 using System;
 using FireSocket.Packets;
 using System.Collections.Generic;
+using Elnovex;
 using Oblalin.Client;
 
 public class CreateRoomScene : OblalinMonoBehaviour {
@@ -178,7 +179,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
         // IndexOf == 0 means the nickname starts with "Guest". On "apple" guests get through here,
         // while onCoinsClick blocks guests only on "android".
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS != "apple") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 
@@ -188,7 +189,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     void onBoardClick() {
 
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS != "apple") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 
@@ -204,7 +205,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     void onCoinsClick() {
 
         if (_model.selfPlayerInfo.nickname.IndexOf("Guest") == 0 && Config.OS == "android") {
-            ElnovexSingleton<Elnovex.PopupManager>.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
+            PopupManager.instance.ShowPopup(Texts.inst.get("Guests cant access profile menu. Please register"));
             return;
         }
 
@@ -270,9 +271,9 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     /// round(2050, 100) is 20.5 → 20 → 2000, but round(2150, 100) is 21.5 → 22 → 2200.
     /// </summary>
     float round(int num,int places) {
-        float x = num / (float)places;
-        float X = Mathf.Round(x);
-        return X * places;
+        float res = num / (float)places;
+        float rounded = Mathf.Round(res);
+        return rounded * places;
     }
 
     public void MoneySliderChange(float newValue) {
@@ -294,7 +295,7 @@ public class CreateRoomScene : OblalinMonoBehaviour {
     }
 
     void onBackClick() {
-        Scenes.Load("LoggedLobbyScene", (Dictionary<string, string>) null);
+        Scenes.Load("LoggedLobbyScene");
     }
 
     void onCreateClick() {

@@ -72,8 +72,8 @@ public class FacebookGameScene : OblalinMonoBehaviour {
         // The invite canvas is activated here so that GameObject.Find, which skips inactive
         // objects, can still reach its children during setup.
         inviteTab.SetActive(true);
-        GameObject field = GameObject.Find("UI Canvas");
-        GameObject popupManagerCanvas = Utils.FindInactiveGameObject(field, "PopupManager");
+        GameObject uiCanvas = GameObject.Find("UI Canvas");
+        GameObject popupManagerCanvas = Utils.FindInactiveGameObject(uiCanvas, "PopupManager");
 
         popupManagerCanvas.SetActive(true);
 
@@ -148,7 +148,7 @@ public class FacebookGameScene : OblalinMonoBehaviour {
 
 
         Utils.addEventListener(playersTab2Text, onPlayersTab2Click, EventTriggerType.PointerDown);
-        Utils.addEventListener(inviteTab2Text, oninviteTab2Click, EventTriggerType.PointerDown);
+        Utils.addEventListener(inviteTab2Text, onInviteTab2Click, EventTriggerType.PointerDown);
     }
 
     void getInvitableFriends() {
@@ -264,7 +264,7 @@ public class FacebookGameScene : OblalinMonoBehaviour {
         selectTab(1);
     }
 
-    void oninviteTab2Click(Text t) {
+    void onInviteTab2Click(Text t) {
         selectTab(0);
     }
 
@@ -306,9 +306,9 @@ public class FacebookGameScene : OblalinMonoBehaviour {
     /// result is 1200.
     /// </summary>
     float round(int num, int places) {
-        float y = (float)num / places;
-        float z = Mathf.Round(y);
-        return z * places;
+        float res = (float)num / places;
+        float rounded = Mathf.Round(res);
+        return rounded * places;
     }
 
     public void MoneySliderChange(

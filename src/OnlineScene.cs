@@ -96,7 +96,7 @@ public class OnlineScene : OblalinMonoBehaviour {
 
 		// texty
 		guestButton.GetComponentInChildren<Text>().text = Texts.inst.get(guestButton.GetComponentInChildren<Text>().text);
-		facebookLoginButton.GetComponentInChildren<Text>().text = Texts.inst.get(facebookLoginButton.GetComponentInChildren<Text>().text);;
+		facebookLoginButton.GetComponentInChildren<Text>().text = Texts.inst.get(facebookLoginButton.GetComponentInChildren<Text>().text);
 		loginRegisterButton.GetComponentInChildren<Text>().text = Texts.inst.get("Login") + " / " + Texts.inst.get("Register");
 
 		loginButton.GetComponentInChildren<Text>().text = Texts.inst.get(loginButton.GetComponentInChildren<Text>().text);
@@ -122,8 +122,8 @@ public class OnlineScene : OblalinMonoBehaviour {
 		Text versionText = GameObject.Find("VersionText").GetComponent<Text>();
 		versionText.text = Texts.inst.get("Version") + " " + Application.version;
 
-		GameObject popupMaanger = uiCanvas.FindInactiveGameObject("PopupManager");
-		popupMaanger.SetActive(true);
+		GameObject popupManager = uiCanvas.FindInactiveGameObject("PopupManager");
+		popupManager.SetActive(true);
 
 		waitingCover.SetActive(true);
 	}
@@ -284,21 +284,21 @@ public class OnlineScene : OblalinMonoBehaviour {
 	//REAL LOGIN
 	private void onLoginClick() {
 
-		bool passedVerification = false;
+		bool failedVerification = false;
 		usernameError.text = string.Empty;
 		passwordError.text = string.Empty;
 
 		if(usernameInput.text.Length < 4) {
 			usernameError.text = Texts.inst.get("Enter at least 4 symbols");
-			passedVerification = true;
+			failedVerification = true;
 		} 
 		
 		if(passwordInput.text.Length < 4) {
 			passwordError.text = Texts.inst.get("Enter at least 4 symbols");
-			passedVerification = true;
+			failedVerification = true;
 		} 
 
-		if(!passedVerification) {
+		if(!failedVerification) {
 			model.selfPlayerInfo.nickname = usernameInput.text;
 			model.selfPlayerInfo.password = passwordInput.text;
 
