@@ -1,6 +1,6 @@
 using UnityEngine;
 using Oblalin.Client;
-using Oblalin.server;
+using Oblalin.Server;
 using UnityEngine.UI;
 
 /// <summary>
@@ -19,7 +19,7 @@ public class AchievementMono : MonoBehaviour {
 	/// Expects the named child objects to exist; a missing one throws. The achievement id serves
 	/// both as the text key and as the icon resource name.
 	/// </summary>
-	public void setData(Oblalin.server.Achievement a) {
+	public void setData(Oblalin.Server.Achievement a) {
 		this.transform.Find("TitleText").GetComponent<Text>().text=Texts.inst.get("achievement");
 		this.transform.Find("SubTitleText").GetComponent<Text>().text=Texts.inst.get("achievement_unlocked");
 		this.transform.Find("Text").GetComponent<Text>().text=Texts.inst.get(a.id);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 using FireSocket.Packets;
-using Oblalin.server;
 using Oblalin.Server;
 using RDBackendPlugin;
 using RDBackendPlugin.Commands;

@@ -5,7 +5,6 @@ using Elnovex;
 using FireSocket;
 using FireSocket.Packets;
 using Oblalin.Server;
-using Oblalin.server;
 using System;
 using RDBackendPlugin;
 using RDBackendPlugin.Commands;

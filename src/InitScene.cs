@@ -5,7 +5,7 @@ using UnityEngine;
 using System.Text;
 using UnityEngine.SceneManagement;
 using Oblalin.Client;
-using Oblalin.server;
+using Oblalin.Server;
 using UnityEngine.UI;
 
 

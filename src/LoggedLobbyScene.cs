@@ -269,7 +269,7 @@ public class LoggedLobbyScene : OblalinMonoBehaviour
 			PlayerPrefs.SetInt("online_player_id", model.selfPlayerInfo.id);
 		}
 		
-		Oblalin.server.AchievementsManager.getInstance().tryGiveCoins();
+		Oblalin.Server.AchievementsManager.getInstance().tryGiveCoins();
 		
 		nicknameText.text = model.selfPlayerInfo.nickname;
 		setNumCoins(model.numCoins);

@@ -1,7 +1,7 @@
 using System;
 
 using Oblalin.Model;
-using Oblalin.server;
+using Oblalin.Server;
 using Oblalin.Client;
 using FireSocket.Packets.Incoming;
 using System.Collections.Generic;

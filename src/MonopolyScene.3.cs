@@ -6,7 +6,7 @@ using System;
 using ArabicSupport;
 using UnityEngine;
 using FireSocket.Packets;
-using Oblalin.server;
+using Oblalin.Server;
 using UnityEngine.UI;
 using TextAlignment = ArabicSupport.TextAlignment;
 

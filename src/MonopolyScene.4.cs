@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Oblalin.Client;
 using Oblalin.Model;
-using Oblalin.server;
 using Oblalin.Server;
 using Elnovex;
 using FireSocket.Packets;

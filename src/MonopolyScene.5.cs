@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Oblalin.Client;
 using Oblalin.Model;
-using Oblalin.server;
+using Oblalin.Server;
 using FireSocket.Packets;
 using Elnovex;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Oblalin.Client;
-using Oblalin.server;
 using Oblalin.Model;
 using Oblalin.Server;
 using Elnovex;
@@ -360,7 +359,7 @@ public partial class MonopolyScene : OblalinMonoBehaviour
 				_model.selfPlayerInfo.id = SinglePlayerServer.PLAYER_ID;
 				_model.selfPlayerInfo.nickname = playerName;
 				
-				Dictionary<int, Oblalin.server.BTDevice> devices = _model.bluetoothManager.getAllDevices(false);
+				Dictionary<int, Oblalin.Server.BTDevice> devices = _model.bluetoothManager.getAllDevices(false);
 				
 				if (isBTRestored)
 				{

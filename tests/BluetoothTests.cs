@@ -7,7 +7,6 @@ using FireSocket.Packets;
 using FireSocket.Packets.Incoming;
 using Oblalin.Client;
 using Oblalin.Server;
-using Oblalin.server;
 using RDBackendPlugin;
 using UnityEngine;
 using Xunit;

@@ -6,7 +6,6 @@ using FireSocket.Packets.Incoming;
 using Oblalin.Client;
 using Oblalin.Model;
 using Oblalin.Server;
-using Oblalin.server;
 using Elnovex;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using Oblalin.Client;
-using Oblalin.server;
+using Oblalin.Server;
 using Servers;
 using SimpleLongJSON;
 using UnityEngine;

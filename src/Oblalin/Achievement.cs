@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 namespace Oblalin{
-    namespace server
+    namespace Server
     {
         /// <summary>
         /// One achievement with its XP reward; state counts progress and reaching completedState

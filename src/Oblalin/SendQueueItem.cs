@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Oblalin
 {
-	namespace server{
+	namespace Server{
 
 		/// <summary>
 		/// One outgoing packet paired with the phone it is addressed to.

@@ -1,5 +1,5 @@
 using Oblalin.Model;
-using Oblalin.server;
+using Oblalin.Server;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Oblalin.Client;
-using Oblalin.server;
+using Oblalin.Server;
 using Elnovex;
 using System.Reflection;
 using UnityEngine.SceneManagement;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Steamworks;
-	namespace Oblalin.server {
+	namespace Oblalin.Server {
 
 		public class AchievementsManager {
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using FireSocket.Packets;
 using Oblalin.Client;
-using Oblalin.server;
 
 namespace Oblalin.Server {
   /// <summary>
