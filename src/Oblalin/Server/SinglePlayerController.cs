@@ -43,8 +43,8 @@ namespace Oblalin.Server
 		private int ERRCODE_OLYMPICS_IMPOSSIBLE					= 43;
 		private int ERRCODE_OLYMPICS_MISSING					= 44;
 
-		private int PIECE_MOVE_TIME_SECS						= 700;
-		private int	PIECE_MOVE_OFFSET_SECS						= 100;
+		private int PIECE_MOVE_TIME_MS						= 700;
+		private int	PIECE_MOVE_OFFSET_MS						= 100;
 		private int DICES_ROLL_MS_DELAY							= 2000;
 		private int SPEED_MOVE_AFTER_X							= 3;
 
@@ -778,13 +778,13 @@ namespace Oblalin.Server
 
                         if (playerProps[i].colorID == land.colorID && propIndexOnBoard != request.landID) {
                             
-                            int numBuildsLandIThe = !playerProps[i].hasHotel ? playerProps[i].numHouses : 5;
-                            int numBuildsLandIt = !land.hasHotel ? land.numHouses : 5;
+                            int numBuildsLandIt = !playerProps[i].hasHotel ? playerProps[i].numHouses : 5;
+                            int numBuildsLand = !land.hasHotel ? land.numHouses : 5;
 
                             // Selling must also stay even. It is refused when this land already
                             // has fewer buildings than a sibling, so buildings come off the
                             // fullest land first.
-                            if (numBuildsLandIt < numBuildsLandIThe) // Hostel check
+                            if (numBuildsLand < numBuildsLandIt) // Hostel check
                             {
                                 response.errorCode = ERRCODE_SELL_IMPOSSIBLE;
                                 sendTo(clientID, "sell_response", response);
@@ -971,11 +971,11 @@ namespace Oblalin.Server
 					// player after 7 s. A higher roll pays ROULETTE_WIN_AMOUNTS[count - 1].
 					// Example: "111000" has 3 loaded chambers, so a roll of 4, 5 or 6 wins entry
 					// 2.
-					bool playerIsDead = randNum > (numBulletsNum);
+					bool isAlive = randNum > (numBulletsNum);
 
-					sendToParticipants("player_shooted", new PlayerShooted(playerIsDead,request.numBullets));
+					sendToParticipants("player_shooted", new PlayerShooted(isAlive,request.numBullets));
 
-					if(!playerIsDead){
+					if(!isAlive){
 
 						wheelTimeout = EasyTimer.SetTimeout (() => {
 							handleSuicide (clientID);
@@ -1590,7 +1590,7 @@ namespace Oblalin.Server
 						sendToParticipants("goto_land", fromCmd);
 
 						int oldLandsDiff = getLandsDifference (plr.placeIndex, 20, true);
-						int moveToPrisonDelay = getDelayByNumMoves (oldLandsDiff);
+						int moveToParkingDelay = getDelayByNumMoves (oldLandsDiff);
 
 						int oldPlaceIndex = plr.placeIndex;
 						plr.placeIndex = 20;
@@ -1599,15 +1599,15 @@ namespace Oblalin.Server
 							if (passedStart) {
 								plr.money += 200;
 								int startLandsDiff = getLandsDifference (oldPlaceIndex, 0, true);
-								int moveFromPrisonDelay = getDelayByNumMoves (startLandsDiff);
-								sendPlayersMoney (moveFromPrisonDelay);
+								int moveToStartDelay = getDelayByNumMoves (startLandsDiff);
+								sendPlayersMoney (moveToStartDelay);
 							}
 							plr.money += freeParkingMoney;
 							freeParkingMoney = 0;
 
-							sendPlayersMoney (fromCmd.timeout + moveToPrisonDelay);
+							sendPlayersMoney (fromCmd.timeout + moveToParkingDelay);
 						}
-						sendFinishTurnCmd (clientID, plr.money >= 0, fromCmd.timeout + 1000 + moveToPrisonDelay);
+						sendFinishTurnCmd (clientID, plr.money >= 0, fromCmd.timeout + 1000 + moveToParkingDelay);
 						break;
 					}
 				case "-200":{
@@ -1669,7 +1669,7 @@ namespace Oblalin.Server
 					        if (plrData_init.hasImmunity)
 					        {
 
-					            bool haveRentLt100OnNext4 = false;
+					            bool haveRent100OnNext4 = false;
 					            int[] to4L = new int[4] { 6, 7, 8, 9 };
 
 					            for (int o = 0; o < to4L.Length; o++)
@@ -1688,14 +1688,14 @@ namespace Oblalin.Server
 
 					                        if (rent >= 100 && prop.ownerID != id && prop.ownerID != 0)
 					                            {
-					                                haveRentLt100OnNext4 = true;
+					                                haveRent100OnNext4 = true;
 					                                break;
 					                            }
 					                    }
 
 					            }
 
-					            if (haveRentLt100OnNext4)
+					            if (haveRent100OnNext4)
 					            {
 					                handleCommand(id, "immune_request", new ImmuneRequestCmd());
 					            }
@@ -2047,8 +2047,8 @@ namespace Oblalin.Server
 							    diceIndex = 1;
 						    }
 
-						    int landID = diceIndex == 1 ? dice1Value : (diceIndex == 2 ? dice2Value : dice1Value + dice2Value);
-						    UnityEngine.Debug.Log(landID);
+						    int numMoves = diceIndex == 1 ? dice1Value : (diceIndex == 2 ? dice2Value : dice1Value + dice2Value);
+						    UnityEngine.Debug.Log(numMoves);
 						
 					    }
 
@@ -3612,24 +3612,24 @@ namespace Oblalin.Server
 			log("[INFO] proceedToLand. fromLandID: " + fromLandID + " doubleRent: " + doubledRent + " willPassStart: " + willPassStart + " client:" + client + " toBoardIndex: " + toBoardIndex);
 
 			int landsDiff = getLandsDifference (fromLandID, toBoardIndex, true);
-			int delayInSecs = getDelayByNumMoves (landsDiff);
+			int delayMs = getDelayByNumMoves (landsDiff);
 
 			sendToParticipants("goto_land", new GoToLandCmd(client, toBoardIndex, false, 1000));
 			if (willPassStart) {
 				plrData.money += 200;
 				plrData.jailEntrances = 0;
-				sendPlayersMoney(1000 + delayInSecs);
+				sendPlayersMoney(1000 + delayMs);
 			}
 
 			if (toBoardIndex == 0) {
-				sendFinishTurnCmd(client, plrData.money >= 0,  1000 + delayInSecs);
+				sendFinishTurnCmd(client, plrData.money >= 0,  1000 + delayMs);
 				return;
 			}
 
 			int ownerID = getLandOwnerID(newLandID);
 
 			if (ownerID == 0) {//no owner - show buy dialog
-				sendBuyAuctionCmd(client, toBoardIndex, 1000 + delayInSecs);
+				sendBuyAuctionCmd(client, toBoardIndex, 1000 + delayMs);
 
 			} else {
 				int rent = getLandRent(newLandID);
@@ -3654,17 +3654,17 @@ namespace Oblalin.Server
 						isOlympics = true;
 					}
 
-					sendToParticipants("pay_rent", new PayRentCmd(toBoardIndex, ownerID, client, rent, isOlympics, 1000 + delayInSecs));
+					sendToParticipants("pay_rent", new PayRentCmd(toBoardIndex, ownerID, client, rent, isOlympics, 1000 + delayMs));
 
 					if (rent > 0) {
 						plrData.money -= rent;
 						plrData.rentsPaidStats += rent;
 						getPlrData (ownerID).money += rent;
 						getPlrData (ownerID).rentsReceivedStats += rent;
-						sendPlayersMoney (1500 + delayInSecs);
+						sendPlayersMoney (1500 + delayMs);
 					}
 				}
-				sendFinishTurnCmd(client, plrData.money >= 0,  ownerID == client ? delayInSecs : 4500 + delayInSecs);
+				sendFinishTurnCmd(client, plrData.money >= 0,  ownerID == client ? delayMs : 4500 + delayMs);
 			}
 
 		}
@@ -3715,12 +3715,12 @@ namespace Oblalin.Server
 					// owner. This reads group[0..2] directly, so a group must have 2 or 3 entries.
 					// Example: rents[0] = 10 with the full group owned gives 20. A one-land group
 					// never doubles.
-					bool groupNotOwned = group.Length > 1 && land.numHouses == 0 && !land.hasHotel && group [0].ownerID == group [1].ownerID && (group.Length == 2 || group [1].ownerID == group [2].ownerID);
+					bool wholeGroupOwned = group.Length > 1 && land.numHouses == 0 && !land.hasHotel && group [0].ownerID == group [1].ownerID && (group.Length == 2 || group [1].ownerID == group [2].ownerID);
 					// rents is indexed by house count 0..4, and index 5 is the hotel rent.
 					// handleCommand "build" stores a hotel as hasHotel with numHouses 0, so
 					// hasHotel must be checked before numHouses is used.
 					int visitRent = land.hasHotel == false ? land.rents [land.numHouses] : land.rents [5];
-					originRent = groupNotOwned == false ? visitRent : visitRent * 2;
+					originRent = wholeGroupOwned == false ? visitRent : visitRent * 2;
 					break;
 				case "station":
 					
@@ -4078,14 +4078,14 @@ namespace Oblalin.Server
         }
 
         /// <summary>
-        /// Each step takes PIECE_MOVE_TIME_SECS ms, plus PIECE_MOVE_OFFSET_SECS for short moves of
+        /// Each step takes PIECE_MOVE_TIME_MS, plus PIECE_MOVE_OFFSET_MS for short moves of
         /// up to SPEED_MOVE_AFTER_X squares. Example: 3 moves take 3 x 800 = 2400 ms, and 4 moves
         /// take 4 x 700 = 2800 ms.
         /// </summary>
         private int getDelayByNumMoves(int numMoves) {
 
-            int offs = (numMoves <= SPEED_MOVE_AFTER_X) ? PIECE_MOVE_OFFSET_SECS : 0;
-			int secondsWillTake = (numMoves) * (PIECE_MOVE_TIME_SECS + offs);
+            int offs = (numMoves <= SPEED_MOVE_AFTER_X) ? PIECE_MOVE_OFFSET_MS : 0;
+			int secondsWillTake = (numMoves) * (PIECE_MOVE_TIME_MS + offs);
             return secondsWillTake;
         }
 
