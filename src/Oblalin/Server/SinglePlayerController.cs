@@ -1051,8 +1051,8 @@ namespace Oblalin.Server
 					return;
 				}
 
-				int[] hitLandsd = getHitLands ();
-				if (Array.IndexOf (hitLandsd, request.landID) == -1) {
+				int[] hitLands = getHitLands ();
+				if (Array.IndexOf (hitLands, request.landID) == -1) {
 					response.errorCode = ERRCODE_HIT_MISSING;
 					sendTo(clientID, "hit_response", response);
 					return;
@@ -1223,7 +1223,7 @@ namespace Oblalin.Server
 			plrData.money = 0;
 			gameOverOrder.Add (clientID);
 			sendPlayersMoney ();
-			bancrutPlayer (clientID);
+			bankruptPlayer (clientID);
 			var nextPlayerID = getNextPlayer ();
 
 			var newPlaces = new List<int> ();
@@ -1346,24 +1346,24 @@ namespace Oblalin.Server
 						//Redeem land
 						string[]opts = getPlayOptions (clientID).unmortageAvailableLands;
 
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < opts.Length; y++) {
 							// Option ids look like "landN". Substring(4) drops the prefix and
 							// leaves the board index.
 							int prID = Utils.parseInt (opts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
 						// Sorting descending means the highest board index is affected first.
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
-						if (laneds.Count > 0) {
-							string landOnID = getPropertyNameByIndex (laneds [0]);
+						if (lands.Count > 0) {
+							string landOnID = getPropertyNameByIndex (lands [0]);
 							ServerProperty pr = getLandByID (landOnID);
 							pr.isMortaged = false;
 
-							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, laneds [0], false));
+							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, lands [0], false));
 							sendPlayersProperties ();
 							sendPlayOptions (clientID, getPlayOptions (clientID));
 						}
@@ -1403,19 +1403,19 @@ namespace Oblalin.Server
 						//Sell items
 						string[]sellOnOpts = getPlayOptions (clientID).sellOnLands;
 
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < sellOnOpts.Length; y++) {
 							int prID = Utils.parseInt (sellOnOpts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 
 						for (int rc = 0; rc < 2; rc++) {
-							if (laneds.Count > rc) {
-								string landOnID = getPropertyNameByIndex (laneds [rc]);
+							if (lands.Count > rc) {
+								string landOnID = getPropertyNameByIndex (lands [rc]);
 								ServerProperty pr = getLandByID (landOnID);
 
 								sendToParticipants("player_sold", new PlayerSoldCmd(clientID));
@@ -1445,21 +1445,21 @@ namespace Oblalin.Server
 						//Mortaged a land
 
 						string[]mortOpts = getPlayOptions (clientID).mortageAvailableLands;
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < mortOpts.Length; y++) {
 							int prID = Utils.parseInt (mortOpts [y].Substring (4));
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 
-						if (laneds.Count > 0) {
-							string landOnID = getPropertyNameByIndex (laneds [0]);
+						if (lands.Count > 0) {
+							string landOnID = getPropertyNameByIndex (lands [0]);
 							ServerProperty pr = getLandByID (landOnID);
 							pr.isMortaged = true;
 
-							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, laneds [0], true));
+							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, lands [0], true));
 							sendPlayersProperties ();
 							sendPlayOptions (clientID, getPlayOptions (clientID));
 						}
@@ -1526,18 +1526,18 @@ namespace Oblalin.Server
 					{
 						//Build items
 						string[]buildOnOpts = getPlayOptions (clientID).buildOnLands;
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < buildOnOpts.Length; y++) {
 							int prID = Utils.parseInt (buildOnOpts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 						for (int af = 0; af < 2; af++) {
-							if (laneds.Count > af) {
-								string landOnID = getPropertyNameByIndex (laneds [af]);
+							if (lands.Count > af) {
+								string landOnID = getPropertyNameByIndex (lands [af]);
 								ServerProperty pr = getLandByID (landOnID);
 								sendToParticipants("player_built", new PlayerBuiltCmd(clientID));
 
@@ -1755,13 +1755,13 @@ namespace Oblalin.Server
                                 return;
                             }
 						    bool isMedium = plrData_init.robotLevel == 2;
-						    bool isCirtical = isLandCritical(landOnID, id);
+						    bool isCritical = isLandCritical(landOnID, id);
 						    ServerProperty land = getLandByID(landOnID);
 						    int mortage = land.mortage;
 						    bool noPriceDifference = isMedium && (highestBid < mortage);
 						    // randRange(0, 2) < 2 gives a two-in-three chance. Critical lands, and
 						    // cheap auctions for medium robots, always bid.
-						    bool isOk =  isCirtical || noPriceDifference || Utils.randRange(0, 2) < 2;//66% to bid
+						    bool isOk =  isCritical || noPriceDifference || Utils.randRange(0, 2) < 2;//66% to bid
 						    ServerProperty[] props = getPlayerProperties(id).ToArray ();
 						    int numNH = getNumNeighbourhoods (props);
 
@@ -1770,7 +1770,7 @@ namespace Oblalin.Server
 						    // the mortgage if it owns a full set, and 3x if it owns none, doubled
 						    // for lands that would complete a set and capped by its money.
 						    int price = land.colorID == "grey" ? priceSimple : mortage * (numNH != 0 ? 2 : 3);
-						    int willPay = Math.Min(plrData_init.money, (isCirtical ? price * 2 : price));
+						    int willPay = Math.Min(plrData_init.money, (isCritical ? price * 2 : price));
 
 						    // The robot bids a random amount between highest + 1 and its ceiling,
 						    // or passes.
@@ -3951,7 +3951,7 @@ namespace Oblalin.Server
 
 				if (!gameOverOrder.Contains (client)) {
 					gameOverOrder.Add (client);
-					bancrutPlayer (client);
+					bankruptPlayer (client);
 				}
 
 				if (places.Count == 1) {
@@ -4005,7 +4005,7 @@ namespace Oblalin.Server
 			dice3Value = 0;
 		}
 
-        private void bancrutPlayer(int client) {
+        private void bankruptPlayer(int client) {
 			PlrData plrData = getPlrData (client);
 			int sum = 0;
 			List<ServerProperty> props1 = getPlayerProperties (client);
