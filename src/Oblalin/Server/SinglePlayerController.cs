@@ -2066,11 +2066,11 @@ namespace Oblalin.Server
 						    ServerProperty[] props = getPlayerProperties (id).ToArray ();
 						    var others = getNonNeighbourhoodProps (props);
 						    for (int i = 0; i < others.Length; i++) {
-							    var dd = others [i];
-							    if (dd.isMortaged || dd.numHouses > 0 || dd.hasHotel)
+							    var prop = others [i];
+							    if (prop.isMortaged || prop.numHouses > 0 || prop.hasHotel)
 								    continue;
-							    handleCommand (id, "mortage_unmortage", new MortageRequestCmd (getPropertyIndexByName (dd.id), true));
-							    playerMoney += dd.mortage;
+							    handleCommand (id, "mortage_unmortage", new MortageRequestCmd (getPropertyIndexByName (prop.id), true));
+							    playerMoney += prop.mortage;
 							    if (playerMoney >= 0)
 								    break;
 						    }
@@ -2096,15 +2096,15 @@ namespace Oblalin.Server
 									    break;
 
 								    for (int i = 0; i < sellOpts.Count; i++) {
-									    var plr = sellOpts [i];
-									    if (plr.numHouses == 0 && !plr.hasHotel) {
+									    var prop = sellOpts [i];
+									    if (prop.numHouses == 0 && !prop.hasHotel) {
 										    continue;
 									    }
-									    playerMoney += !plr.hasHotel ? plr.houseCost / 2 : plr.hotelCost / 2;
+									    playerMoney += !prop.hasHotel ? prop.houseCost / 2 : prop.hotelCost / 2;
 
-									    Utils.trace ("Robot sell " + plr.id);
+									    Utils.trace ("Robot sell " + prop.id);
 
-									    int idd = getPropertyIndexByName (plr.id);
+									    int idd = getPropertyIndexByName (prop.id);
 									    if (idd == -1)
 										    continue;
 
@@ -2133,9 +2133,9 @@ namespace Oblalin.Server
 						    int playerMoney2 = plrData_init.money;
 
 						    for (int i = 0; i < optProps.Count; i++) {
-							    var plr = optProps[i];
-							    var propID = getPropertyIndexByName(plr.id);
-							    var buildCost = plr.numHouses != 4 ? plr.houseCost : plr.hotelCost;
+							    var prop = optProps[i];
+							    var propID = getPropertyIndexByName(prop.id);
+							    var buildCost = prop.numHouses != 4 ? prop.houseCost : prop.hotelCost;
 
 							    // The robot keeps at least 200 after each build, and builds on the
 							    // least developed lands first.
@@ -4010,13 +4010,13 @@ namespace Oblalin.Server
 			int sum = 0;
 			List<ServerProperty> props1 = getPlayerProperties (client);
 			for (int i = 0; i < props1.Count; i++) {
-				var plr = props1 [i];
+				var prop = props1 [i];
 				sum += !props1 [i].isMortaged ? props1 [i].mortage * 2 : props1 [i].mortage;
 
-				if (plr.type == "land") {
-					sum += plr.numHouses * plr.houseCost;
-					if (plr.hasHotel)
-						sum += 5 * plr.houseCost;
+				if (prop.type == "land") {
+					sum += prop.numHouses * prop.houseCost;
+					if (prop.hasHotel)
+						sum += 5 * prop.houseCost;
 				}
 			}
 			// The recorded net worth uses the same valuation as sendGameOver.
@@ -4029,12 +4029,12 @@ namespace Oblalin.Server
                 var prop = props[i];
 				prop.ownerID = 0;
 				prop.isMortaged = false;
-				string aaa = "land" + getPropertyIndexByName (prop.id);
+				string bidsID = "land" + getPropertyIndexByName (prop.id);
 				// A released land's auction entry is reset to 0 so a new auction starts fresh.
-				if (bids.ContainsKey(aaa)) {
-					bids[aaa] = 0;
+				if (bids.ContainsKey(bidsID)) {
+					bids[bidsID] = 0;
 				} else {
-					Utils.trace ("[ERROR] bid not found #5 " + aaa);
+					Utils.trace ("[ERROR] bid not found #5 " + bidsID);
 				}
                 if (prop.type == "land") {
                     prop.numHouses = 0;
