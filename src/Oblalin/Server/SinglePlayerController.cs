@@ -1643,7 +1643,7 @@ namespace Oblalin.Server
 		{
 			// Robots act 500 ms after the message's own timeout, so their moves follow the
 			// animations.
-			int dataTimeout = (dataRaw == null || dataRaw.timeout <= 0) ? 0 : Utils.parseInt (dataRaw.timeout);
+			int dataTimeout = (dataRaw == null || dataRaw.timeout <= 0) ? 0 : dataRaw.timeout;
 			int delay = dataTimeout + 500;
 			robotTimeout = EasyTimer.SetTimeout (() => {
 
@@ -1659,8 +1659,8 @@ namespace Oblalin.Server
 
 						    if (enableRoll) {
 
-							    if (curCmd.inJail || curCmd.inJail) {
-								    if (curCmd.hasJailCard || curCmd.hasJailCard) {
+							    if (curCmd.inJail) {
+								    if (curCmd.hasJailCard) {
 									    handleCommand (id, "escape_jail", new JailEscapeRequestCmd ("card"));
 								    }
 							    }
@@ -1956,7 +1956,7 @@ namespace Oblalin.Server
 					    if (give.Length > 1) {
 						    // With several lands asked, the cap is 70% per land. Example: 500
 						    // becomes 350 per land, so 700 for two lands.
-						    maxPrice = (int)((double)maxPrice * 0.7) * give.Length;
+						    maxPrice = (int)(maxPrice * 0.7) * give.Length;
 					    }
 					    //3. won neighbourhood, not expensive
 					    if (r_nn_op == 0 && r_nn_gp > 0 && r_nb_op >= Math.Min (r_nb_gp * divider, maxPrice)) {
@@ -2473,9 +2473,7 @@ namespace Oblalin.Server
 			}
 			GameState gameState = new GameState(players, self.id, mapName, properties, robotFinishTurnPending, places, currentPlayerID, currentTurnSecs, communityCards, chanceCards, dice1Value, dice2Value, dice3Value, currentPlayerOffer, gameOverOrder, startMoney, currentBidderID, highestBidderID, biddingForLandID, bidOrder, bids, isPassToPlayer, receiveRentInJail, profitFreeParking, freeParkingMoney, numRobots, fastMode, speedDice, startTime);
 
-            string output = WrapSerializer.Serialize (typeof(GameState), gameState);
-
-			return output;
+            return WrapSerializer.Serialize (typeof(GameState), gameState);
 			
 		}
 
@@ -3748,8 +3746,7 @@ namespace Oblalin.Server
 					// with one company, 10x with more. Example: a roll of 3 + 4 with both
 					// companies gives 70. The dice are reset to 0 when a turn ends, so a later
 					// call returns 0.
-					int orig = lifts.Length == 1 ? total * 4 : total * 10;
-					originRent = orig;
+					originRent = lifts.Length == 1 ? total * 4 : total * 10;
 					break;
 			}
 
@@ -4020,7 +4017,7 @@ namespace Oblalin.Server
 				}
 			}
 			// The recorded net worth uses the same valuation as sendGameOver.
-			plrData.netWorthStats = (int)sum;
+			plrData.netWorthStats = sum;
 			plrData.bancrpted = true;
             var props = getPlayerProperties(client);
                 
@@ -4085,8 +4082,7 @@ namespace Oblalin.Server
         private int getDelayByNumMoves(int numMoves) {
 
             int offs = (numMoves <= SPEED_MOVE_AFTER_X) ? PIECE_MOVE_OFFSET_MS : 0;
-			int secondsWillTake = (numMoves) * (PIECE_MOVE_TIME_MS + offs);
-            return secondsWillTake;
+			return numMoves * (PIECE_MOVE_TIME_MS + offs);
         }
 
         private int getNextPlayer()
@@ -4110,8 +4106,7 @@ namespace Oblalin.Server
         {
 
 			var value = players;
-			int a = value.Length;
-			for (int i = 0; i < a; i++) {
+			for (int i = 0; i < value.Length; i++) {
 				int clientid = value[i].id;
                 var plrProps = getPlayerProperties(clientid);
 
@@ -4362,9 +4357,7 @@ namespace Oblalin.Server
 					output.Add(x);
 				}
 			}
-			PropertyCmd[] x1 = output.ToArray ();
-			
-			return x1;
+			return output.ToArray ();
 		}
 
 		private void prebuyLands()
@@ -4409,8 +4402,7 @@ namespace Oblalin.Server
                     output.Add(x);
 				}
 			}
-			PropertyCmd[] x1 = output.ToArray ();
-			return x1;
+			return output.ToArray ();
 		}
 
 		private int getPropertyIndexByName(string propName)
