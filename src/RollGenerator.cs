@@ -40,11 +40,11 @@ public class RollGenerator {
 		}
 
 
-		int multiplier = dicePair.dice1 + dicePair.dice2;
+		int sum = dicePair.dice1 + dicePair.dice2;
 
 
 		if (exclude > 0) {
-			if (multiplier == exclude) {
+			if (sum == exclude) {
 
 				int originalDice = dicePair.dice2;
 
