@@ -265,8 +265,8 @@ using Steamworks;
 						a3.flush();
 					}
 
-					Achievement oneMinus=getAchievementByID("win_4people_online_game");
-					if (!oneMinus.isStorageCompleted() && numPlayers==4) oneMinus.complete();
+					Achievement win4People=getAchievementByID("win_4people_online_game");
+					if (!win4People.isStorageCompleted() && numPlayers==4) win4People.complete();
 
 					if (winnerMoney>=10000) {
 						Achievement rich=getAchievementByID("win_online_over_10000_dollar");
@@ -446,20 +446,20 @@ using Steamworks;
 				int earnedCoins=PlayerPrefs.GetInt("coins_to_give",0);
 				int playerID=PlayerPrefs.GetInt("online_player_id",0);
 				if (earnedCoins>0 && playerID>0) {
-					WWWClient flush=new WWWClient(ModelLocator.getInstance().currentMonoScene,Config.RELOAD_COINS_URL);
-					flush.AddData("userID",playerID+string.Empty);
-					flush.AddData("reload",earnedCoins+string.Empty);
-					flush.OnDone=delegate (UnityEngine.WWW www) {
+					WWWClient client=new WWWClient(ModelLocator.getInstance().currentMonoScene,Config.RELOAD_COINS_URL);
+					client.AddData("userID",playerID+string.Empty);
+					client.AddData("reload",earnedCoins+string.Empty);
+					client.OnDone=delegate (UnityEngine.WWW www) {
 						Utils.trace("Achievement Coins Reloaded "+www.text);
 						PlayerPrefs.SetInt("coins_to_give",0);
 						ModelLocator.getInstance().numCoins=Utils.parseInt(www.text);
 						LoggedLobbyScene.pendingCoinsUpdate=true;
 					};
-					flush.Request();
-					flush.OnFail=delegate (UnityEngine.WWW www) {
+					client.Request();
+					client.OnFail=delegate (UnityEngine.WWW www) {
 						Utils.trace("Ach Coins Reload fail "+www.text);
 					};
-					flush.Timeout=15;
+					client.Timeout=15;
 				}
 			}
 
