@@ -57,11 +57,11 @@ public class ServerTests : IDisposable
 		server = new SinglePlayerController(false, false, CommandHandler.getInstance(), numRobots + 1, numRobots, 1500, false, false, false, false, speedDice);
 		server.tutorialMode = tutorial;
 		view._singlePlayerController = server;
-		foreach (string delay in new[] { "DICES_ROLL_MS_DELAY", "PIECE_MOVE_TIME_SECS", "SEE_CARD_TIMEOUT" })
+		foreach (string delay in new[] { "DICES_ROLL_MS_DELAY", "PIECE_MOVE_TIME_MS", "SEE_CARD_TIMEOUT" })
 		{
 			setField(delay, 10);
 		}
-		setField("PIECE_MOVE_OFFSET_SECS", 0);
+		setField("PIECE_MOVE_OFFSET_MS", 0);
 		server.startGame();
 		return server;
 	}
