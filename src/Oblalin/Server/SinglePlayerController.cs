@@ -2166,15 +2166,15 @@ namespace Oblalin.Server
 										    if (plrID == id)
 											    continue;
 									    
-										    var other3 = getPlayerProperties (plrID);
+										    var otherProps = getPlayerProperties (plrID);
 									    
 										    for (int q = 0; q < willNeed.Length; q++) {
 											    var will = willNeed [q];
 											    if (didSomeDeal)
 												    continue;
-											    for (int p = 0; p < other3.Count; p++) {
-												    if (other3 [p].colorID == will) {
-													    var thatLand = other3 [p];
+											    for (int p = 0; p < otherProps.Count; p++) {
+												    if (otherProps [p].colorID == will) {
+													    var thatLand = otherProps [p];
 													    int price = thatLand.mortage * 4;
 													    // Robot ids are negative. Deals with other robots
 													    // are done at once at 4x the mortgage, without an
@@ -2605,10 +2605,10 @@ namespace Oblalin.Server
 
 		private bool getIsSomebodyInJail()
 		{
-			foreach (var ido in places) {
-				var eo = getPlrData (ido);
+			foreach (var playerID in places) {
+				var plr = getPlrData (playerID);
 
-				if (eo != null && eo.jailNumTurnsSkip > 0) {
+				if (plr != null && plr.jailNumTurnsSkip > 0) {
 					return true;
 				}
 			}
@@ -2845,13 +2845,13 @@ namespace Oblalin.Server
         }
 
         private int getLandsCost(int[] lands){
-            int lanCost = 0;
+            int landsCost = 0;
             for (int i = 0; i < lands.Length; i++) {
-                var lze = getLandByID(getPropertyNameByIndex(lands[i]));
-                lanCost += lze.isMortaged ? lze.mortage : lze.mortage*2;
+                var land = getLandByID(getPropertyNameByIndex(lands[i]));
+                landsCost += land.isMortaged ? land.mortage : land.mortage*2;
             }
 
-            return lanCost;
+            return landsCost;
         }
 
         private bool isLandCritical(string propID, int playerID) {
