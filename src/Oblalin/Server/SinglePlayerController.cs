@@ -43,8 +43,8 @@ namespace Oblalin.Server
 		private int ERRCODE_OLYMPICS_IMPOSSIBLE					= 43;
 		private int ERRCODE_OLYMPICS_MISSING					= 44;
 
-		private int PIECE_MOVE_TIME_SECS						= 700;
-		private int	PIECE_MOVE_OFFSET_SECS						= 100;
+		private int PIECE_MOVE_TIME_MS						= 700;
+		private int	PIECE_MOVE_OFFSET_MS						= 100;
 		private int DICES_ROLL_MS_DELAY							= 2000;
 		private int SPEED_MOVE_AFTER_X							= 3;
 
@@ -778,13 +778,13 @@ namespace Oblalin.Server
 
                         if (playerProps[i].colorID == land.colorID && propIndexOnBoard != request.landID) {
                             
-                            int numBuildsLandIThe = !playerProps[i].hasHotel ? playerProps[i].numHouses : 5;
-                            int numBuildsLandIt = !land.hasHotel ? land.numHouses : 5;
+                            int numBuildsLandIt = !playerProps[i].hasHotel ? playerProps[i].numHouses : 5;
+                            int numBuildsLand = !land.hasHotel ? land.numHouses : 5;
 
                             // Selling must also stay even. It is refused when this land already
                             // has fewer buildings than a sibling, so buildings come off the
                             // fullest land first.
-                            if (numBuildsLandIt < numBuildsLandIThe) // Hostel check
+                            if (numBuildsLand < numBuildsLandIt) // Hostel check
                             {
                                 response.errorCode = ERRCODE_SELL_IMPOSSIBLE;
                                 sendTo(clientID, "sell_response", response);
@@ -971,11 +971,11 @@ namespace Oblalin.Server
 					// player after 7 s. A higher roll pays ROULETTE_WIN_AMOUNTS[count - 1].
 					// Example: "111000" has 3 loaded chambers, so a roll of 4, 5 or 6 wins entry
 					// 2.
-					bool playerIsDead = randNum > (numBulletsNum);
+					bool isAlive = randNum > (numBulletsNum);
 
-					sendToParticipants("player_shooted", new PlayerShooted(playerIsDead,request.numBullets));
+					sendToParticipants("player_shooted", new PlayerShooted(isAlive,request.numBullets));
 
-					if(!playerIsDead){
+					if(!isAlive){
 
 						wheelTimeout = EasyTimer.SetTimeout (() => {
 							handleSuicide (clientID);
@@ -1051,8 +1051,8 @@ namespace Oblalin.Server
 					return;
 				}
 
-				int[] hitLandsd = getHitLands ();
-				if (Array.IndexOf (hitLandsd, request.landID) == -1) {
+				int[] hitLands = getHitLands ();
+				if (Array.IndexOf (hitLands, request.landID) == -1) {
 					response.errorCode = ERRCODE_HIT_MISSING;
 					sendTo(clientID, "hit_response", response);
 					return;
@@ -1223,7 +1223,7 @@ namespace Oblalin.Server
 			plrData.money = 0;
 			gameOverOrder.Add (clientID);
 			sendPlayersMoney ();
-			bancrutPlayer (clientID);
+			bankruptPlayer (clientID);
 			var nextPlayerID = getNextPlayer ();
 
 			var newPlaces = new List<int> ();
@@ -1346,24 +1346,24 @@ namespace Oblalin.Server
 						//Redeem land
 						string[]opts = getPlayOptions (clientID).unmortageAvailableLands;
 
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < opts.Length; y++) {
 							// Option ids look like "landN". Substring(4) drops the prefix and
 							// leaves the board index.
 							int prID = Utils.parseInt (opts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
 						// Sorting descending means the highest board index is affected first.
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
-						if (laneds.Count > 0) {
-							string landOnID = getPropertyNameByIndex (laneds [0]);
+						if (lands.Count > 0) {
+							string landOnID = getPropertyNameByIndex (lands [0]);
 							ServerProperty pr = getLandByID (landOnID);
 							pr.isMortaged = false;
 
-							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, laneds [0], false));
+							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, lands [0], false));
 							sendPlayersProperties ();
 							sendPlayOptions (clientID, getPlayOptions (clientID));
 						}
@@ -1403,19 +1403,19 @@ namespace Oblalin.Server
 						//Sell items
 						string[]sellOnOpts = getPlayOptions (clientID).sellOnLands;
 
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < sellOnOpts.Length; y++) {
 							int prID = Utils.parseInt (sellOnOpts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 
 						for (int rc = 0; rc < 2; rc++) {
-							if (laneds.Count > rc) {
-								string landOnID = getPropertyNameByIndex (laneds [rc]);
+							if (lands.Count > rc) {
+								string landOnID = getPropertyNameByIndex (lands [rc]);
 								ServerProperty pr = getLandByID (landOnID);
 
 								sendToParticipants("player_sold", new PlayerSoldCmd(clientID));
@@ -1445,21 +1445,21 @@ namespace Oblalin.Server
 						//Mortaged a land
 
 						string[]mortOpts = getPlayOptions (clientID).mortageAvailableLands;
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < mortOpts.Length; y++) {
 							int prID = Utils.parseInt (mortOpts [y].Substring (4));
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 
-						if (laneds.Count > 0) {
-							string landOnID = getPropertyNameByIndex (laneds [0]);
+						if (lands.Count > 0) {
+							string landOnID = getPropertyNameByIndex (lands [0]);
 							ServerProperty pr = getLandByID (landOnID);
 							pr.isMortaged = true;
 
-							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, laneds [0], true));
+							sendToParticipants("player_mortaged", new PlayerMortagedCmd (clientID, lands [0], true));
 							sendPlayersProperties ();
 							sendPlayOptions (clientID, getPlayOptions (clientID));
 						}
@@ -1526,18 +1526,18 @@ namespace Oblalin.Server
 					{
 						//Build items
 						string[]buildOnOpts = getPlayOptions (clientID).buildOnLands;
-						var laneds = new List<int> ();
+						var lands = new List<int> ();
 						for (int y = 0; y < buildOnOpts.Length; y++) {
 							int prID = Utils.parseInt (buildOnOpts [y].Substring (4));//cut land text
-							laneds.Add (prID);
+							lands.Add (prID);
 						}
 
-						laneds.Sort (delegate(int a, int b) {
+						lands.Sort (delegate(int a, int b) {
 							return -1 * a.CompareTo(b);
 						});
 						for (int af = 0; af < 2; af++) {
-							if (laneds.Count > af) {
-								string landOnID = getPropertyNameByIndex (laneds [af]);
+							if (lands.Count > af) {
+								string landOnID = getPropertyNameByIndex (lands [af]);
 								ServerProperty pr = getLandByID (landOnID);
 								sendToParticipants("player_built", new PlayerBuiltCmd(clientID));
 
@@ -1590,7 +1590,7 @@ namespace Oblalin.Server
 						sendToParticipants("goto_land", fromCmd);
 
 						int oldLandsDiff = getLandsDifference (plr.placeIndex, 20, true);
-						int moveToPrisonDelay = getDelayByNumMoves (oldLandsDiff);
+						int moveToParkingDelay = getDelayByNumMoves (oldLandsDiff);
 
 						int oldPlaceIndex = plr.placeIndex;
 						plr.placeIndex = 20;
@@ -1599,15 +1599,15 @@ namespace Oblalin.Server
 							if (passedStart) {
 								plr.money += 200;
 								int startLandsDiff = getLandsDifference (oldPlaceIndex, 0, true);
-								int moveFromPrisonDelay = getDelayByNumMoves (startLandsDiff);
-								sendPlayersMoney (moveFromPrisonDelay);
+								int moveToStartDelay = getDelayByNumMoves (startLandsDiff);
+								sendPlayersMoney (moveToStartDelay);
 							}
 							plr.money += freeParkingMoney;
 							freeParkingMoney = 0;
 
-							sendPlayersMoney (fromCmd.timeout + moveToPrisonDelay);
+							sendPlayersMoney (fromCmd.timeout + moveToParkingDelay);
 						}
-						sendFinishTurnCmd (clientID, plr.money >= 0, fromCmd.timeout + 1000 + moveToPrisonDelay);
+						sendFinishTurnCmd (clientID, plr.money >= 0, fromCmd.timeout + 1000 + moveToParkingDelay);
 						break;
 					}
 				case "-200":{
@@ -1643,7 +1643,7 @@ namespace Oblalin.Server
 		{
 			// Robots act 500 ms after the message's own timeout, so their moves follow the
 			// animations.
-			int dataTimeout = (dataRaw == null || dataRaw.timeout <= 0) ? 0 : Utils.parseInt (dataRaw.timeout);
+			int dataTimeout = (dataRaw == null || dataRaw.timeout <= 0) ? 0 : dataRaw.timeout;
 			int delay = dataTimeout + 500;
 			robotTimeout = EasyTimer.SetTimeout (() => {
 
@@ -1659,8 +1659,8 @@ namespace Oblalin.Server
 
 						    if (enableRoll) {
 
-							    if (curCmd.inJail || curCmd.inJail) {
-								    if (curCmd.hasJailCard || curCmd.hasJailCard) {
+							    if (curCmd.inJail) {
+								    if (curCmd.hasJailCard) {
 									    handleCommand (id, "escape_jail", new JailEscapeRequestCmd ("card"));
 								    }
 							    }
@@ -1669,7 +1669,7 @@ namespace Oblalin.Server
 					        if (plrData_init.hasImmunity)
 					        {
 
-					            bool haveRentLt100OnNext4 = false;
+					            bool haveRent100OnNext4 = false;
 					            int[] to4L = new int[4] { 6, 7, 8, 9 };
 
 					            for (int o = 0; o < to4L.Length; o++)
@@ -1688,14 +1688,14 @@ namespace Oblalin.Server
 
 					                        if (rent >= 100 && prop.ownerID != id && prop.ownerID != 0)
 					                            {
-					                                haveRentLt100OnNext4 = true;
+					                                haveRent100OnNext4 = true;
 					                                break;
 					                            }
 					                    }
 
 					            }
 
-					            if (haveRentLt100OnNext4)
+					            if (haveRent100OnNext4)
 					            {
 					                handleCommand(id, "immune_request", new ImmuneRequestCmd());
 					            }
@@ -1755,13 +1755,13 @@ namespace Oblalin.Server
                                 return;
                             }
 						    bool isMedium = plrData_init.robotLevel == 2;
-						    bool isCirtical = isLandCritical(landOnID, id);
+						    bool isCritical = isLandCritical(landOnID, id);
 						    ServerProperty land = getLandByID(landOnID);
 						    int mortage = land.mortage;
 						    bool noPriceDifference = isMedium && (highestBid < mortage);
 						    // randRange(0, 2) < 2 gives a two-in-three chance. Critical lands, and
 						    // cheap auctions for medium robots, always bid.
-						    bool isOk =  isCirtical || noPriceDifference || Utils.randRange(0, 2) < 2;//66% to bid
+						    bool isOk =  isCritical || noPriceDifference || Utils.randRange(0, 2) < 2;//66% to bid
 						    ServerProperty[] props = getPlayerProperties(id).ToArray ();
 						    int numNH = getNumNeighbourhoods (props);
 
@@ -1770,7 +1770,7 @@ namespace Oblalin.Server
 						    // the mortgage if it owns a full set, and 3x if it owns none, doubled
 						    // for lands that would complete a set and capped by its money.
 						    int price = land.colorID == "grey" ? priceSimple : mortage * (numNH != 0 ? 2 : 3);
-						    int willPay = Math.Min(plrData_init.money, (isCirtical ? price * 2 : price));
+						    int willPay = Math.Min(plrData_init.money, (isCritical ? price * 2 : price));
 
 						    // The robot bids a random amount between highest + 1 and its ceiling,
 						    // or passes.
@@ -1956,7 +1956,7 @@ namespace Oblalin.Server
 					    if (give.Length > 1) {
 						    // With several lands asked, the cap is 70% per land. Example: 500
 						    // becomes 350 per land, so 700 for two lands.
-						    maxPrice = (int)((double)maxPrice * 0.7) * give.Length;
+						    maxPrice = (int)(maxPrice * 0.7) * give.Length;
 					    }
 					    //3. won neighbourhood, not expensive
 					    if (r_nn_op == 0 && r_nn_gp > 0 && r_nb_op >= Math.Min (r_nb_gp * divider, maxPrice)) {
@@ -2047,8 +2047,8 @@ namespace Oblalin.Server
 							    diceIndex = 1;
 						    }
 
-						    int landID = diceIndex == 1 ? dice1Value : (diceIndex == 2 ? dice2Value : dice1Value + dice2Value);
-						    UnityEngine.Debug.Log(landID);
+						    int numMoves = diceIndex == 1 ? dice1Value : (diceIndex == 2 ? dice2Value : dice1Value + dice2Value);
+						    UnityEngine.Debug.Log(numMoves);
 						
 					    }
 
@@ -2066,11 +2066,11 @@ namespace Oblalin.Server
 						    ServerProperty[] props = getPlayerProperties (id).ToArray ();
 						    var others = getNonNeighbourhoodProps (props);
 						    for (int i = 0; i < others.Length; i++) {
-							    var dd = others [i];
-							    if (dd.isMortaged || dd.numHouses > 0 || dd.hasHotel)
+							    var prop = others [i];
+							    if (prop.isMortaged || prop.numHouses > 0 || prop.hasHotel)
 								    continue;
-							    handleCommand (id, "mortage_unmortage", new MortageRequestCmd (getPropertyIndexByName (dd.id), true));
-							    playerMoney += dd.mortage;
+							    handleCommand (id, "mortage_unmortage", new MortageRequestCmd (getPropertyIndexByName (prop.id), true));
+							    playerMoney += prop.mortage;
 							    if (playerMoney >= 0)
 								    break;
 						    }
@@ -2096,15 +2096,15 @@ namespace Oblalin.Server
 									    break;
 
 								    for (int i = 0; i < sellOpts.Count; i++) {
-									    var plr = sellOpts [i];
-									    if (plr.numHouses == 0 && !plr.hasHotel) {
+									    var prop = sellOpts [i];
+									    if (prop.numHouses == 0 && !prop.hasHotel) {
 										    continue;
 									    }
-									    playerMoney += !plr.hasHotel ? plr.houseCost / 2 : plr.hotelCost / 2;
+									    playerMoney += !prop.hasHotel ? prop.houseCost / 2 : prop.hotelCost / 2;
 
-									    Utils.trace ("Robot sell " + plr.id);
+									    Utils.trace ("Robot sell " + prop.id);
 
-									    int idd = getPropertyIndexByName (plr.id);
+									    int idd = getPropertyIndexByName (prop.id);
 									    if (idd == -1)
 										    continue;
 
@@ -2133,9 +2133,9 @@ namespace Oblalin.Server
 						    int playerMoney2 = plrData_init.money;
 
 						    for (int i = 0; i < optProps.Count; i++) {
-							    var plr = optProps[i];
-							    var propID = getPropertyIndexByName(plr.id);
-							    var buildCost = plr.numHouses != 4 ? plr.houseCost : plr.hotelCost;
+							    var prop = optProps[i];
+							    var propID = getPropertyIndexByName(prop.id);
+							    var buildCost = prop.numHouses != 4 ? prop.houseCost : prop.hotelCost;
 
 							    // The robot keeps at least 200 after each build, and builds on the
 							    // least developed lands first.
@@ -2166,15 +2166,15 @@ namespace Oblalin.Server
 										    if (plrID == id)
 											    continue;
 									    
-										    var other3 = getPlayerProperties (plrID);
+										    var otherProps = getPlayerProperties (plrID);
 									    
 										    for (int q = 0; q < willNeed.Length; q++) {
 											    var will = willNeed [q];
 											    if (didSomeDeal)
 												    continue;
-											    for (int p = 0; p < other3.Count; p++) {
-												    if (other3 [p].colorID == will) {
-													    var thatLand = other3 [p];
+											    for (int p = 0; p < otherProps.Count; p++) {
+												    if (otherProps [p].colorID == will) {
+													    var thatLand = otherProps [p];
 													    int price = thatLand.mortage * 4;
 													    // Robot ids are negative. Deals with other robots
 													    // are done at once at 4x the mortgage, without an
@@ -2473,9 +2473,7 @@ namespace Oblalin.Server
 			}
 			GameState gameState = new GameState(players, self.id, mapName, properties, robotFinishTurnPending, places, currentPlayerID, currentTurnSecs, communityCards, chanceCards, dice1Value, dice2Value, dice3Value, currentPlayerOffer, gameOverOrder, startMoney, currentBidderID, highestBidderID, biddingForLandID, bidOrder, bids, isPassToPlayer, receiveRentInJail, profitFreeParking, freeParkingMoney, numRobots, fastMode, speedDice, startTime);
 
-            string output = WrapSerializer.Serialize (typeof(GameState), gameState);
-
-			return output;
+            return WrapSerializer.Serialize (typeof(GameState), gameState);
 			
 		}
 
@@ -2607,10 +2605,10 @@ namespace Oblalin.Server
 
 		private bool getIsSomebodyInJail()
 		{
-			foreach (var ido in places) {
-				var eo = getPlrData (ido);
+			foreach (var playerID in places) {
+				var plr = getPlrData (playerID);
 
-				if (eo != null && eo.jailNumTurnsSkip > 0) {
+				if (plr != null && plr.jailNumTurnsSkip > 0) {
 					return true;
 				}
 			}
@@ -2847,13 +2845,13 @@ namespace Oblalin.Server
         }
 
         private int getLandsCost(int[] lands){
-            int lanCost = 0;
+            int landsCost = 0;
             for (int i = 0; i < lands.Length; i++) {
-                var lze = getLandByID(getPropertyNameByIndex(lands[i]));
-                lanCost += lze.isMortaged ? lze.mortage : lze.mortage*2;
+                var land = getLandByID(getPropertyNameByIndex(lands[i]));
+                landsCost += land.isMortaged ? land.mortage : land.mortage*2;
             }
 
-            return lanCost;
+            return landsCost;
         }
 
         private bool isLandCritical(string propID, int playerID) {
@@ -3612,24 +3610,24 @@ namespace Oblalin.Server
 			log("[INFO] proceedToLand. fromLandID: " + fromLandID + " doubleRent: " + doubledRent + " willPassStart: " + willPassStart + " client:" + client + " toBoardIndex: " + toBoardIndex);
 
 			int landsDiff = getLandsDifference (fromLandID, toBoardIndex, true);
-			int delayInSecs = getDelayByNumMoves (landsDiff);
+			int delayMs = getDelayByNumMoves (landsDiff);
 
 			sendToParticipants("goto_land", new GoToLandCmd(client, toBoardIndex, false, 1000));
 			if (willPassStart) {
 				plrData.money += 200;
 				plrData.jailEntrances = 0;
-				sendPlayersMoney(1000 + delayInSecs);
+				sendPlayersMoney(1000 + delayMs);
 			}
 
 			if (toBoardIndex == 0) {
-				sendFinishTurnCmd(client, plrData.money >= 0,  1000 + delayInSecs);
+				sendFinishTurnCmd(client, plrData.money >= 0,  1000 + delayMs);
 				return;
 			}
 
 			int ownerID = getLandOwnerID(newLandID);
 
 			if (ownerID == 0) {//no owner - show buy dialog
-				sendBuyAuctionCmd(client, toBoardIndex, 1000 + delayInSecs);
+				sendBuyAuctionCmd(client, toBoardIndex, 1000 + delayMs);
 
 			} else {
 				int rent = getLandRent(newLandID);
@@ -3654,17 +3652,17 @@ namespace Oblalin.Server
 						isOlympics = true;
 					}
 
-					sendToParticipants("pay_rent", new PayRentCmd(toBoardIndex, ownerID, client, rent, isOlympics, 1000 + delayInSecs));
+					sendToParticipants("pay_rent", new PayRentCmd(toBoardIndex, ownerID, client, rent, isOlympics, 1000 + delayMs));
 
 					if (rent > 0) {
 						plrData.money -= rent;
 						plrData.rentsPaidStats += rent;
 						getPlrData (ownerID).money += rent;
 						getPlrData (ownerID).rentsReceivedStats += rent;
-						sendPlayersMoney (1500 + delayInSecs);
+						sendPlayersMoney (1500 + delayMs);
 					}
 				}
-				sendFinishTurnCmd(client, plrData.money >= 0,  ownerID == client ? delayInSecs : 4500 + delayInSecs);
+				sendFinishTurnCmd(client, plrData.money >= 0,  ownerID == client ? delayMs : 4500 + delayMs);
 			}
 
 		}
@@ -3715,12 +3713,12 @@ namespace Oblalin.Server
 					// owner. This reads group[0..2] directly, so a group must have 2 or 3 entries.
 					// Example: rents[0] = 10 with the full group owned gives 20. A one-land group
 					// never doubles.
-					bool groupNotOwned = group.Length > 1 && land.numHouses == 0 && !land.hasHotel && group [0].ownerID == group [1].ownerID && (group.Length == 2 || group [1].ownerID == group [2].ownerID);
+					bool wholeGroupOwned = group.Length > 1 && land.numHouses == 0 && !land.hasHotel && group [0].ownerID == group [1].ownerID && (group.Length == 2 || group [1].ownerID == group [2].ownerID);
 					// rents is indexed by house count 0..4, and index 5 is the hotel rent.
 					// handleCommand "build" stores a hotel as hasHotel with numHouses 0, so
 					// hasHotel must be checked before numHouses is used.
 					int visitRent = land.hasHotel == false ? land.rents [land.numHouses] : land.rents [5];
-					originRent = groupNotOwned == false ? visitRent : visitRent * 2;
+					originRent = wholeGroupOwned == false ? visitRent : visitRent * 2;
 					break;
 				case "station":
 					
@@ -3748,8 +3746,7 @@ namespace Oblalin.Server
 					// with one company, 10x with more. Example: a roll of 3 + 4 with both
 					// companies gives 70. The dice are reset to 0 when a turn ends, so a later
 					// call returns 0.
-					int orig = lifts.Length == 1 ? total * 4 : total * 10;
-					originRent = orig;
+					originRent = lifts.Length == 1 ? total * 4 : total * 10;
 					break;
 			}
 
@@ -3951,7 +3948,7 @@ namespace Oblalin.Server
 
 				if (!gameOverOrder.Contains (client)) {
 					gameOverOrder.Add (client);
-					bancrutPlayer (client);
+					bankruptPlayer (client);
 				}
 
 				if (places.Count == 1) {
@@ -4005,22 +4002,22 @@ namespace Oblalin.Server
 			dice3Value = 0;
 		}
 
-        private void bancrutPlayer(int client) {
+        private void bankruptPlayer(int client) {
 			PlrData plrData = getPlrData (client);
 			int sum = 0;
 			List<ServerProperty> props1 = getPlayerProperties (client);
 			for (int i = 0; i < props1.Count; i++) {
-				var plr = props1 [i];
+				var prop = props1 [i];
 				sum += !props1 [i].isMortaged ? props1 [i].mortage * 2 : props1 [i].mortage;
 
-				if (plr.type == "land") {
-					sum += plr.numHouses * plr.houseCost;
-					if (plr.hasHotel)
-						sum += 5 * plr.houseCost;
+				if (prop.type == "land") {
+					sum += prop.numHouses * prop.houseCost;
+					if (prop.hasHotel)
+						sum += 5 * prop.houseCost;
 				}
 			}
 			// The recorded net worth uses the same valuation as sendGameOver.
-			plrData.netWorthStats = (int)sum;
+			plrData.netWorthStats = sum;
 			plrData.bancrpted = true;
             var props = getPlayerProperties(client);
                 
@@ -4029,12 +4026,12 @@ namespace Oblalin.Server
                 var prop = props[i];
 				prop.ownerID = 0;
 				prop.isMortaged = false;
-				string aaa = "land" + getPropertyIndexByName (prop.id);
+				string bidsID = "land" + getPropertyIndexByName (prop.id);
 				// A released land's auction entry is reset to 0 so a new auction starts fresh.
-				if (bids.ContainsKey(aaa)) {
-					bids[aaa] = 0;
+				if (bids.ContainsKey(bidsID)) {
+					bids[bidsID] = 0;
 				} else {
-					Utils.trace ("[ERROR] bid not found #5 " + aaa);
+					Utils.trace ("[ERROR] bid not found #5 " + bidsID);
 				}
                 if (prop.type == "land") {
                     prop.numHouses = 0;
@@ -4078,15 +4075,14 @@ namespace Oblalin.Server
         }
 
         /// <summary>
-        /// Each step takes PIECE_MOVE_TIME_SECS ms, plus PIECE_MOVE_OFFSET_SECS for short moves of
+        /// Each step takes PIECE_MOVE_TIME_MS, plus PIECE_MOVE_OFFSET_MS for short moves of
         /// up to SPEED_MOVE_AFTER_X squares. Example: 3 moves take 3 x 800 = 2400 ms, and 4 moves
         /// take 4 x 700 = 2800 ms.
         /// </summary>
         private int getDelayByNumMoves(int numMoves) {
 
-            int offs = (numMoves <= SPEED_MOVE_AFTER_X) ? PIECE_MOVE_OFFSET_SECS : 0;
-			int secondsWillTake = (numMoves) * (PIECE_MOVE_TIME_SECS + offs);
-            return secondsWillTake;
+            int offs = (numMoves <= SPEED_MOVE_AFTER_X) ? PIECE_MOVE_OFFSET_MS : 0;
+			return numMoves * (PIECE_MOVE_TIME_MS + offs);
         }
 
         private int getNextPlayer()
@@ -4110,8 +4106,7 @@ namespace Oblalin.Server
         {
 
 			var value = players;
-			int a = value.Length;
-			for (int i = 0; i < a; i++) {
+			for (int i = 0; i < value.Length; i++) {
 				int clientid = value[i].id;
                 var plrProps = getPlayerProperties(clientid);
 
@@ -4362,9 +4357,7 @@ namespace Oblalin.Server
 					output.Add(x);
 				}
 			}
-			PropertyCmd[] x1 = output.ToArray ();
-			
-			return x1;
+			return output.ToArray ();
 		}
 
 		private void prebuyLands()
@@ -4409,8 +4402,7 @@ namespace Oblalin.Server
                     output.Add(x);
 				}
 			}
-			PropertyCmd[] x1 = output.ToArray ();
-			return x1;
+			return output.ToArray ();
 		}
 
 		private int getPropertyIndexByName(string propName)
